@@ -88,9 +88,10 @@ namespace SysaLix.Geometry
         /// <returns>返回平行线的坐标（等同已有直线的两个坐标，只是两点所处位置不同）</returns>
         public static PointF[] GetParallelLine(PointF startPoint, PointF endPoint, PointF point)
         {
-            // Only the size of the offset comes from here. The side is fixed by the rotations
-            // below, not by which side point lies on.
+            // The size of the offset comes from here; its sign follows the side point lies on
+            // (negative to the right of start-to-end, where the rotations below would point away).
             double distance = DistanceUtility.GetDistance4Point2Line(new double[] { (double)startPoint.X, (double)startPoint.Y }, new double[] { (double)endPoint.X, (double)endPoint.Y }, new double[] { (double)point.X, (double)point.Y });
+            if (VectorUtility.CrossProduct(endPoint.X - startPoint.X, endPoint.Y - startPoint.Y, point.X - startPoint.X, point.Y - startPoint.Y) < 0) distance = -distance;
             double dx = startPoint.X - endPoint.X, dy = startPoint.Y - endPoint.Y;
             VectorUtility.Normalize(ref dx, ref dy);
             // Start direction is end-to-start rotated -90. End direction is start-to-end rotated
@@ -122,6 +123,7 @@ namespace SysaLix.Geometry
         {
             // This is the same as the PointF overload, but in double precision throughout.
             double distance = DistanceUtility.GetDistance4Point2Line(new[] { startPoint.X, startPoint.Y }, new[] { endPoint.X, endPoint.Y }, new[] { point.X, point.Y });
+            if (VectorUtility.CrossProduct(endPoint.X - startPoint.X, endPoint.Y - startPoint.Y, point.X - startPoint.X, point.Y - startPoint.Y) < 0) distance = -distance;
             double dx = startPoint.X - endPoint.X, dy = startPoint.Y - endPoint.Y;
             VectorUtility.Normalize(ref dx, ref dy);
             VectorUtility.RotateVector(ref dx, ref dy, -90);

@@ -437,7 +437,8 @@ namespace SysaLix.Geometry
         {
             // Only the sign of ShapeUtility.GetArea decides the result: positive area returns
             // true, and zero or negative area, including degenerate polygons, returns false.
-            if (ShapeUtility.GetArea(Vert2Fs, VertNum) > double.Epsilon)
+            // GetArea counts the doubles, two per vertex.
+            if (ShapeUtility.GetArea(Vert2Fs, VertNum * 2) > double.Epsilon)
             {
                 return true;
             }
