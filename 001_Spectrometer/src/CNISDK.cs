@@ -245,8 +245,8 @@ namespace Spectrometer
         public bool getSerialNumber(int Index, out string SN)
         {
             SN = "";
-            // The native call writes into a fixed 100-byte buffer. The whole buffer is decoded, so
-            // trailing zero bytes stay in the string.
+            // The native call writes into a fixed 100-byte buffer; the zero bytes after the text
+            // are dropped.
             byte[] bytSN = new byte[100];
             int ErrNO = LTs_GetSerialNumber(Index, bytSN);
             if (ErrNO < 0)
@@ -254,7 +254,7 @@ namespace Spectrometer
                 updateLastError(ErrNO);
                 return false;
             }
-            SN = Encoding.GetEncoding("utf-8").GetString(bytSN);
+            SN = Encoding.GetEncoding("utf-8").GetString(bytSN).TrimEnd('\0');
             return true;
         }
 
@@ -268,7 +268,7 @@ namespace Spectrometer
                 updateLastError(ErrNO);
                 return false;
             }
-            Name = Encoding.GetEncoding("utf-8").GetString(bytESN);
+            Name = Encoding.GetEncoding("utf-8").GetString(bytESN).TrimEnd('\0');
             return true;
         }
         public bool getVersionInfo(int Index, out string VerInfo)
@@ -281,7 +281,7 @@ namespace Spectrometer
                 updateLastError(ErrNO);
                 return false;
             }
-            VerInfo = Encoding.GetEncoding("utf-8").GetString(bytESN);
+            VerInfo = Encoding.GetEncoding("utf-8").GetString(bytESN).TrimEnd('\0');
             return true;
         }
         public bool setIntegralTimeMS(int Index,int TimeMS)

@@ -18,7 +18,7 @@ namespace Spectrometer
         public int Intensity; //强度
     };
     /// <summary>
-    /// Test window; its three button handlers are wired in InitializeComponent and are empty.
+    /// Test window over CNISDK: connect, disconnect and read one spectrum of device 0.
     /// </summary>
     class TestForm : Form
     {
@@ -39,14 +39,35 @@ namespace Spectrometer
 
         private void btnInit_Click(object sender, EventArgs e)
         {
+            if (!CNISDK.Instance.init())
+            {
+                MessageBox.Show(CNISDK.Instance.LastError);
+                return;
+            }
+            edtNum.Text = CNISDK.Instance.getDeviceCount().ToString();
+            CNISDK.Instance.getSerialNumber(0, out string SN);
+            CNISDK.Instance.getDeviceName(0, out string Name);
+            edtSN.Text = SN;
+            edtName.Text = Name;
         }
 
         private void btnDestroy_Click(object sender, EventArgs e)
         {
+            CNISDK.Instance.destroy();
+            edtNum.Text = edtSN.Text = edtName.Text = "";
         }
 
         private void btnGetData_Click(object sender, EventArgs e)
         {
+            if (!CNISDK.Instance.getData(0, 0, out WaveData[] Data) || Data.Length == 0)
+            {
+                MessageBox.Show(CNISDK.Instance.LastError);
+                return;
+            }
+            WaveData Max = Data[0];
+            foreach (WaveData Wave in Data)
+                if (Wave.Intensity > Max.Intensity) Max = Wave;
+            MessageBox.Show(string.Format("{0} points, {1:F1}-{2:F1} nm, max {3} at {4:F1} nm", Data.Length, Data[0].WaveLen, Data[Data.Length - 1].WaveLen, Max.Intensity, Max.WaveLen));
         }
 
         /// <summary>

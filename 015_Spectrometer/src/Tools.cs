@@ -225,26 +225,28 @@ namespace Spectrometer
                 // sample wavelengths.
                 BSPLine.addControlPoint((float)(wl / num), (float)(wi / num));
             }
-            // Fewer than 3 control points (Waves.Length / Stride < 3) leave the curve buffer all
-            // NaN.
+            // Fewer than 3 control points (Waves.Length / Stride < 3) give no curve, so the data
+            // stays as it is.
+            if (Len < 3)
+                return;
             BSPLine.finishedAdd();
             float[] Values;
             // Requests 5 curve points per sample, at 2 floats each, so the buffer holds
             // Waves.Length * 10 floats.
             BSPLine.countBSPLine(Waves.Length * 5 * 2, out Values);
+            // The curve is read at each sample's own wavelength, interpolating between its
+            // points, so the wavelength axis stays as it is; past the curve's ends its end values
+            // hold.
+            int nPts = Values.Length / 2, k = 0;
             for (int i = 0; i < Waves.Length; i++)
             {
-                // Takes every fifth curve point so the sample count is kept; for example, sample 3
-                // reads X from Values[30] and Y from Values[31].
-                int Ind = i * 5;
-                if (Ind * 2 < Values.Length)
-                {
-                    Waves[i].WaveLen = Values[Ind * 2];
-                    // Intensity is an int, so the smoothed value is truncated.
-                    Waves[i].Intensity = (int)Values[Ind * 2 + 1];
-                }
-                else
-                    Waves[i].Intensity = 0;
+                float x = Waves[i].WaveLen;
+                while (k < nPts - 2 && Values[(k + 1) * 2] < x)
+                    k++;
+                float x0 = Values[k * 2], x1 = Values[k * 2 + 2];
+                float t = x1 > x0 ? Math.Min(Math.Max((x - x0) / (x1 - x0), 0f), 1f) : 0f;
+                // Intensity is an int, so the smoothed value is truncated.
+                Waves[i].Intensity = (int)(Values[k * 2 + 1] + t * (Values[k * 2 + 3] - Values[k * 2 + 1]));
             }
         }
 
