@@ -2,7 +2,7 @@ using System.Drawing;
 using SysaLix.Geometry;
 using Xunit;
 
-namespace Tests.Geometry
+namespace Tests.SysaLixGeometry
 {
     public class GeometryTests
     {

@@ -131,7 +131,7 @@ namespace EVSArithmCaller
         /// pair count passed on by callers includes the marker pairs. With no valid OK polygon, the
         /// array is empty and both flags are false.
         /// </summary>
-        private void buildOKNGInfo(out int[] verts, out bool HaveOKROI, out bool HaveNGROI, Point[] apcOKROI = null, Point[][] apcNGROI = null)
+        private static void buildOKNGInfo(out int[] verts, out bool HaveOKROI, out bool HaveNGROI, Point[] apcOKROI = null, Point[][] apcNGROI = null)
         {
             verts = new int[0];
             HaveOKROI = false;

@@ -1022,9 +1022,8 @@ namespace EVSArithmCaller
 
             unsafe
             {
-                // An empty acPathVerts leaves afPathVerts empty, and taking the address of its
-                // element 0 throws IndexOutOfRangeException.
-                fixed (float* paPathVerts = &afPathVerts[0])
+                // An empty acPathVerts pins as a null pointer with a vertex count of 0.
+                fixed (float* paPathVerts = afPathVerts)
                 {
                     fixed (int* paFlawInfo = &arrFlawInfo[0])
                     {

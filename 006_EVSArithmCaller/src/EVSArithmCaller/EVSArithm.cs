@@ -13,7 +13,7 @@ namespace EVSArithmCaller
     /// byte. Without that attribute the marshaller passes a 4-byte Win32 BOOL, which shifts every
     /// later argument on the native side.
     /// </summary>
-    public class EVSArithm
+    public partial class EVSArithm
     {
         //*
         //* *****common function start*****************
@@ -533,7 +533,7 @@ namespace EVSArithmCaller
         [DllImport("EVSArithm.dll", EntryPoint = "getSubGrayExt", CallingConvention = CallingConvention.Cdecl), ]
         public static extern void getSubGrayExtDll(IntPtr puchGray, int nWidth, int nStride, int nHeight, IntPtr puchSubGray, int nSubWidth, int nSubStride, int nSubHeight, int nCenX, int nCenY, float fAngle);
 
-        [DllImport("EVSArithm.dll", EntryPoint = "getSubGray16Ext", CallingConvention = CallingConvention.Cdecl), ]
+        [DllImport("EVSArithm.dll", EntryPoint = "getSubGray16", CallingConvention = CallingConvention.Cdecl), ]
         public static extern void getSubGray16Dll(IntPtr puchGray, int nWidth, int nStride, int nHeight, IntPtr puchSubGray, int nSubWidth, int nSubStride, int nSubHeight, int nStartX, int nStartY);
 
         /// <summary>
@@ -718,45 +718,6 @@ namespace EVSArithmCaller
         [DllImport("EVSArithm.dll", EntryPoint = "getAverageBrightnessInROI", CallingConvention = CallingConvention.Cdecl),]
         public static extern int getAverageBrightnessInROI(IntPtr puchGray8, int nWidth, int nStride, int nHeight, int nROIX, int nROIY, int nROIWidth, int nROIHeight);
 
-        /// <summary>
-        /// 查找划痕.
-        /// </summary>
-        /// <param name="puchGray8"> 灰度图</param>
-        /// <param name="nWidth"> 灰度图宽度</param>
-        /// <param name="nStride"> gray图像每行实际内存宽度需要是4的倍数</param>
-        /// <param name="nHeight"> 灰度图高度</param>
-        /// <param name="ProbeLen"> 探头长度</param>
-        /// <param name="ContainRatio"> 探头占有比率</param>
-        /// <param name="MaxThickess"> 最大厚度</param>
-        /// <param name="Contrast"> 对比度</param>
-        /// <param name="ScratchType"> 划痕类型：0为黑线，1为白线，2为黑白线全搜素</param>
-        /// <param name="MinSize"> 最小长度</param>
-        /// <param name="Acc">搜索密度</param>
-        /// <param name="ScratchInfo"> 结果数据的内存区： 第一个数据为结果条数， 每个结果包括6个数据，依次为类型、长度、X开始坐标、Y开始坐标、X结速坐标、Y结束坐标</param>
-        /// <param name="BuffLen"> 结果的数据块的大小</param>
-        /// <param name="pnVerts">ROI的多边形结点： X序列</param>
-        /// <param name="nVertNum">ROI的多边形结点的个数</param>
-        /// <param name="bHaveOKROI">是否在pnVerts中存在Ok区域(pnVerts包含正向多边形)</param>
-        /// <param name="bHaveNGROI">是否在pnVerts中存在Ng区域(pnVerts包含负向多边形)</param>
-        /// <param name="Mask">掩膜图</param>
-        /// <returns></returns>
-        [DllImport("EVSArithm.dll", EntryPoint = "findScratch", CallingConvention = CallingConvention.Cdecl), ]
-        public static extern int findScratch(IntPtr puchGray8, int nWidth, int nStride, int nHeight, int ProbeLen, float ContainRatio, int MaxThickess, int Contrast, int ScratchType, int MinSize, int Acc, int[] ScratchInfo, int BuffLen,int[] pnVerts, int nVertNum, 
-            [MarshalAs(UnmanagedType.I1)] bool bHaveOKROI, [MarshalAs(UnmanagedType.I1)] bool bHaveNGROI, IntPtr Mask);
-
-		/// <summary>
-        /// 创建ROI区域的mask 
-        /// </summary>
-        /// <param name="puchMask"></param>
-        /// <param name="nWidth"></param>
-        /// <param name="nStride"></param>
-        /// <param name="nHeight"></param>
-        /// <param name="pnVerts"></param>
-        /// <param name="nVertNum"></param>
-        /// <param name="bHaveOKROI"></param>
-        /// <param name="bHaveNGROI"></param>
-        [DllImport("EVSArithm.dll", EntryPoint = "createMask", CallingConvention = CallingConvention.Cdecl), ]
-        public static extern void createMask(IntPtr puchMask, int nWidth, int nStride, int nHeight, int[] pnVerts, int nVertNum, [MarshalAs(UnmanagedType.I1)] bool bHaveOKROI, [MarshalAs(UnmanagedType.I1)] bool bHaveNGROI);
 
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace EVSArithmCaller
             }
             else
             {
-                this.LastError = "图片只支持8位灰度图像.";
+                LastError = "图片只支持8位灰度图像.";
             }
             return pmi;
         }
@@ -149,7 +149,7 @@ namespace EVSArithmCaller
             }
             else
             {
-                this.LastError = "图片只支持8位灰度图像.";
+                LastError = "图片只支持8位灰度图像.";
                 return false;
             }
         }
@@ -178,7 +178,7 @@ namespace EVSArithmCaller
             }
             else
             {
-                this.LastError = "图片只支持8位灰度图像.";
+                LastError = "图片只支持8位灰度图像.";
             }
 
             return bRet;
@@ -191,7 +191,7 @@ namespace EVSArithmCaller
         {
             if (pcGray.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "必须是8位灰度图片.";
+                LastError = "必须是8位灰度图片.";
                 return false;
             }
 
@@ -218,7 +218,7 @@ namespace EVSArithmCaller
         {
             if (pcGray.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位彩图.";
+                LastError = "图片非8位彩图.";
                 return null;
             }
 
@@ -262,7 +262,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format24bppRgb)
             {
-                this.LastError = "图片非24位彩图.";
+                LastError = "图片非24位彩图.";
                 return null;
             }
             Bitmap pcR = new Bitmap(pcBmp.Width, pcBmp.Height, PixelFormat.Format8bppIndexed);
@@ -298,7 +298,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format24bppRgb)
             {
-                this.LastError = "图片非24位彩图.";
+                LastError = "图片非24位彩图.";
                 return null;
             }
             Bitmap pcG = new Bitmap(pcBmp.Width, pcBmp.Height, PixelFormat.Format8bppIndexed);
@@ -329,7 +329,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format24bppRgb)
             {
-                this.LastError = "图片非24位彩图.";
+                LastError = "图片非24位彩图.";
                 return null;
             }
             Bitmap pcB = new Bitmap(pcBmp.Width, pcBmp.Height, PixelFormat.Format8bppIndexed);
@@ -364,7 +364,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
 
@@ -384,7 +384,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
 
@@ -418,7 +418,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
 
@@ -450,7 +450,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
 
@@ -478,7 +478,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
 
@@ -509,7 +509,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
 
@@ -540,7 +540,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
 
@@ -571,7 +571,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
 
@@ -599,7 +599,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
             BitmapData swSrc = pcBmp.LockBits(new Rectangle(0, 0, pcBmp.Width, pcBmp.Height), ImageLockMode.ReadWrite, pcBmp.PixelFormat);
@@ -631,7 +631,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
             BitmapData swSrc = pcBmp.LockBits(new Rectangle(0, 0, pcBmp.Width, pcBmp.Height), ImageLockMode.ReadWrite, pcBmp.PixelFormat);
@@ -663,7 +663,7 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format8bppIndexed)
             {
-                this.LastError = "图片非8位灰度图片.";
+                LastError = "图片非8位灰度图片.";
                 return false;
             }
             BitmapData swSrc = pcBmp.LockBits(new Rectangle(0, 0, pcBmp.Width, pcBmp.Height), ImageLockMode.ReadWrite, pcBmp.PixelFormat);
@@ -729,13 +729,13 @@ namespace EVSArithmCaller
         {
             if (pcBmp.PixelFormat != PixelFormat.Format24bppRgb && pcBmp.PixelFormat != PixelFormat.Format8bppIndexed && pcBmp.PixelFormat != PixelFormat.Format16bppGrayScale)
             {
-                this.LastError = "图片必须为8位或16位或24位.";
+                LastError = "图片必须为8位或16位或24位.";
                 return false;
             }
 
             if (nWidth <= 0 || nHeight <= 0)
             {
-                this.LastError = "子图尺寸不得小于1";
+                LastError = "子图尺寸不得小于1";
                 return false;
             }
 

@@ -41,7 +41,7 @@ namespace EVSArithmCaller
             // relative to the ROI's top-left corner, not to the full image.
             if(pcROI.Width == pcGray.Width && pcROI.Height == pcGray.Height || pcROI.Width == 0  || pcROI.Height == 0 )
             {
-                var info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative);
+                var info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 pcPos.X = info.OffX;
                 pcPos.Y = info.OffY;
                 fReliability = info.Reliability;
@@ -51,7 +51,7 @@ namespace EVSArithmCaller
                 // This branch does not clip the ROI to the image, unlike getCorrectMatrix, so the
                 // ROI must already lie inside pcGray.
                 Bitmap pcClone = pcGray.Clone(pcROI, pcGray.PixelFormat);
-                var info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative);
+                var info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 pcPos.X = info.OffX;
                 pcPos.Y = info.OffY;
                 pcClone.Dispose();
@@ -82,11 +82,11 @@ namespace EVSArithmCaller
             {
                 if (SmallAngle)
                 {
-                    info = EVSArithm.Instance.findMarkWithSmallAngle(pcGray, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative);
+                    info = EVSArithm.Instance.findMarkWithSmallAngle(pcGray, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 }
                 else
                 {
-                    info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative);
+                    info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 }
 
                 Reliability = info.Reliability;
@@ -105,11 +105,11 @@ namespace EVSArithmCaller
                 Bitmap pcClone = pcGray.Clone(pcROI, pcGray.PixelFormat);
                 if (SmallAngle)
                 {
-                    info = EVSArithm.Instance.findMarkWithSmallAngle(pcClone, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative);
+                    info = EVSArithm.Instance.findMarkWithSmallAngle(pcClone, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 }
                 else
                 {
-                    info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative);
+                    info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 }
                 pcClone.Dispose();
 
@@ -186,7 +186,7 @@ namespace EVSArithmCaller
 
             if (pcROI.Width == pcGray.Width && pcROI.Height == pcGray.Height || pcROI.Width == 0 || pcROI.Height == 0)
             {
-                var info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative);
+                var info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 pcPos.X = info.OffX;
                 pcPos.Y = info.OffY;
                 fReliability = info.Reliability;
@@ -194,7 +194,7 @@ namespace EVSArithmCaller
             else
             {
                 Bitmap pcClone = pcGray.Clone(pcROI, pcGray.PixelFormat);
-                var info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative);
+                var info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 pcPos.X = info.OffX;
                 pcPos.Y = info.OffY;
                 pcClone.Dispose();
@@ -226,7 +226,7 @@ namespace EVSArithmCaller
 
             if (pcROI1.Width == pcGray.Width && pcROI1.Height == pcGray.Height || pcROI1.Width == 0 || pcROI1.Height == 0)
             {
-                var info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate1, nAcc, nAcc, false, false, bInverseSensative);
+                var info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate1, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 info1.X = info.OffX;
                 info1.Y = info.OffY;
 
@@ -241,7 +241,7 @@ namespace EVSArithmCaller
                     pcROI1.Height = pcGray.Height - pcROI1.Y;
 
                 Bitmap pcClone = pcGray.Clone(pcROI1, pcGray.PixelFormat);
-                var info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate1, nAcc, nAcc, false, false, bInverseSensative);
+                var info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate1, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
 
                 info1.X = info.OffX;
                 info1.Y = info.OffY;
@@ -253,7 +253,7 @@ namespace EVSArithmCaller
             PointF info2 = new PointF();
             if (pcROI2.Width == pcGray.Width && pcROI2.Height == pcGray.Height || pcROI2.Width == 0 || pcROI2.Height == 0)
             {
-                var info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate2, nAcc, nAcc, false, false, bInverseSensative);
+                var info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate2, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 info2.X = info.OffX;
                 info2.Y = info.OffY;
 
@@ -268,7 +268,7 @@ namespace EVSArithmCaller
                     pcROI2.Height = pcGray.Height - pcROI2.Y;
 
                 Bitmap pcClone = pcGray.Clone(pcROI2, pcGray.PixelFormat);
-                var info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate2, nAcc, nAcc, false, false, bInverseSensative);
+                var info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate2, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
                 info2.X = info.OffX;
                 info2.Y = info.OffY;
                 pcClone.Dispose();

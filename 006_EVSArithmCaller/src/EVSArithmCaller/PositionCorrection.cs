@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace EVSArithmCaller
 {
-    public abstract class PositionCorrection
+    public abstract partial class PositionCorrection
     {
         public enum ArithmType
         {

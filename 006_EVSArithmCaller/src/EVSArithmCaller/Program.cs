@@ -1,9 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using Point = SysaLix.Geometry.Point;
-using Matrix2x3 = SysaLix.Geometry.Matrix2x3;
-using Matrix3x3 = SysaLix.Geometry.Matrix3x3;
 using SysaLix.Geometry;
 
 namespace EVSArithmCaller
@@ -14,17 +11,29 @@ namespace EVSArithmCaller
         /// 应用程序的主入口点。
         /// </summary>
         [STAThread]
-        static void Main()
+        static void Main(string[] args)
         {
-            // Test entry point: it loads a local image and runs burr detection along three points
-            // that lie roughly on one line.
-            Bitmap a = new Bitmap("D:\\临时\\新建文件夹\\1.png");
+            // Test entry point: it loads an image (the first argument, else the local default), turns
+            // it into 8-bit gray and runs burr detection along three points that lie roughly on one line.
+            Bitmap a = new Bitmap(args.Length > 0 ? args[0] : "D:\\临时\\新建文件夹\\1.png");
+            if (!EVSArithm.Instance.DIB2Gray(ref a))
+            {
+                Console.WriteLine(EVSArithm.LastError);
+                return;
+            }
             PointF[] apc = new PointF[3];
             apc[0].X = 133.09943f; apc[0].Y = 243.34763f;
             apc[1].X = 200.03278f; apc[1].Y = 246.6746f;
             apc[2].X = 266.96613f; apc[2].Y = 250.00159f;
             EVSArithm.FlawInfo[] pcFlaws;
-            EVSArithm.Instance.detectBorderBurrs(a, apc, 1, 10, 20, 20, 30, out pcFlaws, null);
+            if (!EVSArithm.Instance.detectBorderBurrs(a, apc, 1, 10, 20, 20, 30, out pcFlaws, null))
+            {
+                Console.WriteLine(EVSArithm.LastError);
+                return;
+            }
+            Console.WriteLine("Flaws: " + pcFlaws.Length);
+            foreach (EVSArithm.FlawInfo f in pcFlaws)
+                Console.WriteLine("x={0} y={1} width={2} height={3} angle={4} size={5}", f.x, f.y, f.width, f.height, f.angle, f.size);
         }
     }
 
