@@ -1,4 +1,4 @@
-using SysaLix.PictureFormatTransformCaller;
+using PictureFormatTransformCaller;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -9,14 +9,15 @@ using System.Windows.Forms;
 
 namespace SysaLix.MindVisionCaller
 {
-    using SysaLix.Rectify;
+    using Rectify;
+    using HikVisionCameraCaller;
     using SysaLix.MultiLanguage;
     using System.Reflection;
     using System.Linq;
     using System.Text;
     using System.Net;
 
-    class MindVisionCam : CameraCaller.CameraCaller
+    class MindVisionCam : HikVisionCameraCaller.CameraCaller
     {
         static LanguageManager languageManager = MultiLanguageManager.GetInstance(Assembly.GetExecutingAssembly().GetName().Name);
         /// <summary>
@@ -92,6 +93,9 @@ namespace SysaLix.MindVisionCaller
                 m_nWidth = (uint)tCameraCapability.sResolutionRange.iWidthMax;
                 m_nHeight = (uint)tCameraCapability.sResolutionRange.iHeightMax;
             }
+            // The processed colour frame of the largest resolution fits in this buffer.
+            if (m_ImageBuffer == IntPtr.Zero)
+                m_ImageBuffer = Marshal.AllocHGlobal(tCameraCapability.sResolutionRange.iWidthMax * tCameraCapability.sResolutionRange.iHeightMax * 3);
             updateCameraSetting();
             return true;
         }
@@ -125,6 +129,8 @@ namespace SysaLix.MindVisionCaller
                 stop();
                 SdkInterface.MVSDK.MvApi.CameraUnInit(m_hCamera);
                 m_hCamera = 0;
+                Marshal.FreeHGlobal(m_ImageBuffer);
+                m_ImageBuffer = IntPtr.Zero;
             }
             catch (Exception e)
             {
@@ -207,13 +213,12 @@ namespace SysaLix.MindVisionCaller
                         System.IntPtr RawDataPtr;
                         byte* pSrc = (byte*)pFrameBuffer.ToPointer();
                         RawDataPtr = new System.IntPtr(pSrc);
-                        // Copies width * height bytes with no row padding, so when the width is
-                        // not a multiple of 4 the rows land shifted against the padded bitmap
-                        // stride.
-                        memcpy(m_pcCurBmpTmp, RawDataPtr, m_nWidth * m_nHeight);
+                        // Each packed camera row goes to the start of a padded buffer row.
+                        for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nBmpWidth, RawDataPtr + y * (int)m_nWidth, m_nWidth);
                     }
                     break;
-                case (uint)SdkInterface.MVSDK.emImageFormat.CAMERA_MEDIA_TYPE_COLOR:
+                // Every other media type (Bayer and colour raw frames) is processed into 24-bit colour.
+                default:
                     {
                         m_pcCurFmt = PixelFormat.Format24bppRgb;
                         // Three bytes per pixel, padded to 4 bytes, e.g. width 1001 gives 3003
@@ -243,12 +248,8 @@ namespace SysaLix.MindVisionCaller
                         System.IntPtr RawDataPtr;
                         byte* pSrc = (byte*)ptr.ToPointer();
                         RawDataPtr = new System.IntPtr(pSrc);
-                        memcpy(m_pcCurBmpTmp, RawDataPtr, (uint)(nBmpWidth * m_nHeight));
+                        for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nBmpWidth, RawDataPtr + y * (int)m_nWidth * 3, m_nWidth * 3);
                     }
-                    break;
-                // For an unknown media type nothing is copied, yet the buffers are still swapped
-                // and the event is set, so the reader gets whatever the write buffer held before.
-                default:
                     break;
             }
             // Rotates the freshly written frame into the ready slot; the displaced ready buffer

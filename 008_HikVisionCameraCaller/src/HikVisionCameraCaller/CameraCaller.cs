@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 using MvCamCtrl.NET;
@@ -188,7 +189,7 @@ namespace HikVisionCameraCaller
 
                 // Geometry correction is looked up once per start, keyed by string2int(ID), and
                 // applied to every fetched image.
-                if (SysaLix.Rectify.Rectify.getInstance(string2int(ID)).HaveRectifyString)
+                if (Rectify.Rectify.getInstance(string2int(ID)).HaveRectifyString)
                     m_bRectify = true;
                 else
                     m_bRectify = false;
@@ -265,7 +266,7 @@ namespace HikVisionCameraCaller
             // failure but still set a bitmap.
             if(pcBmp != null && m_bRectify)
             {
-                SysaLix.Rectify.Rectify.getInstance(string2int(ID)).doRectify(pcBmp, false);
+                Rectify.Rectify.getInstance(string2int(ID)).doRectify(pcBmp, false);
             }
 
             return ret;
@@ -349,8 +350,11 @@ namespace HikVisionCameraCaller
         {
             CameraCaller pcInstance = null;
 
-            // Every ID is served by HikVisionCam regardless of the device's type.
-            pcInstance = new HikVisionCam(strID);
+            // IDs listed by the MindVision SDK are served by MindVisionCam, all others by HikVisionCam.
+            if (getMindVisionIDs().Contains(strID))
+                pcInstance = new SysaLix.MindVisionCaller.MindVisionCam(strID);
+            else
+                pcInstance = new HikVisionCam(strID);
 
 
             return pcInstance;
@@ -405,6 +409,7 @@ namespace HikVisionCameraCaller
                         }
                     }
                 }
+                arrID = arrID.Concat(getMindVisionIDs()).ToArray();
             }
             catch(Exception e)
             {
@@ -413,6 +418,17 @@ namespace HikVisionCameraCaller
 
             return arrID;
 
+        }
+
+        /// <summary>
+        /// Serial numbers of the MindVision cameras, without the NUL padding of the SDK's byte array.
+        /// </summary>
+        private static string[] getMindVisionIDs()
+        {
+            SdkInterface.MVSDK.tSdkCameraDevInfo[] list;
+            if (SdkInterface.MVSDK.MvApi.CameraEnumerateDevice(out list) != SdkInterface.MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS || list == null)
+                return new string[0];
+            return list.Select(dev => System.Text.Encoding.UTF8.GetString(dev.acSn).TrimEnd('\0')).ToArray();
         }
 
         #endregion

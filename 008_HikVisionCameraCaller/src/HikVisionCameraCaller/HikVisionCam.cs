@@ -253,7 +253,7 @@ namespace HikVisionCameraCaller
                         m_pcCurBmpTmp1 = Marshal.AllocHGlobal(m_nCurBmpLen);
                     }
                 }
-                memcpy(m_pcCurBmpTmp, pData, m_nWidth * m_nHeight);
+                for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nStrideLen, pData + y * (int)m_nWidth, m_nWidth);
             }
             else if (MyCamera.MvGvspPixelType.PixelType_Gvsp_Mono10 == pFrameInfo.enPixelType ||
                      MyCamera.MvGvspPixelType.PixelType_Gvsp_Mono12 == pFrameInfo.enPixelType||
@@ -281,7 +281,7 @@ namespace HikVisionCameraCaller
                         m_pcCurBmpTmp1 = Marshal.AllocHGlobal(m_nCurBmpLen);
                     }
                 }
-                memcpy(m_pcCurBmpTmp, pData, (uint)(nStrideLen * m_nHeight));
+                for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nStrideLen, pData + y * (int)m_nWidth * 2, m_nWidth * 2);
                 if (MyCamera.MvGvspPixelType.PixelType_Gvsp_Mono10 == pFrameInfo.enPixelType)
                 {
                     PictureFormatTransform.Instance.Gray10_To_Gray16(m_pcCurBmpTmp, nStrideLen, (int)m_nWidth, (int)m_nHeight);
@@ -324,7 +324,7 @@ namespace HikVisionCameraCaller
                         m_pcCurBmpTmp1 = Marshal.AllocHGlobal(m_nCurBmpLen);
                     }
                 }
-                memcpy(m_pcCurBmpTmp, pData, (uint)(nStrideLen * m_nHeight));
+                for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nStrideLen, pData + y * (int)m_nWidth * 2, m_nWidth * 2);
                 if (MyCamera.MvGvspPixelType.PixelType_Gvsp_BayerBG10 == pFrameInfo.enPixelType ||
                     MyCamera.MvGvspPixelType.PixelType_Gvsp_BayerGB10 == pFrameInfo.enPixelType ||
                     MyCamera.MvGvspPixelType.PixelType_Gvsp_BayerGR10 == pFrameInfo.enPixelType ||
@@ -365,13 +365,13 @@ namespace HikVisionCameraCaller
                 switch (pFrameInfo.enPixelType)
                 {
                     case MyCamera.MvGvspPixelType.PixelType_Gvsp_RGB8_Packed:
-                        memcpy(m_pcCurBmpTmp, pData, (uint)(nStrideLen * m_nHeight));
+                        for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nStrideLen, pData + y * (int)m_nWidth * 3, m_nWidth * 3);
                         // The camera sends R,G,B, but a 24bpp bitmap stores B,G,R, so red and blue
                         // are swapped in place. BGR8 below is copied unchanged.
                         PictureFormatTransform.Instance.Exg_RB(m_pcCurBmpTmp, (int)m_nWidth, (int)m_nHeight);
                         break;
                     case MyCamera.MvGvspPixelType.PixelType_Gvsp_BGR8_Packed:
-                        memcpy(m_pcCurBmpTmp, pData, (uint)(nStrideLen * m_nHeight));
+                        for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nStrideLen, pData + y * (int)m_nWidth * 3, m_nWidth * 3);
                         break;
                     case MyCamera.MvGvspPixelType.PixelType_Gvsp_BayerGR8:
                         {
@@ -379,7 +379,7 @@ namespace HikVisionCameraCaller
                             // The gamma comes from Params per channel, and the white balance
                             // factors are fixed at 1.0.
                             PictureFormatTransform.Instance.BayerToColor24(
-                                PictureFormatTransform.BayerType.BayerGR,
+                                PictureFormatTransform.BayerType.GRBG,
                                 false,
                                 pData,
                                 (int)m_nWidth,
@@ -398,7 +398,7 @@ namespace HikVisionCameraCaller
                     case MyCamera.MvGvspPixelType.PixelType_Gvsp_BayerGB8:
                         {
                             PictureFormatTransform.Instance.BayerToColor24(
-                                PictureFormatTransform.BayerType.BayerGB,
+                                PictureFormatTransform.BayerType.GBRG,
                                 false,
                                 pData,
                                 (int)m_nWidth,
@@ -417,7 +417,7 @@ namespace HikVisionCameraCaller
                     case MyCamera.MvGvspPixelType.PixelType_Gvsp_BayerRG8:
                         {
                             PictureFormatTransform.Instance.BayerToColor24(
-                                PictureFormatTransform.BayerType.BayerRG,
+                                PictureFormatTransform.BayerType.RGGB,
                                 false,
                                 pData,
                                 (int)m_nWidth,
@@ -436,7 +436,7 @@ namespace HikVisionCameraCaller
                     case MyCamera.MvGvspPixelType.PixelType_Gvsp_BayerBG8:
                         {
                             PictureFormatTransform.Instance.BayerToColor24(
-                                PictureFormatTransform.BayerType.BayerBG,
+                                PictureFormatTransform.BayerType.BGGR,
                                 false,
                                 pData,
                                 (int)m_nWidth,
@@ -454,7 +454,7 @@ namespace HikVisionCameraCaller
                         break;
                     case MyCamera.MvGvspPixelType.PixelType_Gvsp_YUV422_YUYV_Packed:
                         PictureFormatTransform.Instance.YUV422Packed_To_DIB(
-                            PictureFormatTransform.YUV422_Type.UYVY,
+                            PictureFormatTransform.YUV422_Type.YUYV,
                             pData,
                             m_pcCurBmpTmp,
                             (int)m_nWidth,
@@ -558,12 +558,12 @@ namespace HikVisionCameraCaller
                         {
                             // The SDK gives addresses in host order. HostToNetworkOrder on an int
                             // produces the byte layout the IPAddress(long) constructor expects.
-                            var ip = new System.Net.IPAddress(System.Net.IPAddress.HostToNetworkOrder((int)gigeInfo.nCurrentIp));
+                            var ip = new System.Net.IPAddress((uint)System.Net.IPAddress.HostToNetworkOrder((int)gigeInfo.nCurrentIp));
                             strAddress = ip.ToString();
-                            ip = new System.Net.IPAddress(System.Net.IPAddress.HostToNetworkOrder((int)gigeInfo.nCurrentSubNetMask));
+                            ip = new System.Net.IPAddress((uint)System.Net.IPAddress.HostToNetworkOrder((int)gigeInfo.nCurrentSubNetMask));
                             strSubNet = ip.ToString();
-                            var subGate = System.Net.IPAddress.HostToNetworkOrder((int)gigeInfo.nDefultGateWay);
-                            ip = new System.Net.IPAddress(subGate < 0 ? 0 : subGate);
+                            var subGate = (uint)System.Net.IPAddress.HostToNetworkOrder((int)gigeInfo.nDefultGateWay);
+                            ip = new System.Net.IPAddress(subGate);
                             strDefaultGateWay = ip.ToString();
                             return true;
                         }
@@ -1023,6 +1023,7 @@ namespace HikVisionCameraCaller
                 }
             }
             bool bWhiteBalanceAutoOff = false;
+            stEnumValue.nCurValue = 0;
             if (MyCamera.MV_OK == m_pcDev.MV_CC_GetEnumValue_NET("BalanceWhiteAuto", ref stEnumValue))
             {
                 switch (stEnumValue.nCurValue)
