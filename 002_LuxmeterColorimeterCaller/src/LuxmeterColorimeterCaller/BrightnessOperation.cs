@@ -41,10 +41,10 @@ namespace LuxmeterColorimeterCaller
         public static string LastError { get; set; } = "";
 
         /// <summary>
-        /// Base exposure set by setPixLuxPairs and used by adjustLux for every later conversion; it
-        /// is process-wide static state.
+        /// Base exposure set by setPixLuxPairs (here or in BrightnessOperationWithSpectrum) and used
+        /// by adjustLux for every later conversion; it is process-wide static state.
         /// </summary>
-        private static float m_BaseExposure = 1;
+        internal static float m_BaseExposure = 1;
         private static PointF[] m_ExposureDiff = new PointF[]{ };
 
         public static float BuildDarkenCorrectSimple(int PicWidth, int PicHeight, float CenterBrightness, LuxInfo[] LuxInfos, out float[] DarkenRatio)

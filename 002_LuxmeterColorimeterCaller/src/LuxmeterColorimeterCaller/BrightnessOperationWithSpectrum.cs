@@ -61,8 +61,8 @@ public class BrightnessOperationWithSpectrum{
 	//施加变暗
 	public static bool DarkenCorrect(ref int PixVal,Point PixPos,Size PicSize,DarkenInfo[] DarkenInfos,SpectrumInfo Spectrum,SpectrumResponse SR){
 		{
-			// Spectrum is a struct, but Intensity is an array, so scaling here also changes the
-			// caller's intensity values; repeated calls compound the response.
+			// Spectrum is a struct, but Intensity is an array: adjustSpectrum scales a copy of it,
+			// so the caller's intensity values stay as they were.
 			adjustSpectrum(ref Spectrum,SR);
 		}
 		// The native side expects interleaved (wavelength, intensity) pairs, so the buffer holds
@@ -77,10 +77,8 @@ public class BrightnessOperationWithSpectrum{
 			PackedDarkenInfos[i * 8] = DarkenInfos[i].Saturation;
 			PackedDarkenInfos[i * 8 + 1] = DarkenInfos[i].WaveLen;
 			for(int j = 0;j < 6;j ++){
-				// The ratio is truncated to an integer before packing, so fractional ratios lose
-				// their fraction; each entry takes 8 floats: saturation, wavelength, then six
-				// ratios.
-				PackedDarkenInfos[i * 8 + j + 2] = (int)DarkenInfos[i].DarkenRatio6f[j];
+				// Each entry takes 8 floats: saturation, wavelength, then six ratios.
+				PackedDarkenInfos[i * 8 + j + 2] = DarkenInfos[i].DarkenRatio6f[j];
 			}
 		}
 		DarkenCorrectPixWithSpectrum(ref PixVal,PixPos.X,PixPos.Y,PicSize.Width,PicSize.Height,PackedDarkenInfos,DarkenInfos.Length,PackedSpectrum,Spectrum.WaveLen.Length);
@@ -91,7 +89,6 @@ public class BrightnessOperationWithSpectrum{
 		{
 			adjustSpectrum(ref Spectrum,SR);
 		}
-		// The spectrum has already been scaled at this point, even when this check fails.
 		if(Gray16.PixelFormat != PixelFormat.Format16bppGrayScale){
 			LastError = "图片不是16位灰度图片";
 			return false;
@@ -106,7 +103,7 @@ public class BrightnessOperationWithSpectrum{
 			PackedDarkenInfos[i * 8] = DarkenInfos[i].Saturation;
 			PackedDarkenInfos[i * 8 + 1] = DarkenInfos[i].WaveLen;
 			for(int j = 0;j < 6;j ++){
-				PackedDarkenInfos[i * 8 + j + 2] = (int)DarkenInfos[i].DarkenRatio6f[j];
+				PackedDarkenInfos[i * 8 + j + 2] = DarkenInfos[i].DarkenRatio6f[j];
 			}
 		}
 		// The native call writes through Scan0 in place; the bits must stay locked until it
@@ -118,6 +115,7 @@ public class BrightnessOperationWithSpectrum{
 	}
 	//用光谱响应调整光谱
 	private static void adjustSpectrum(ref SpectrumInfo Spectrum,SpectrumResponse SR){
+		Spectrum.Intensity = (float[])Spectrum.Intensity.Clone();
 		for(int i = 0;i < Spectrum.WaveLen.Length;i ++){
 			var wl = Spectrum.WaveLen[i];
 			if(SR.Efficiency.ContainsKey(wl)){
@@ -222,7 +220,7 @@ public class BrightnessOperationWithSpectrum{
 		}
 	}
 	//调整，当前补偿相机的曝光设置，使得照度数值与建立照度标定时一致。
-	static private float m_BaseExposure = 1;
+	static private float m_BaseExposure{get => BrightnessOperation.m_BaseExposure; set => BrightnessOperation.m_BaseExposure = value;}
 	public static void adjustLux(ref float Lux,float Exposure){
 		// Readings scale inversely with exposure, e.g. base 1 and current exposure 2 halve the
 		// lux. A zero exposure gives infinity or NaN.

@@ -199,16 +199,14 @@ namespace LuxmeterColorimeterCaller
         /// <param name="Z"></param>
         private static void validXYZ(ref float X, ref float Y, ref float Z)
         {
-            if (X > 255)
-                X = 255;
+            // X and Z have no 255 ceiling: a white point's X or Z may lie above Y, e.g. Z of D65
+            // white is 1.0888 × 255.
             if (X < 0)
                 X = 0;
             if (Y > 255)
                 Y = 255;
             if (Y < 0)
                 Y = 0;
-            if (Z > 255)
-                Z = 255;
             if (Z < 0)
                 Z = 0;
         }
@@ -433,8 +431,8 @@ namespace LuxmeterColorimeterCaller
                 else
                     Z = (float)Math.Pow(Fz, 3) * Tl;
             }
-            // The clamp limits each output to 255 even when the white-point factor is above 1, as
-            // with Tt for D65.
+            // The clamp limits Y to 255 and keeps X and Z at 0 or above; Z of D65 white stays
+            // 1.0888 × 255.
             validXYZ(ref X, ref Y, ref Z);
         }
 
@@ -700,12 +698,12 @@ namespace LuxmeterColorimeterCaller
             // gives √(10000/11900) ≈ 0.917. F blends the hue-dependent T into sH.
             float F = (float)Math.Sqrt(Math.Pow(C1, 4) / (Math.Pow(C1, 4) + 1900));
             float T = 0;
-            // The hue range 164°..345° takes the other cosine term. h1 is in degrees from 0 to
+            // The hue range 164°..345° takes the 168° cosine term. h1 is in degrees from 0 to
             // under 360.
             if (h1 >= 164 && h1 <= 345)
-                T = 0.36f + (float)(Math.Abs(0.4f * Math.Cos((h1 + 35) * Math.PI / 180)));
-            else
                 T = 0.56f + (float)(Math.Abs(0.2f * Math.Cos((h1 + 168) * Math.PI / 180)));
+            else
+                T = 0.36f + (float)(Math.Abs(0.4f * Math.Cos((h1 + 35) * Math.PI / 180)));
             float sH = (F * T + 1 - F) * sC;
             var dLlsL = dL / (_sL * sL);
             var dCcsC = dCab / (kc * sC);
@@ -740,9 +738,9 @@ namespace LuxmeterColorimeterCaller
             float F = (float)Math.Sqrt(Math.Pow(C1, 4) / (Math.Pow(C1, 4) + 1900));
             float T = 0;
             if (h1 >= 164 && h1 <= 345)
-                T = 0.36f + (float)(Math.Abs(0.4f * Math.Cos((h1 + 35) * Math.PI / 180)));
-            else
                 T = 0.56f + (float)(Math.Abs(0.2f * Math.Cos((h1 + 168) * Math.PI / 180)));
+            else
+                T = 0.36f + (float)(Math.Abs(0.4f * Math.Cos((h1 + 35) * Math.PI / 180)));
             float sH = (F * T + 1 - F) * sC;
             var dLlsL = dL / (_sL * sL);
             var dCcsC = dCab / (kc * sC);

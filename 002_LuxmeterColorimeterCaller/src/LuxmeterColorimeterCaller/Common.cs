@@ -355,8 +355,8 @@ namespace LuxmeterColorimeterCaller
 
         public static Boolean SetCalibrationColor(CIExyY[] CIExyY, RGB[] RGB)
         {
-            // At least three pairs are required. The loop and the count passed to native use
-            // different arrays' lengths, so both arrays should be the same length.
+            // At least three pairs are required. The loop and the count passed to native both use
+            // RGB's length.
             if (CIExyY.Length >= 3 && RGB.Length >= 3)
             {
                 float[] pfCIExyY = new float[RGB.Length * 3];
@@ -379,7 +379,7 @@ namespace LuxmeterColorimeterCaller
                     {
                         fixed (float* pfrgb = &pfRGB[0])
                         {
-                            setCalibrationColor(new IntPtr(pfCIE), new IntPtr((pfrgb)), CIExyY.Length);
+                            setCalibrationColor(new IntPtr(pfCIE), new IntPtr((pfrgb)), RGB.Length);
                         }
                     }
                 }
