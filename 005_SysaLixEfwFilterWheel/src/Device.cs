@@ -53,13 +53,13 @@ namespace SysaLix.EfwFilterWheel
 			ProcessCode(ret);
 			ret = EFWdll.GetPosition(Id, out int pos);
 			// A -1 position, or a failed read, means the wheel is still moving, so this waits
-			// until it reports slot 0.
+			// until it reports a slot.
 			if (ret != EFW_ERROR_CODE.EFW_SUCCESS || pos == -1)
 			{
 				Status = DeviceStatus.Busy;
 
 				// Polls every 100 ms with no time limit; a driver error ends the wait with false.
-				while (pos != 0)
+				while (pos == -1)
 				{
 					if (EFWdll.GetPosition(Id, out pos) != EFW_ERROR_CODE.EFW_SUCCESS)
 						return false;
@@ -74,7 +74,6 @@ namespace SysaLix.EfwFilterWheel
 		protected override bool CloseInternal()
 		{
 			var ret = EFWdll.Close(Id);
-			ProcessCode(ret);
 
 			return ret == EFW_ERROR_CODE.EFW_SUCCESS;
 		}

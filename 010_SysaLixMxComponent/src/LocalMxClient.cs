@@ -35,7 +35,7 @@ namespace SysaLix.MxComponent
         NoCheck = NoCheck,
       };
       _host.ProcessExited += HostProcessExited;
-      var uri = _host.Start(Protocol.NamedPipe, paramReadable: false);
+      var uri = _host.Start(Protocol.NamedPipe);
       if (uri == null)
       {
         return new ActionResult<string>(-1, _host.SubProcessError);

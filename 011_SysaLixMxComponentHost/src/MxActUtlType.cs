@@ -70,7 +70,7 @@ namespace SysaLix.MxComponent.Host
 
         public int MxReadDeviceBlock(string szDevice, int lSize, out int[] lplData)
         {
-            lplData = new int[lSize];
+            lplData = new int[Math.Max(lSize, 1)];
 
             return _plc.ReadDeviceBlock(szDevice, lSize, out lplData[0]);
         }
@@ -83,7 +83,7 @@ namespace SysaLix.MxComponent.Host
 
         public int MxReadDeviceRandom(string szDeviceList, int lSize, out int[] lplData)
         {
-            lplData = new int[lSize];
+            lplData = new int[Math.Max(lSize, 1)];
 
             return _plc.ReadDeviceRandom(szDeviceList, lSize, out lplData[0]);
         }
@@ -96,7 +96,7 @@ namespace SysaLix.MxComponent.Host
 
         public int MxReadBuffer(int lStartIO, int lAddress, int lSize, out short[] lpsData)
         {
-            lpsData = new short[lSize];
+            lpsData = new short[Math.Max(lSize, 1)];
             return _plc.ReadBuffer(lStartIO, lAddress, lSize, out lpsData[0]);
         }
 
@@ -139,7 +139,7 @@ namespace SysaLix.MxComponent.Host
 
         public int MxReadDeviceBlock2(string szDevice, int lSize, out short[] lpsData)
         {
-            lpsData = new short[lSize];
+            lpsData = new short[Math.Max(lSize, 1)];
             return _plc.ReadDeviceBlock2(szDevice, lSize, out lpsData[0]);
         }
 
@@ -151,7 +151,7 @@ namespace SysaLix.MxComponent.Host
 
         public int MxReadDeviceRandom2(string szDeviceList, int lSize, out short[] lpsData)
         {
-            lpsData = new short[lSize];
+            lpsData = new short[Math.Max(lSize, 1)];
             return _plc.ReadDeviceRandom2(szDeviceList, lSize, out lpsData[0]);
         }
 

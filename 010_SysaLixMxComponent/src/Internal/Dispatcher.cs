@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -32,12 +33,17 @@ namespace SysaLix.MxComponent.Internal
       }
     }
 
-    public WorkItem Invoke(Action action, int timeout = 1000)
+    public int Timeout { get; set; } = 1000;
+
+    public WorkItem Invoke(Action action)
     {
       var item = new WorkItem(action);
       _actionQueue.Enqueue(item);
       _event.Set();
-      item.Wait(timeout);
+      if (!item.Wait(Timeout))
+        throw new TimeoutException();
+      if (item.Exception != null)
+        ExceptionDispatchInfo.Capture(item.Exception).Throw();
       return item;
     }
 

@@ -78,7 +78,7 @@ namespace SysaLix.MxComponent.Internal
 
     public event EventHandler ChannelStateChanged;
     
-    private Binding GetBinding(string uri)
+    internal static Binding GetBinding(string uri)
     {
       if (uri.StartsWith("net.pipe", StringComparison.OrdinalIgnoreCase))
       {

@@ -51,7 +51,10 @@ namespace SysaLix.MxComponent.Internal
         _channel.ChannelStateChanged += OnChannelStateChanged;
         _channel.ClientChannel.Open();
         Proxy = new MxActUtlTypeSafe(_dispatcher, _channel.Proxy);
-        Task.Run(BackgroundWorker, _cts.Token);
+        // The channel's own timeout ends a call before the dispatcher stops waiting for it.
+        _dispatcher.Timeout = (int)Config.CommunicationTimeout.TotalMilliseconds + 1000;
+        var token = _cts.Token;
+        Task.Run(() => BackgroundWorker(token), token);
         _dispatcher.Start();
         return ActionResult.OK;
       }
@@ -61,9 +64,9 @@ namespace SysaLix.MxComponent.Internal
       }
     }
 
-    private void BackgroundWorker()
+    private void BackgroundWorker(CancellationToken token)
     {
-      while (!_cts.IsCancellationRequested)
+      while (!token.IsCancellationRequested)
       {
         if (_channel.ChannelState != ChannelState.Opened)
         {

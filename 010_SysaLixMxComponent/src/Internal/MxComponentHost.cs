@@ -22,7 +22,8 @@ namespace SysaLix.MxComponent.Internal
 
         public MxComponentHost(string hostPath)
         {
-            _hostPath = hostPath;
+            // A relative path is taken from the application folder.
+            _hostPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, hostPath);
         }
 
         /// <summary>
