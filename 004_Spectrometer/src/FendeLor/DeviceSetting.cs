@@ -343,7 +343,7 @@ namespace FendeLor
                 int newExposure = (int)(float.Parse(edtExposure.Text) * 1000);
                 int exposure = 0;
                 string triggerSource = "";
-                CameraMgr.CameraParams curParams = new CameraMgr.CameraParams();
+                HikVisionCameraCaller.CameraParams curParams = new HikVisionCameraCaller.CameraParams();
                 if (CameraMgr.Environment.getInstance("LORVILORSpectrometer").getParam(cmbDevice.SelectedIndex, ref curParams))
                 {
                     exposure = curParams.m_nExposureUs;
@@ -363,7 +363,7 @@ namespace FendeLor
                         CameraMgr.Environment.getInstance("LORVILORSpectrometer").triggerCamera(cmbDevice.SelectedIndex);
                         Bitmap recvColor = null;
                         uint nFrameCount = 0;
-                        if (!CameraMgr.Environment.getInstance("LORVILORSpectrometer").fetchImage(0, ref recvColor, ref nFrameCount, 3000))
+                        if (!CameraMgr.Environment.getInstance("LORVILORSpectrometer").fetchImage(cmbDevice.SelectedIndex, ref recvColor, ref nFrameCount, 3000))
                         {
                             curParams.m_nExposureUs = exposure;
                             curParams.m_strTriggerSource = triggerSource;

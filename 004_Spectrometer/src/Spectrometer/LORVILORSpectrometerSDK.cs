@@ -256,7 +256,7 @@ namespace Spectrometer
             // 500 us and 0.0004 ms gives 1 us.
             int expo = (int)(TimeMS * 1000);
             if (expo < 1) expo = 1;
-            CameraMgr.CameraParams cp = new CameraMgr.CameraParams();
+            HikVisionCameraCaller.CameraParams cp = new HikVisionCameraCaller.CameraParams();
             if (CameraMgr.Environment.getInstance("LORVILORSpectrometer").getParam(CameraIndex, ref cp))
             {
                 cp.m_nExposureUs = expo;
@@ -287,7 +287,7 @@ namespace Spectrometer
         public float getIntegralTimeMS(int CameraIndex)
         {
             float ret = 0;
-            CameraMgr.CameraParams cp = new CameraMgr.CameraParams();
+            HikVisionCameraCaller.CameraParams cp = new HikVisionCameraCaller.CameraParams();
             if (CameraMgr.Environment.getInstance("LORVILORSpectrometer").getParam(CameraIndex, ref cp))
             {
                 ret = cp.m_nExposureUs / 1000f;
@@ -335,7 +335,7 @@ namespace Spectrometer
         public bool getDevPixelCount(int CameraIndex, out int PixNum)
         {
             PixNum = 0;
-            CameraMgr.CameraParams cp = new CameraMgr.CameraParams();
+            HikVisionCameraCaller.CameraParams cp = new HikVisionCameraCaller.CameraParams();
             if (CameraMgr.Environment.getInstance("LORVILORSpectrometer").getParam(CameraIndex, ref cp))
             {
                 PixNum = cp.m_pcROI.Width;
@@ -354,7 +354,7 @@ namespace Spectrometer
         /// <returns>设置是否成功</returns>
         public bool setSoftTrigger(int CameraIndex)
         {
-            CameraMgr.CameraParams cp = new CameraMgr.CameraParams();
+            HikVisionCameraCaller.CameraParams cp = new HikVisionCameraCaller.CameraParams();
             if (CameraMgr.Environment.getInstance("LORVILORSpectrometer").getParam(CameraIndex, ref cp))
             {
                 cp.m_bTrigger = true;
@@ -383,7 +383,7 @@ namespace Spectrometer
         /// <returns>设置是否成功</returns>
         public bool setHardTrigger(int CameraIndex)
         {
-            CameraMgr.CameraParams cp = new CameraMgr.CameraParams();
+            HikVisionCameraCaller.CameraParams cp = new HikVisionCameraCaller.CameraParams();
             if (CameraMgr.Environment.getInstance("LORVILORSpectrometer").getParam(CameraIndex, ref cp))
             {
                 cp.m_bTrigger = true;
@@ -427,12 +427,12 @@ namespace Spectrometer
         [System.Runtime.InteropServices.DllImport("CamSpecArithm.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         static extern void Bmp8ToDataLineFrame(System.IntPtr puchGray8, int nWidth, int nStride,
             int nHeight,
-            int BlackLevel, float[][] ppfData,
+            int BlackLevel, System.IntPtr[] ppfData,
              [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]ref bool pbOverExposed);
         [System.Runtime.InteropServices.DllImport("CamSpecArithm.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         static extern void Bmp16ToDataLineFrame(System.IntPtr puchGray16, int nWidth, int nStride,
             int nHeight,
-            int BlackLevel, float[][] ppfData,
+            int BlackLevel, System.IntPtr[] ppfData,
              [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]ref bool pbOverExposed);
 
 
@@ -558,16 +558,25 @@ namespace Spectrometer
                     Bmp.Width, Bmp.Height),
                     System.Drawing.Imaging.ImageLockMode.ReadWrite,
                     Bmp.PixelFormat);
+                // A jagged array cannot be marshalled: each row is pinned and its address passed.
+                System.Runtime.InteropServices.GCHandle[] hRows = new System.Runtime.InteropServices.GCHandle[Data.Length];
+                System.IntPtr[] pRows = new System.IntPtr[Data.Length];
+                for (int i = 0; i < Data.Length; i++)
+                {
+                    hRows[i] = System.Runtime.InteropServices.GCHandle.Alloc(Data[i], System.Runtime.InteropServices.GCHandleType.Pinned);
+                    pRows[i] = hRows[i].AddrOfPinnedObject();
+                }
                 if (Bmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format16bppGrayScale)
                 {
                     Bmp16ToDataLineFrame(bmpData.Scan0, bmpData.Width, bmpData.Stride, bmpData.Height,
-                        BlackLevel, Data, ref OverExposed);
+                        BlackLevel, pRows, ref OverExposed);
                 }
                 else
                 {
                     Bmp8ToDataLineFrame(bmpData.Scan0, bmpData.Width, bmpData.Stride, bmpData.Height,
-                        BlackLevel, Data, ref OverExposed);
+                        BlackLevel, pRows, ref OverExposed);
                 }
+                for (int i = 0; i < hRows.Length; i++) hRows[i].Free();
                 Bmp.UnlockBits(bmpData);
             }
             else
@@ -1011,7 +1020,7 @@ namespace Spectrometer
                 {
                     string trigger = "";
                     int expRaw = 0;
-                    CameraMgr.CameraParams cp = new CameraMgr.CameraParams();
+                    HikVisionCameraCaller.CameraParams cp = new HikVisionCameraCaller.CameraParams();
                     if (CameraMgr.Environment.getInstance("LORVILORSpectrometer").getParam(CameraIndex, ref cp))
                     {
                         expRaw = cp.m_nExposureUs;
@@ -1084,7 +1093,7 @@ namespace Spectrometer
                 {
                     string trigger = "";
                     int expRaw = 0;
-                    CameraMgr.CameraParams cp = new CameraMgr.CameraParams();
+                    HikVisionCameraCaller.CameraParams cp = new HikVisionCameraCaller.CameraParams();
                     if (CameraMgr.Environment.getInstance("LORVILORSpectrometer").getParam(CameraIndex, ref cp))
                     {
                         expRaw = cp.m_nExposureUs;
