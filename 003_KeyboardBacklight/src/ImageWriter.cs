@@ -111,19 +111,19 @@ namespace KeyboardBacklight
                     {
                         // Raw output saves the channel data as it is, without conversion, and
                         // skips any channel that is missing or already disposed.
-                        if (ip?.R is BitmapData r && !r.IsDisposed)
+                        if (ip?.R is SysaLix.Imaging.BitmapData r && !r.IsDisposed)
                         {
                             r.SaveLORVILORRawFile(System.IO.Path.Combine(path, string.Format("{0}_R.raw", i)), false);
                         }
-                        if (ip?.G is BitmapData g && !g.IsDisposed)
+                        if (ip?.G is SysaLix.Imaging.BitmapData g && !g.IsDisposed)
                         {
                             g.SaveLORVILORRawFile(System.IO.Path.Combine(path, string.Format("{0}_G.raw", i)), false);
                         }
-                        if (ip?.B is BitmapData b && !b.IsDisposed)
+                        if (ip?.B is SysaLix.Imaging.BitmapData b && !b.IsDisposed)
                         {
                             b.SaveLORVILORRawFile(System.IO.Path.Combine(path, string.Format("{0}_B.raw", i)), false);
                         }
-                        if (ip?.Y is BitmapData y && !y.IsDisposed)
+                        if (ip?.Y is SysaLix.Imaging.BitmapData y && !y.IsDisposed)
                         {
                             y.SaveLORVILORRawFile(System.IO.Path.Combine(path, string.Format("{0}_Y.raw", i)), false);
                         }

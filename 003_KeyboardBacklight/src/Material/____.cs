@@ -141,9 +141,9 @@ namespace KeyboardBacklight.Material
             foreach (var item in GlowItems)
             {
                 if (string.IsNullOrWhiteSpace(item.Name)) return new ActionResult(-1, "ROI对象未命名");
-                // Only Common glows need a printed area; other glow types may leave PrintSize at
+                // Only Char glows need a printed area; other glow types may leave PrintSize at
                 // zero.
-                if (item.GlowType == EnumGlowType.Common && item.PrintSize <= 0) return new ActionResult(-1, item.Name + "未填写面积");
+                if (item.GlowType == GlowType.Char && item.PrintSize <= 0) return new ActionResult(-1, item.Name + "未填写面积");
             }
             if (RegionItems.Count < 1) return new ActionResult(-1, $"未绘制分区");
             if (RegionItems.Any(d => string.IsNullOrWhiteSpace(d.Name))) return new ActionResult(-1, "分区对象未命名");
