@@ -226,7 +226,7 @@ namespace PictureProcessCaller
 			}
 			/// <summary>
 			/// Returns the editable parameters for the operation at nArithmPos. Positions without a
-			/// case here (for example 3, 4 and 40, or anything out of range) get an empty array, so
+			/// case here (for example 3 and 4, or anything out of range) get an empty array, so
 			/// callers must handle a zero-length result. The range text inside each Name is shown
 			/// to the user and is not enforced here.
 			/// </summary>
@@ -794,6 +794,20 @@ namespace PictureProcessCaller
 							Info[2].IsInt = true;
 							Info[2].Name = "EndBrightness";
 							Info[2].DefaultInt = 255;
+							break;
+						}
+					case 40:
+						{
+							Info = new ParamInfo[2];
+							Info[0] = new ParamInfo();
+							Info[0].IsInt = true;
+							Info[0].Name = "Thresh";
+							Info[0].DefaultInt = 0;
+
+							Info[1] = new ParamInfo();
+							Info[1].IsBool = true;
+							Info[1].Name = "White";
+							Info[1].DefaultBool = true;
 							break;
 						}
 				}

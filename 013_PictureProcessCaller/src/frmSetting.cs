@@ -168,10 +168,8 @@ namespace PictureProcessCaller
 
             foreach (BatchArithm.FuncInfo funcMsg in m_lstAritms)
             {
-                // Entries with an out-of-range catalogue index get no row, which leaves
-                // lstArithmQueue shorter than m_lstAritms. The handlers index m_lstAritms by
-                // lstArithmQueue.SelectedIndex, so the two line up only while every m_nArithmPos
-                // is in range.
+                // The handlers index m_lstAritms by lstArithmQueue.SelectedIndex; parseXML and
+                // btnAddArithm keep every m_nArithmPos in range, so each entry gets its row.
                 if (funcMsg.m_nArithmPos >= m_apcFuncInfo.Length) continue;
 
                 string itemName = m_apcFuncInfo[funcMsg.m_nArithmPos].Describe;
@@ -724,6 +722,9 @@ namespace PictureProcessCaller
                         // with fewer than three fields.
                         continue;
                     }
+                    // A catalogue index beyond the step table is skipped too, so that every
+                    // entry has its row in lstArithmQueue at the same index.
+                    if (funcMsg.m_nArithmPos >= m_apcFuncInfo.Length) continue;
 
                     //参数
                     funcMsg.m_strParams = strArgs[2];
