@@ -62,8 +62,7 @@ namespace Rectify
                 if (pcWnd.ShowDialog() == DialogResult.OK)
                 {
                     //做最后的修改.
-                    Definer.StaticDefine.setRectifyString(pcWnd.RectifyString, m_nID);
-                    m_strRectifyString = pcWnd.RectifyString;
+                    setRectifyString(pcWnd.RectifyString);
                 }
             }
             pcBmpTrain.Dispose();
@@ -112,7 +111,7 @@ namespace Rectify
             frmEditQRDotRectifyInfo wnd = new frmEditQRDotRectifyInfo(s);
             if (!wnd.IsDisposed && wnd.ShowDialog() == DialogResult.OK)
             {
-                Definer.StaticDefine.setRectifyString(wnd.CalibrationInfo, m_nID);
+                setRectifyString(wnd.CalibrationInfo);
             }
         }
 
@@ -120,7 +119,7 @@ namespace Rectify
         public void cleanRecifyString()
         {
             // Writes an empty file, which getRectifyString reads back as no calibration.
-            Definer.StaticDefine.setRectifyString("", m_nID);
+            setRectifyString("");
         }
 
         /// <summary>

@@ -32,7 +32,6 @@ namespace Rectify
             m_bRectifyStringGot = true;
 
             //防止修改纠正参数后，纠正失效.//及时重新计算影射矩阵
-            if (m_strRectifyString.Length == 0)
             {
                 // Freed under the same lock doRectify holds while building the matrix. m_nMtxLen =
                 // 0 forces a rebuild on the next old-algorithm call.
@@ -221,7 +220,7 @@ namespace Rectify
                             // locked.
                             Marshal.FreeHGlobal(pcTmpMem);
                             pcBmp.UnlockBits(bmpdata);
-                            LastError = "仅支持8位灰度和24位彩图.";
+                            LastError = "8位灰度图像必须4字节对齐";
                             return false;
                         }
                     }
