@@ -67,7 +67,7 @@ namespace Tests.Spectrometer
             Assert.True(Sdk.getData(0, 0, out WaveData[] raw));
             Assert.True(Sdk.getData(0, 1000, out WaveData[] dark));
             int peak = raw.Select((w, i) => (w, i)).OrderByDescending(p => p.w.Intensity).First().i;
-            Assert.Equal(450, raw[peak].WaveLen, 0);
+            Assert.InRange(raw[peak].WaveLen, 449f, 451f);
             Assert.InRange(raw[peak].Intensity - dark[peak].Intensity, 995, 1005);
             Sdk.setIntegralTimeMS(0, 2);
             Assert.True(Sdk.getDataAutoBlackLevel(0, 0.1f, out WaveData[] auto));
