@@ -59,8 +59,9 @@ namespace KeyboardBacklight
                     || (AppConfig.EnableSaveImageFailed && !isPassed))
                 {
                     _app.Host.OutputMessage("输出渲染图像");
-                    // The render delegate is called once per enabled item, and each bitmap it
+                    // The display shows layer i while the render delegate draws it; each bitmap it
                     // returns is disposed here after saving.
+                    trayContext.Context.DisplayIndex = i;
                     using (var renderImage = renderImageFunc?.Invoke())
                     {
                         if (renderImage != null)

@@ -62,6 +62,8 @@ namespace KeyboardBacklight
             {
                 LoadImageFunc = LoadImageFunc
             };
+            // Scanned codes, from the wedge or the serial reader, become the next tray's serial number.
+            _barcodeProcessor.BarcodeChanged += (_, s) => _trayContext.SetSerialNumber(s);
             CsvWriter = new CsvWriter(this);
             CsvWriter2 = new CsvWriter2(this);
             ImageWriter = new ImageWriter(this);

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Runtime.InteropServices;
+using KeyboardBacklight.Modules;
 using SysaLix.Imaging;
 using SysaLix.Service;
 using LuxmeterColorimeterCaller;
@@ -61,6 +64,32 @@ namespace KeyboardBacklight
             brightness = getAverageBrightnessInCircle(bitmapData.Scan0, bitmapData.Width, bitmapData.Stride,
                 bitmapData.Height, (int)center.X, (int)center.Y, (int)radius);
             return true;
+        }
+
+        /// <summary>
+        /// A spectrum in 002's form; null gives an empty one.
+        /// </summary>
+        public static BrightnessOperationWithSpectrum.SpectrumInfo ToSpectrumInfo(this WaveData[] spectrum)
+        {
+            spectrum ??= new WaveData[0];
+            return new BrightnessOperationWithSpectrum.SpectrumInfo
+            {
+                WaveLen = spectrum.Select(d => (int)d.WaveLen).ToArray(),
+                Intensity = spectrum.Select(d => (float)d.Intensity).ToArray()
+            };
+        }
+
+        /// <summary>
+        /// A pixel value at a position with the vignetting divided out: the lights' models are
+        /// weighted by the spectrum at their wavelengths, or averaged when the spectrum has none.
+        /// </summary>
+        public static float DarkenCorrect(float pixelValue, PointF position, SizeF imageSize,
+            BrightnessOperationWithSpectrum.DarkenInfo[] infos, BrightnessOperationWithSpectrum.SpectrumInfo spectrum)
+        {
+            var value = (int)(pixelValue + 0.5f);
+            BrightnessOperationWithSpectrum.DarkenCorrect(ref value, Point.Round(position), Size.Round(imageSize), infos, spectrum,
+                new BrightnessOperationWithSpectrum.SpectrumResponse { Efficiency = new Dictionary<int, float>() });
+            return value;
         }
     }
 }

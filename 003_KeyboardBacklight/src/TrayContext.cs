@@ -43,12 +43,13 @@ namespace KeyboardBacklight
             var result = _app.GetLuxMeterService();
 
             _service = result.Data;
+            if (!result.Success) _app.Host.OutputMessage(result.Message, MessageLevel.Warning);
             if (_app.CurrentMaterial is BrightnessMaterial material)
             {
                 MaterialName = material.Name;
                 _context.Build(material);
                 _context.ClearResult();
-                _service.ReloadCalibration();
+                _service?.ReloadCalibration();
                 OnRebuild?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -310,23 +311,26 @@ namespace KeyboardBacklight
                         item.LayerItems[col].Exposure = _context.DetectItems[col].Exposure;
 
                         item.LayerItems[col].WaveData = _context.DetectItems[col].Item.SpectrumWaveData;
+                    }
+                }
 
-                        if (LoadImageFunc != null)
-                        {
+                if (LoadImageFunc != null)
+                {
 
-                            var r0 = LoadImageFunc(item);
-                            if (!r0.Success)
-                            {
-                                return new ActionResult<KeyboardBacklightTrayItem>(r0.Code, r0.Message)
-                                { Data = item };
-                            }
-                        }
+                    var r0 = LoadImageFunc(item);
+                    if (!r0.Success)
+                    {
+                        return new ActionResult<KeyboardBacklightTrayItem>(r0.Code, r0.Message)
+                        { Data = item };
+                    }
+                }
 
-                        var r1 = _context.StartInspection(_service, item, item1.Index);
-                        if (!r1.Success)
-                        {
-                            item.LayerItems[col].Result = ResultType.Error;
-                        }
+                foreach (var item1 in _context.DetectItems.Where(d => d.Enabled))
+                {
+                    var r1 = _context.StartInspection(_service, item, item1.Index);
+                    if (!r1.Success)
+                    {
+                        item.LayerItems[item1.Index].Result = ResultType.Error;
                     }
                 }
 
@@ -387,7 +391,7 @@ namespace KeyboardBacklight
                     if (keyboL != null)
                     {
                         //切换到产品通道
-                        var r1 = keyboL.LightUpTest(trayIndex, "");
+                        var r1 = keyboL.SetLight(trayIndex, det.Item.Light, KeyboardLightEnv.Inspection, item.SerialNumber);
                         if (!r1.Success)
                         {
                             return new ActionResult<KeyboardBacklightTrayItem>(

@@ -125,6 +125,11 @@ namespace SysaLix.Cocoa
                 if (name != null) Report(_app.CreateMaterial(name));
             });
             menu.DropDownItems.Add("编辑当前", null, (_, __) => Report(_app.EditCurrentMaterial()));
+            menu.DropDownItems.Add("复制当前...", null, (_, __) =>
+            {
+                var name = AskName();
+                if (name != null) Report(_app.CopyCurrentMaterial(name));
+            });
             menu.DropDownItems.Add(new ToolStripSeparator());
             foreach (var name in _app.GetMaterialNames())
                 menu.DropDownItems.Add(name, null, (_, __) => Report(_app.LoadMaterial(name)));

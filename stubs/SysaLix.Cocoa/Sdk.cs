@@ -145,6 +145,7 @@ namespace SysaLix.Cocoa.SDK
         public abstract IActionResult LoadMaterial(string name);
         public abstract IActionResult CreateMaterial(string name);
         public abstract IActionResult EditCurrentMaterial();
+        public abstract IActionResult CopyCurrentMaterial(string newName);
     }
 
     public abstract class SingleTrayAppBase<TConfig, TMaterial> : AppBase where TMaterial : class, IProject, new()
@@ -188,6 +189,14 @@ namespace SysaLix.Cocoa.SDK
         {
             if (CurrentMaterial == null) return new ActionResult(-1, "未加载物料");
             return EditAndSave((TMaterial)CurrentMaterial);
+        }
+
+        /// <summary>Saves a clone of the current material under a new name.</summary>
+        public override IActionResult CopyCurrentMaterial(string newName)
+        {
+            if (CurrentMaterial == null) return new ActionResult(-1, "未加载物料");
+            if (string.IsNullOrWhiteSpace(newName) || GetMaterialNames().Contains(newName)) return new ActionResult(-1, "物料名称无效或重复");
+            return CurrentMaterial.Clone(newName).Save(ProjectStorage);
         }
 
         IActionResult EditAndSave(TMaterial material)

@@ -34,6 +34,8 @@ namespace SysaLix.EasyCanvas
         public D2D.Factory Factory { get; set; }
         public ViewPort ViewPort { get; set; } = new ViewPort();
         public object LockObj { get; } = new object();
+        /// <summary>When set (and no Direct2D target is), rectangles and text are drawn on it with GDI+.</summary>
+        public Graphics Graphics { get; set; }
     }
 
     public interface IPaint
@@ -160,7 +162,12 @@ namespace SysaLix.EasyCanvas.Shapes
         public void Paint(PaintContext e)
         {
             var target = e.RenderTarget;
-            if (target == null) return;
+            if (target == null)
+            {
+                using (var pen = new Pen(Style.Stroke.Color, Style.Stroke.StrokeWidth))
+                    e.Graphics?.DrawRectangle(pen, Location.X - Width / 2, Location.Y - Height / 2, Width, Height);
+                return;
+            }
             var c = Style.Stroke.Color;
             using (var brush = new D2D.SolidColorBrush(target, new SharpDX.Mathematics.Interop.RawColor4(c.R / 255f, c.G / 255f, c.B / 255f, c.A / 255f)))
                 target.DrawRectangle(new SharpDX.Mathematics.Interop.RawRectangleF(Location.X - Width / 2, Location.Y - Height / 2,
@@ -168,7 +175,7 @@ namespace SysaLix.EasyCanvas.Shapes
         }
     }
 
-    /// <summary>Text placed at Location; the renderer stand-in does not draw text.</summary>
+    /// <summary>Text placed at Location; the renderer stand-in draws it only with GDI+.</summary>
     public class SimpleTextShape : IPaint, IDisposable
     {
         public float FontSize { get; set; } = 12f;
@@ -178,7 +185,20 @@ namespace SysaLix.EasyCanvas.Shapes
         public PointF Location { get; set; }
         public ContentAlignment TextAlign { get; set; }
 
-        public void Paint(PaintContext e) { }
+        /// <summary>TextAlign says on which side of Location the text lies (BottomRight: below and right of it).</summary>
+        public void Paint(PaintContext e)
+        {
+            if (e.Graphics == null || string.IsNullOrEmpty(TextContent)) return;
+            using (var font = new Font(FontFamily.GenericSansSerif, FontSize, GraphicsUnit.Pixel))
+            using (var brush = new SolidBrush(Style.Stroke.Color))
+            {
+                var size = e.Graphics.MeasureString(TextContent, font);
+                var a = (int)TextAlign;
+                var x = Location.X - size.Width * (2 - a % 3) / 2f;
+                var y = Location.Y - size.Height * (2 - a / 3) / 2f;
+                e.Graphics.DrawString(TextContent, font, brush, x, y);
+            }
+        }
 
         public void Dispose() { }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using KeyboardBacklight;
 using SysaLix.Cocoa.SDK;
 using SysaLix.Common;
@@ -41,6 +42,12 @@ namespace KeyboardBacklight.Modules
     public interface ILuxMeterService : IRoleInterface
     {
         IActionResult ReloadCalibration();
+        /// <summary>
+        /// Luminance (cd/m²) of a Y-plane value read at position (image px) of a picture taken with
+        /// exposure under light with spectrum (may be null), through the calibration ReloadCalibration
+        /// loaded; fails when none is loaded.
+        /// </summary>
+        IActionResult<float> GetLv(float pixelValue, PointF position, int exposure, WaveData[] spectrum);
     }
 
     /// <summary>

@@ -85,14 +85,13 @@ namespace KeyboardBacklight.Modules.HardwareController
                 }
 
                 // The heartbeat alternates 0 and 1 only after a successful write, so the PLC sees
-                // no change while writes fail. The interval is fixed at 1000 ms, and
-                // Config.HeartbeatInterval is not read here.
+                // no change while writes fail.
                 var heartbe = Task.Run(() =>
                 {
                     var heartBitValue = (ushort)0;
                     while (!cancellationToken.IsCancellationRequested)
                     {
-                        Thread.Sleep(1000);
+                        Thread.Sleep(Config.HeartbeatInterval);
                         var beatReult = mxClient.WriteUint16(Config.HeartbeatAddress, heartBitValue);
                         // A result of 0 means success, and connection state follows only the
                         // latest write.

@@ -146,6 +146,7 @@ namespace KeyboardBacklight.Modules.Spectrum
         {
             using (var dlg = new FormControlPanel(this, null))
             {
+                dlg.ShowDialog();
                 return ActionResult.OK;
             }
         }

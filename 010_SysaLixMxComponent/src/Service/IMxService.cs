@@ -1,4 +1,3 @@
-// Placed here until part 010 carries the PLC proxy service (issue 11); it belongs to 010's namespace.
 using SysaLix.Service;
 
 namespace SysaLix.MxComponent
