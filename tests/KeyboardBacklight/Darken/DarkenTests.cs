@@ -66,6 +66,7 @@ namespace Tests.KeyboardBacklight.Darken
         public void Dispose()
         {
             _service.Dispose();
+            HikVisionCameraCaller.CameraCaller.getInstanceByPos(0)?.uninit();
             if (Directory.Exists(_dir)) Directory.Delete(_dir, true);
         }
 
@@ -182,6 +183,7 @@ namespace Tests.KeyboardBacklight.Darken
         public void LuminanceOfAFetchedImagePackHasTheVignettingDividedOut()
         {
             ImportOffline().SaveData();
+            // No pixel-to-luminance pairs keep the pixel value, whatever curve other tests left.
             var lux = new LuxMeterService(new ContainerItem()) { Config = { CalibrationFile = _service.Config.CalibrationFile } };
             Assert.True(lux.ReloadCalibration().Success);
 
@@ -255,6 +257,11 @@ namespace Tests.KeyboardBacklight.Darken
         [Fact]
         public void HardwareCameraTakesFramesOfThe008CameraAtTheGivenExposure()
         {
+            // Camera 0 continuous, mono 8-bit, full sensor and no gain, whatever other tests left.
+            var hik = HikVisionCameraCaller.CameraCaller.getInstanceByPos(0);
+            hik.uninit();
+            Assert.True(hik.init());
+            hik.setSetting("<PixFmt>Mono8</PixFmt><Gamma>1,1,1</Gamma><ROI>0,0,0,0</ROI><Gain>0</Gain><BlackLevel>0</BlackLevel><Trigger>0</Trigger><Flip>0,0</Flip><Binning>1,1</Binning>");
             var camera = new global::KeyboardBacklight.Common.Hardware.Camera(0);
             for (int exposure = 10000; exposure <= 20000; exposure += 10000)
             {

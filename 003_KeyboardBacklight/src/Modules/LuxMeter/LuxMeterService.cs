@@ -69,7 +69,9 @@ namespace KeyboardBacklight.Modules.LuxMeter
                     return new ActionResult(-1, ex);
                 }
 
-                BrightnessOperation.setPixLuxPairs(Config.PixLuxPairs ?? new PixLux[0], Config.BaseExposure);
+                // No pairs keep the pixel value: a straight curve, so no earlier curve stays in force.
+                var pairs = Config.PixLuxPairs?.Length > 0 ? Config.PixLuxPairs : new[] { new PixLux(), new PixLux { PixVal = 1, LuxVal = 1 } };
+                BrightnessOperation.setPixLuxPairs(pairs, Config.BaseExposure);
                 return ActionResult.OK;
             }
         }
