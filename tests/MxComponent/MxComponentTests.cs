@@ -36,7 +36,7 @@ namespace Tests.MxComponent
         private readonly TcpHostFixture _fixture;
         public MxComponentTests(TcpHostFixture fixture) { _fixture = fixture; }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

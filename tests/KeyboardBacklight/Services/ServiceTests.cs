@@ -68,19 +68,10 @@ namespace Tests.KeyboardBacklight.Services
                 Assert.True(DateTime.Now < end, "timed out");
         }
 
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public void Plc_HeartbeatTraysAndFpcRunThroughTheHostProgram()
         {
-            var mx = Start("三菱PLC通讯代理", "mx", s => ((MxService)s).Config.Uri = $"net.tcp://127.0.0.1:{FreePort()}/SysaLix.MxComponent");
+            var mx = Start("三菱PLC通讯代理", "mx", s => ((MxService)s).Config.Uri = $"net.tcp://127.0.0.1:{Tests.MxComponent.MxComponentTests.FreePort()}/SysaLix.MxComponent");
             var machine = Create("机台交互服务", "machine", s => ((HardwareServiceConfig)((IConfigurable)s).GetConfigData()).HeartbeatInterval = 100);
             machine.Dependencies["0"] = "mx";
             var controller = (IHardwareController)machine.ServiceInstance;
