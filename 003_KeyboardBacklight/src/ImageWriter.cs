@@ -52,7 +52,9 @@ namespace KeyboardBacklight
             System.IO.Directory.CreateDirectory(path);
 
             // The item index, not the loop position, names the files and picks the layer, so
-            // LayerItems must hold an entry at every enabled index.
+            // LayerItems must hold an entry at every enabled index. The shown layer is restored
+            // afterwards.
+            var shown = trayContext.Context.DisplayIndex;
             foreach (var i in trayContext.Context.DetectItems.Where(d => d.Enabled).Select(d => d.Index))
             {
                 if ((AppConfig.EnableSaveImagePassed && isPassed)
@@ -132,6 +134,7 @@ namespace KeyboardBacklight
                     _app.Host.OutputMessage("输出原图完成");
                 }
             }
+            trayContext.Context.DisplayIndex = shown;
 
             // Returns OK even when nothing was written because saving is off for this result.
             return ActionResult.OK;

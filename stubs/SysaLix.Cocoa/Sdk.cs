@@ -188,7 +188,18 @@ namespace SysaLix.Cocoa.SDK
         public override IActionResult EditCurrentMaterial()
         {
             if (CurrentMaterial == null) return new ActionResult(-1, "未加载物料");
-            return EditAndSave((TMaterial)CurrentMaterial);
+            // The edit works on a copy: a refused or cancelled edit leaves the loaded material as it was.
+            var copy = (TMaterial)CurrentMaterial.Clone();
+            var result = EditAndSave(copy);
+            if (!result.Success)
+            {
+                (copy as IDisposable)?.Dispose();
+                return result;
+            }
+            (CurrentMaterial as IDisposable)?.Dispose();
+            CurrentMaterial = copy;
+            OnMaterialChanged();
+            return result;
         }
 
         /// <summary>Saves a clone of the current material under a new name.</summary>

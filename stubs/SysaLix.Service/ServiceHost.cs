@@ -154,19 +154,28 @@ namespace SysaLix.Service
         public ServiceContainer Container { get; } = new ServiceContainer();
         public IEnumerable<string> Providers => Discover().Keys;
 
-        /// <summary>Every non-abstract ServiceProvider with a [ServiceProvider] name in the loaded assemblies.</summary>
+        /// <summary>
+        /// Every non-abstract ServiceProvider with a [ServiceProvider] name in the assemblies beside
+        /// the program (loaded here, as the program may not have used them yet) and those loaded.
+        /// </summary>
         Dictionary<string, ServiceProvider> Discover()
         {
             if (_providers != null || !_builtin) return _providers ??= new Dictionary<string, ServiceProvider>();
             _providers = new Dictionary<string, ServiceProvider>();
+            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+            {
+                try { Assembly.Load(AssemblyName.GetAssemblyName(file)); }
+                catch (BadImageFormatException) { }
+                catch (FileLoadException) { }
+            }
             foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type[] types;
                 try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }
-                foreach (var t in types.Where(t => !t.IsAbstract && typeof(ServiceProvider).IsAssignableFrom(t)))
+                foreach (var t in types.Where(t => !t.IsAbstract))
                 {
                     var attr = t.GetCustomAttribute<ServiceProviderAttribute>();
-                    if (attr != null && !_providers.ContainsKey(attr.Name))
+                    if (attr != null && typeof(ServiceProvider).IsAssignableFrom(t) && !_providers.ContainsKey(attr.Name))
                         _providers[attr.Name] = (ServiceProvider)Activator.CreateInstance(t);
                 }
             }

@@ -99,6 +99,35 @@ namespace Tests.KeyboardBacklight
             }
         }
 
+        /// <summary>Made in another AppDomain: the providers that the app's service manager offers there.</summary>
+        public class ProviderProbe : MarshalByRefObject
+        {
+            public string[] Providers() => new KeyboardBacklightApp(Host.Instance).ServiceManager.Providers.ToArray();
+        }
+
+        [Fact]
+        public void ServiceManager_OffersTheProvidersOfTheAssembliesBesideTheProgram()
+        {
+            // A fresh AppDomain based in 003's own output folder, where nothing of 010 is loaded yet. The probe
+            // comes from a copy of this assembly, as Mono would bring along what this one has loaded.
+            var bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var program = Path.Combine(bin.Parent.Parent.Parent.Parent.FullName, "003_KeyboardBacklight", "bin", bin.Parent.Name, bin.Name);
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "probe-" + Guid.NewGuid().ToString("N"))).FullName;
+            File.Copy(Path.Combine(bin.FullName, "Tests.dll"), Path.Combine(folder, "Tests.dll"));
+            var domain = AppDomain.CreateDomain("KeyboardBacklight", null, new AppDomainSetup { ApplicationBase = program });
+            try
+            {
+                var providers = ((ProviderProbe)domain.CreateInstanceFromAndUnwrap(Path.Combine(folder, "Tests.dll"), typeof(ProviderProbe).FullName)).Providers();
+                Assert.Contains("三菱PLC通讯代理", providers);
+                Assert.Contains("虚拟机台", providers);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(folder, true);
+            }
+        }
+
         [Fact]
         public void Init_RestoresStartsAndBindsTheSavedServices()
         {

@@ -30,9 +30,12 @@ namespace Tests.Rectify
         }
 
         // Runs act while a timer answers the dialogs it opens; returns the texts of the message boxes shown.
+        // Other windows are answered once they have been open for half a second: Mono's file dialog
+        // deadlocks when it is closed while it still makes its thumbnails.
         static List<string> Drive(Action act, Action<Form> answer)
         {
             var shown = new List<string>();
+            var ticks = new Dictionary<Form, int>();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
@@ -44,7 +47,7 @@ namespace Tests.Rectify
                         shown.Add((string)text.GetValue(f));
                         f.Close();
                     }
-                    else
+                    else if ((ticks[f] = ticks.TryGetValue(f, out int n) ? n + 1 : 1) > 5)
                         answer(f);
                 }
             };

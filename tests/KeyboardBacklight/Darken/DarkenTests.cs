@@ -246,6 +246,47 @@ namespace Tests.KeyboardBacklight.Darken
         }
 
         [Fact]
+        public void ValidationTabFillsItsTableOnEveryClick()
+        {
+            var previous = System.Threading.SynchronizationContext.Current;
+            using (var form = new FormDarkenRatio(new ConfigData { SaveDarkenImageFolder = Images }, ImportOffline()))
+            {
+                form.Show();
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new FormContext(form));
+                ((TabControl)Dialogs.Field(form, "tabControl1")).SelectedTab = (TabPage)Dialogs.Field(form, "tabPage3");
+                var grid = (DataGridView)Dialogs.Field(form, "dataGridView1");
+                try
+                {
+                    foreach (var button in new[] { "button8", "button8", "button9" })
+                    {
+                        var message = Dialogs.CloseNextMessageBox();
+                        ((Button)Dialogs.Field(form, button)).PerformClick();
+                        for (var end = DateTime.Now.AddSeconds(10); message() == null && DateTime.Now < end;) Application.DoEvents();
+                        Assert.Contains("完成", message());
+                        // One row per light and channel.
+                        Assert.Equal(12, grid.Rows.Count);
+                    }
+                }
+                finally
+                {
+                    System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sends the await continuations of the form's click handlers to the form's own thread, as
+        /// in the program: Mono's WinForms context posts to the thread that first used it, and
+        /// tests run on several threads.
+        /// </summary>
+        class FormContext : System.Threading.SynchronizationContext
+        {
+            readonly Control _form;
+            public FormContext(Control form) { _form = form; }
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => _form.BeginInvoke(d, state);
+        }
+
+        [Fact]
         public void ClearAllResetsEveryChannel()
         {
             var vm = ImportOffline();

@@ -229,6 +229,36 @@ namespace Tests.KeyboardBacklight.Inspection
             }
         }
 
+        [Fact]
+        public void EditCurrentMaterial_TakesTheEditOnlyWhenItEndsOkAndIsSaved()
+        {
+            var app = InitApp();
+            var loaded = LoadMaterial(NewMaterial("M8"), WriteRawFolder(0, 40000, 30000, 20000));
+            void Edit(string name, bool ok) => Dialogs.OnNextWindow(f =>
+            {
+                if (!(f is FormMaterialEdit edit)) return false;
+                edit.ItemBox.SelectedIndex = 0;
+                ((GlowItem)edit.ItemBox.SelectedItem).Name = name;
+                if (ok) f.AcceptButton.PerformClick(); else f.Close();
+                return true;
+            });
+
+            // Refused by the material's own check, then cancelled: the loaded material and the display keep their names.
+            Edit("", true);
+            Assert.Equal("ROI对象未命名", app.EditCurrentMaterial().Message);
+            Edit("K9", false);
+            Assert.False(app.EditCurrentMaterial().Success);
+            Assert.Same(loaded, app.CurrentMaterial);
+            Assert.Equal("K1", loaded.GlowItems[0].Name);
+            Assert.Equal("K1", Context(app).GlowItems[0].GlowItem.Name);
+
+            Edit("K9", true);
+            Assert.True(app.EditCurrentMaterial().Success);
+            Assert.Equal("K9", Context(app).GlowItems[0].GlowItem.Name);
+            Assert.True(app.LoadMaterial("M8").Success);
+            Assert.Equal("K9", ((BrightnessMaterial)app.CurrentMaterial).GlowItems[0].Name);
+        }
+
         /// <summary>
         /// The material saved and loaded through the host's material list.
         /// </summary>
@@ -301,7 +331,14 @@ namespace Tests.KeyboardBacklight.Inspection
             var tray = Directory.GetDirectories(images).Single();
             using (var render0 = new Bitmap(Path.Combine(tray, "0.jpg")))
             using (var render2 = new Bitmap(Path.Combine(tray, "2.jpg")))
+            {
                 Assert.True(KeyMean(render0) - KeyMean(render2) > 20);
+                // The main display still shows the layer its list names (White, as before the run).
+                var display = (MainDisplay)app.GetMainDisplay();
+                Assert.Equal(0, display.Controls.OfType<ComboBox>().Single().SelectedIndex);
+                Assert.Equal(0, context.DisplayIndex);
+                Assert.True(KeyMean((Bitmap)display.Controls.OfType<PictureBox>().Single().Image) - KeyMean(render2) > 20);
+            }
         }
 
         [Fact]

@@ -82,7 +82,6 @@ namespace KeyboardBacklight.Material.Models
             det.Result.Clear();
             foreach (var glow in GlowItems) glow.GlowSettings[index].Result.Clear();
             foreach (var region in RegionItems) region.RegionSettings[index].Result.Clear();
-            DisplayIndex = index;
 
             if (luxMeterService == null) return new ActionResult(-1, "无法获取服务[亮度色度检测]");
             var y = layer.ImagePack?.Y;

@@ -370,6 +370,7 @@ partial class FormDarkenRatio
         // 
         // dataGridView1
         // 
+        dataGridView1.AllowUserToAddRows = false;
         dataGridView1.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
         dataGridView1.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
         dataGridView1.Location = new System.Drawing.Point(7, 60);
