@@ -110,6 +110,15 @@ namespace Tests.Luxmeter
             Assert.Equal(4.391f, ColorTool.deltaECMC(40, 30, 90, 44, 31, 85), 2);
             // First pair of the CIEDE2000 test data.
             Assert.Equal(2.0425, ColorTool.deltaE00(50, 2.6772, -79.7751, 50, 0, -82.7485), 4);
+            // Black against gray 12, whose ΔH² rounds slightly below zero: only the lightness term is left,
+            // weighted 1 by CIE94 and 1/0.511 by CMC below L = 16.
+            var dL = ColorTool.deltaE76_RGB(0, 0, 0, 12, 12, 12);
+            ColorTool.RGB2XYZ(0, 0, 0, out float X1, out float Y1, out float Z1);
+            ColorTool.RGB2XYZ(12, 12, 12, out float X2, out float Y2, out float Z2);
+            Assert.Equal(dL, ColorTool.deltaE94_RGB(0, 0, 0, 12, 12, 12), 2);
+            Assert.Equal(dL, ColorTool.deltaE94(X1, Y1, Z1, X2, Y2, Z2), 2);
+            Assert.Equal(dL / 0.511f, ColorTool.deltaECMC_RGB(0, 0, 0, 12, 12, 12), 2);
+            Assert.Equal(dL / 0.511f, ColorTool.deltaECMC(X1, Y1, Z1, X2, Y2, Z2), 2);
         }
     }
 }

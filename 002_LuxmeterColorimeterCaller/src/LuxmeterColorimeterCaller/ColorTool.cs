@@ -619,8 +619,8 @@ namespace LuxmeterColorimeterCaller
             var dCab = C2 - C1;
             var dL = L2 - L1;
             // ΔH² is taken as Δa² + Δb² − ΔC². It is zero when the two colours differ only in
-            // chroma.
-            var dHab = (float)Math.Sqrt(da * da + db * db - dCab * dCab);
+            // chroma; float rounding can leave it slightly below zero, which counts as zero.
+            var dHab = (float)Math.Sqrt(Math.Max(0, da * da + db * db - dCab * dCab));
             float k1 = 1f;
             var sC = 1.0f + 0.045f * C1;
             var sH = 1.0f + 0.015f * C1;
@@ -650,7 +650,7 @@ namespace LuxmeterColorimeterCaller
             var C2 = (float)CaiDu(a0, b0);
             var dCab = C2 - C1;
             var dL = L0 - L;
-            var dHab = (float)Math.Sqrt(da * da + db * db - dCab * dCab);
+            var dHab = (float)Math.Sqrt(Math.Max(0, da * da + db * db - dCab * dCab));
             float k1 = 1f;
             var sC = 1.0f + 0.045f * C1;
             var sH = 1.0f + 0.015f * C1;
@@ -686,7 +686,7 @@ namespace LuxmeterColorimeterCaller
             var C2 = (float)CaiDu(a2, b2);
             var dCab = C2 - C1;
             var dL = L2 - L1;
-            var dHab = (float)Math.Sqrt(da * da + db * db - dCab * dCab);
+            var dHab = (float)Math.Sqrt(Math.Max(0, da * da + db * db - dCab * dCab));
             float sL = 0.511f;
             // Below L1 = 16 the lightness weight is fixed at 0.511, which keeps sL from dropping
             // toward 0 for dark references.
@@ -729,7 +729,7 @@ namespace LuxmeterColorimeterCaller
             var C2 = (float)CaiDu(a0, b0);
             var dCab = C2 - C1;
             var dL = L0 - L;
-            var dHab = (float)Math.Sqrt(da * da + db * db - dCab * dCab);
+            var dHab = (float)Math.Sqrt(Math.Max(0, da * da + db * db - dCab * dCab));
             float sL = 0.511f;
             if (L >= 16)
                 sL = 0.040975f * L / (1.0f + 0.01765f * L);
