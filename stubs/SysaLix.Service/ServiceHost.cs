@@ -1,6 +1,6 @@
 // Stand-in for the maker's SysaLix.Service host (absent): finds providers by attribute, keeps the
 // container items under the meta folder and their config data under the data folder, runs each
-// service's DoWork on its own thread.
+// service's DoWork on its own thread, and stops the running services when the program ends.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -148,6 +148,7 @@ namespace SysaLix.Service
         public ServiceManager(bool builtin, string metaPath, string dataPath)
         {
             _builtin = builtin; _metaPath = metaPath; _dataPath = dataPath;
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { foreach (var item in Container.Items.Reverse()) item.Stop(); };
         }
 
         public event EventHandler<LogMessage> Message;
