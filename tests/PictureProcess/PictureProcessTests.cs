@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using PictureProcessCaller;
+using Tests.Spectrometer;
 using Xunit;
 using Environment = PictureProcessCaller.Environment;
 
@@ -26,10 +27,9 @@ namespace Tests.PictureProcess
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
                 {
-                    FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-                    if (text != null)
+                    if (f.GetType().Name == "MessageBoxForm")
                     {
-                        shown.Add((string)text.GetValue(f));
+                        shown.Add((string)Dialogs.Field(f, "msgbox_text"));
                         f.DialogResult = DialogResult.OK;
                     }
                     else if (f.GetType().Name != "frmSetting")
@@ -147,7 +147,7 @@ namespace Tests.PictureProcess
                     Assert.Equal(shownBeforeRun, shown.Count);
                     Click(f, "btnRun");
                     time = Ctl<Label>(f, "lblTime").Text;
-                    ((SaveFileDialog)f.GetType().GetField("saveFileDialog", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f)).FileName = file;
+                    ((SaveFileDialog)Dialogs.Field(f, "saveFileDialog")).FileName = file;
                     Click(f, "btnSavePic");
                     Click(f, "btnOK");
                 });

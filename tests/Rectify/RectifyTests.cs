@@ -4,9 +4,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Rectify;
+using Tests.Spectrometer;
 using Xunit;
 
 namespace Tests.Rectify
@@ -41,10 +41,9 @@ namespace Tests.Rectify
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
                 {
-                    FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-                    if (text != null)
+                    if (f.GetType().Name == "MessageBoxForm")
                     {
-                        shown.Add((string)text.GetValue(f));
+                        shown.Add((string)Dialogs.Field(f, "msgbox_text"));
                         f.Close();
                     }
                     else if ((ticks[f] = ticks.TryGetValue(f, out int n) ? n + 1 : 1) > 5)
@@ -72,7 +71,7 @@ namespace Tests.Rectify
                 using (var wnd = new frmTest())
                 {
                     wnd.Show();
-                    var dlg = (OpenFileDialog)typeof(frmTest).GetField("openFileDialog", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wnd);
+                    var dlg = (OpenFileDialog)Dialogs.Field(wnd, "openFileDialog");
                     dlg.FileName = file;
                     var btn = (Button)wnd.Controls.Find("btnTest", true)[0];
                     DotRectifyArithm.LastError = null;
