@@ -60,15 +60,15 @@ namespace SPLines
 
         public void finishedAdd()
         {
+            for (int i = 0; i < N - 1; i++)
+                h[i] = x[i + 1] - x[i];
+
             // With fewer than three points no slopes are computed, so m stays zero and countSPLine
             // falls back to plain Hermite ends with zero slope.
             if(N < 3)
             {
                 return;
             }
-            
-            for (int i = 0; i < N - 1; i++)
-                h[i] = x[i + 1] - x[i];
 
             // End conditions: alpha 1 at the start and 0 at the end, with beta from the first and
             // last chord slopes, close the tridiagonal system for the slopes m.
