@@ -24,7 +24,7 @@ namespace KeyboardBacklight.Material.Objects
                     brightness.SetInput(0, bmp, true);
                     // Mapping input 0.3 to full white brightens the camera image; anything at or
                     // above 0.3 saturates.
-                    brightness.WhitePoint = new SharpDX.Mathematics.Interop.RawVector2(0f, 0.3f);
+                    brightness.WhitePoint = new SharpDX.Mathematics.Interop.RawVector2(0.3f, 1f);
 
                     using var transform = new AffineTransform2D(dc);
                     transform.SetInputEffect(0, brightness);
