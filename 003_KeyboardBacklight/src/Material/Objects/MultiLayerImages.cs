@@ -160,6 +160,7 @@ namespace KeyboardBacklight.Material.Objects
                 item?.Dispose();
             }
             _imagesSrc.Clear();
+            _displayIndex = 0;
         }
     }
 }
