@@ -110,7 +110,7 @@ namespace KeyboardBacklight.Modules.BarcodeReader
                     }
                 }
 
-                // Reached only when cancelled; an exception returns -1 and skips closing the port.
+                // Reached only when cancelled; an exception closes the port and returns -1.
                 _serialPort.Close();
                 _memoryStream?.Dispose();
                 _memoryStream = null;
@@ -118,6 +118,9 @@ namespace KeyboardBacklight.Modules.BarcodeReader
             }
             catch (Exception ex)
             {
+                _serialPort.Close();
+                _memoryStream?.Dispose();
+                _memoryStream = null;
                 return new ActionResult(-1, ex);
             }
         }
