@@ -61,7 +61,24 @@ namespace KeyboardBacklight.Modules.DarkenCalibration.Helper
             using (var bAdapter = b.CreateAdapter())
             using (var yAdapter = y.CreateAdapter())
             {
-                Bayer2RGBY(bayer.Scan0, rAdapter.Scan0, gAdapter.Scan0, bAdapter.Scan0, yAdapter.Scan0, rAdapter.Width, rAdapter.Stride, rAdapter.Height, bayerType);
+                // The source rows are repacked to the plane stride, as the native call uses one
+                // stride for every buffer.
+                int rowBytes = bayer.Width * 2;
+                byte[] row = new byte[rowBytes];
+                IntPtr src = Marshal.AllocHGlobal(rAdapter.Stride * rAdapter.Height);
+                try
+                {
+                    for (int i = 0; i < rAdapter.Height; i++)
+                    {
+                        Marshal.Copy(bayer.Scan0 + i * bayer.Stride, row, 0, rowBytes);
+                        Marshal.Copy(row, 0, src + i * rAdapter.Stride, rowBytes);
+                    }
+                    Bayer2RGBY(src, rAdapter.Scan0, gAdapter.Scan0, bAdapter.Scan0, yAdapter.Scan0, rAdapter.Width, rAdapter.Stride, rAdapter.Height, bayerType);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(src);
+                }
                 return true;
             }
         }
