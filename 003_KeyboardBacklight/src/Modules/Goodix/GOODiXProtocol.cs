@@ -214,6 +214,8 @@ namespace KeyboardBacklight.Modules.Goodix
             // Blocks until all three loops notice cancellation, which can take up to about 500 ms
             // after an exception sleep.
             Task.WaitAll(_txTask, _rxTask, _consumeTask);
+            _cts.Dispose();
+            _cts = null;
         }
 
         public bool SendCommand<T>(int cmdId, int devId, T command, out int code) where T : ICommandData
@@ -442,9 +444,9 @@ namespace KeyboardBacklight.Modules.Goodix
             _cts?.Cancel();
             _stream?.Dispose();
             _cts?.Dispose();
-            _txTask?.Dispose();
-            _rxTask?.Dispose();
-            _consumeTask?.Dispose();
+            if (_txTask?.IsCompleted == true) _txTask.Dispose();
+            if (_rxTask?.IsCompleted == true) _rxTask.Dispose();
+            if (_consumeTask?.IsCompleted == true) _consumeTask.Dispose();
         }
 
         public event EventHandler<CmdResponse> CmdResponse;
