@@ -75,7 +75,9 @@ namespace Tests.KeyboardBacklight.Services
             var controller = (IHardwareController)machine.ServiceInstance;
             var trays = new BlockingCollection<int>();
             var stations = new BlockingCollection<int>();
-            controller.TrayEvent = trays.Add;
+            // The first tray's inspection fails; the machine still answers it and goes on polling.
+            var failed = false;
+            controller.TrayEvent = i => { trays.Add(i); if (failed) return; failed = true; throw new InvalidOperationException("inspection failed"); };
             controller.FPCConnectEvent += (_, i) => stations.Add(i);
             machine.Start();
             Assert.True(machine.WaitingForStatus(ServiceState.Running, 15000), machine.LastResult?.Message);

@@ -128,14 +128,17 @@ namespace KeyboardBacklight.Modules.HardwareController
                         // The tray index is 0 only when TrayReady1 is also 1; any other value of
                         // TrayReady1 selects tray 1.
                         var trayIndex = (value == 1 && value1 == 1) ? 0 : 1;
-                        // There is no catch here, so an exception from the tray handler faults
-                        // this task and ends tray polling, though the finally writes still reach
-                        // the PLC first.
+                        // An exception from the tray handler is logged and tray polling goes on,
+                        // and the finally writes still reach the PLC.
                         try
                         {
                             context.OutputMessage($"进料信号事件{trayIndex}", MessageLevel.Information);
                             OnTrayEvent(trayIndex);
                             context.OutputMessage($"事件完成{trayIndex}", MessageLevel.Information);
+                        }
+                        catch (Exception ex)
+                        {
+                            context.OutputMessage($"转盘 {trayIndex} 进料事件处理失败->{ex.Message}", MessageLevel.Error);
                         }
                         finally
                         {
