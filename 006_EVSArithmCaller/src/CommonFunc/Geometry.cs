@@ -63,8 +63,8 @@ namespace CommonFunc
 
 		/// <summary>
 		/// Needs at least three points, packed as x,y,z doubles. The array is pinned only for the
-		/// native call. The native call's return value is not used, so true means only that the
-		/// call was made. The plane is A*x + B*y + C*z + D = 0 as filled in by the library.
+		/// native call. The native call's return value is passed on, so true means the library
+		/// reported a fit. The plane is A*x + B*y + C*z + D = 0 as filled in by the library.
 		/// </summary>
 		public unsafe static bool getApproximatePlane(int nPointNum, double[] afPoint3f, out double A, out double B, out double C, out double D)
 		{
@@ -81,9 +81,8 @@ namespace CommonFunc
 			{
 				fixed (double* ptr = &afPoint3f[0])
 				{
-					Geometry.getApproximatePlaneDll(nPointNum, new IntPtr((void*)ptr), ref A, ref B, ref C, ref D);
+					result = Geometry.getApproximatePlaneDll(nPointNum, new IntPtr((void*)ptr), ref A, ref B, ref C, ref D);
 				}
-				result = true;
 			}
 			return result;
 		}
