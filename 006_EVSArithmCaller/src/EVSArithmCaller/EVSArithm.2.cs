@@ -234,6 +234,10 @@ namespace EVSArithmCaller
                 rects[i * 4 + 2] = ROIs[i].Width;
                 rects[i * 4 + 3] = ROIs[i].Height;
             }
+            if (ROIs.Length == 0)
+            {
+                return true;
+            }
             BitmapData bits = gray16.LockBits(new System.Drawing.Rectangle(0, 0, gray16.Width, gray16.Height), ImageLockMode.ReadWrite, gray16.PixelFormat);
             unsafe
             {
@@ -328,9 +332,9 @@ namespace EVSArithmCaller
                 return false;
             }
             
-            // The buffer is sized for 999 records of 3 floats each: caliper ratio, rectangularity
+            // The buffer is sized for MaxAreaNum records of 3 floats each: caliper ratio, rectangularity
             // and compactness.
-            float[] infos = new float[999 * 3];
+            float[] infos = new float[MaxAreaNum * 3];
             BitmapData bits = Mono8.LockBits(new System.Drawing.Rectangle(0, 0, Mono8.Width, Mono8.Height), ImageLockMode.ReadWrite, Mono8.PixelFormat);
             int sum = getAreasAttributesDll(bits.Scan0, bits.Width, bits.Stride, bits.Height, MinArea, infos, infos.Length);
             Mono8.UnlockBits(bits);
