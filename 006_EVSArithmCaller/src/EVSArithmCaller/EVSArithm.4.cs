@@ -555,7 +555,8 @@ namespace EVSArithmCaller
             Point[] apcOKROI = null, Point[][] apcNGROI = null)
         {
             acFlaws = new FlawInfo[0];
-            if (pcGray.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
+            if (pcGray.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed
+                || pcGrayTmpl.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
             {
                 LastError = "图片非8位灰度图片.";
                 return false;
@@ -587,8 +588,8 @@ namespace EVSArithmCaller
             string str = Marshal.PtrToStringAnsi(strFlaws);
             // The text holds entries of the form "x,y,size" separated by ';'. An entry without
             // exactly three fields, or whose numbers fail to parse, stays at its default values,
-            // so the array length always equals the number of ';'-separated pieces.
-            string[] flaws = str.Split(new char[]{';'});
+            // so the array length always equals the number of non-empty ';'-separated pieces.
+            string[] flaws = str.Split(new char[]{';'}, StringSplitOptions.RemoveEmptyEntries);
             acFlaws = new FlawInfo[flaws.Length];
             for(int i = 0; i < acFlaws.Length; i++)
             {
