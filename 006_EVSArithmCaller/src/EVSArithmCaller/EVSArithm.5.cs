@@ -81,7 +81,9 @@ namespace EVSArithmCaller
             PointF[] pcPosition = new PointF[0];
             // The unrolled strip is searched as a whole, with direction 3 fixed. The returned X
             // values are strip columns, which the loop below turns back into angles.
-            if (detectEdgePositionXY(dstImage, new Rectangle(0, 0, dstImage.Width, dstImage.Height), nScanType, 3, nContrast, nDenoiseWidth, out pcPosition) == false)
+            bool bFound = detectEdgePositionXY(dstImage, new Rectangle(0, 0, dstImage.Width, dstImage.Height), nScanType, 3, nContrast, nDenoiseWidth, out pcPosition);
+            dstImage.Dispose();
+            if (bFound == false)
             {
                 return false;
             }
@@ -169,6 +171,7 @@ namespace EVSArithmCaller
             {
                 if (detectIntevalXY(dstImage, new Rectangle(0, 0, dstImage.Width, dstImage.Height), nScanType, 2, nContrast, nDenoiseWidth, out apcInteval,out fInteval) == false)
                 {
+                    dstImage.Dispose();
                     return false;
                 }
             }
@@ -176,9 +179,11 @@ namespace EVSArithmCaller
             {
                 if (detectIntevalXY(dstImage, new Rectangle(0, 0, dstImage.Width, dstImage.Height), nScanType, 3, nContrast, nDenoiseWidth, out apcInteval, out fInteval) == false)
                 {
+                    dstImage.Dispose();
                     return false;
                 }
             }
+            dstImage.Dispose();
             float fAngleValue = 0;
             // The pixel interval is converted to degrees on the same column-to-angle scale as the
             // positions. For example, 31.4 pixels in a 157-wide strip spanning 90 degrees gives 18
