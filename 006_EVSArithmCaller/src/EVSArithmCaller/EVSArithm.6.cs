@@ -809,7 +809,7 @@ namespace EVSArithmCaller
                         pfPositionAngles[i] = (afAngles[i * 2] + afAngles[i * 2 + 1]) / 2;
                         //计算角度:
                         float fAngleDif1 = (float)Math.Abs(pfPositionAngles[i] - pfPositionAngles[i - 1]);
-                        float fAngleDif2 = fAngleDif1 + 180;
+                        float fAngleDif2 = 360.0f - fAngleDif1;
                         for (; fAngleDif2 > 180f; fAngleDif2 -= 360.0f) ;
                         for (; fAngleDif2 < -180f; fAngleDif2 += 360) ;
                         fAngleDif2 = Math.Abs(fAngleDif2);
