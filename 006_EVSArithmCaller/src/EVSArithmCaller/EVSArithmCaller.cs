@@ -111,7 +111,7 @@ namespace EVSArithmCaller
                 const int nMaxCoupleCount = 1024;
                 // Each result occupies three floats in afResult: X offset, Y offset, reliability.
                 const int nSingleCoupleDataCount = 3;
-                float[] afResult = new float[nMaxCoupleCount];
+                float[] afResult = new float[nMaxCoupleCount * nSingleCoupleDataCount];
 
                 int nResultCoupleCount;
 
