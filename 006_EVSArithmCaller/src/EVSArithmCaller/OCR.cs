@@ -69,7 +69,7 @@ namespace EVSArithmCaller
         /// <param name="src">源地址</param>
         /// <param name="_Size">数量大小</param>
         /// <returns>目标地址</returns>
-        [DllImport("ntdll.dll", EntryPoint = "memcpy")]
+        [DllImport("ntdll.dll", EntryPoint = "memcpy", CallingConvention = CallingConvention.Cdecl)]
         protected static extern IntPtr memcpy(IntPtr dest, IntPtr src, uint _Size);
 
         /// <summary>
@@ -107,8 +107,8 @@ namespace EVSArithmCaller
                             }
                             // Array of per-template pixel pointers, one pointer-sized slot per
                             // template.
-                            ppuchCharTmplBmp = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int*) * bmps.Length);
-                            int** xxx = (int**)((IntPtr)ppuchCharTmplBmp).ToPointer();
+                            IntPtr pBmps = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int*) * bmps.Length);
+                            int** xxx = (int**)((IntPtr)pBmps).ToPointer();
                             for (int i = 0; i < bmps.Length; i++)
                             {
                                 // Each template's pixels are copied into their own unmanaged block
@@ -138,6 +138,8 @@ namespace EVSArithmCaller
                             // the copies read from Scan0.
                             for (int i = 0; i < ds.Length; i++)
                                 bmps[i].UnlockBits(ds[i]);
+                            System.Threading.Thread.MemoryBarrier();
+                            ppuchCharTmplBmp = pBmps;
                         }
                     }
                 }
