@@ -172,18 +172,19 @@ namespace SysaLix.Geometry
             // segment, one axis at a time. Each branch takes the smaller endpoint as the lower
             // bound, so endpoint order does not matter.
             if (!GetIntersection4Lines(LineStart2F1, LineEnd2F1, LineStart2F2, LineEnd2F2, Result2F)) return false;
+            double tolerance = SegmentTolerance(LineStart2F1, LineEnd2F1, LineStart2F2, LineEnd2F2);
             if (LineStart2F1[0] < LineEnd2F1[0])
             {
-                // double.Epsilon is the smallest positive double, so for nonzero coordinates the
-                // margin adds practically nothing. Only points inside the closed box pass.
-                if (Result2F[0] < LineStart2F1[0] - double.Epsilon || Result2F[0] > LineEnd2F1[0] + double.Epsilon)
+                // The margin scales with the coordinates, so rounding in the crossing does not
+                // reject points on the closed box.
+                if (Result2F[0] < LineStart2F1[0] - tolerance || Result2F[0] > LineEnd2F1[0] + tolerance)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Result2F[0] < LineEnd2F1[0] - double.Epsilon || Result2F[0] > LineStart2F1[0] + double.Epsilon)
+                if (Result2F[0] < LineEnd2F1[0] - tolerance || Result2F[0] > LineStart2F1[0] + tolerance)
                 {
                     return false;
                 }
@@ -193,14 +194,14 @@ namespace SysaLix.Geometry
             // still bounded by its y range.
             if (LineStart2F1[1] < LineEnd2F1[1])
             {
-                if (Result2F[1] < LineStart2F1[1] - double.Epsilon || Result2F[1] > LineEnd2F1[1] + double.Epsilon)
+                if (Result2F[1] < LineStart2F1[1] - tolerance || Result2F[1] > LineEnd2F1[1] + tolerance)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Result2F[1] < LineEnd2F1[1] - double.Epsilon || Result2F[1] > LineStart2F1[1] + double.Epsilon)
+                if (Result2F[1] < LineEnd2F1[1] - tolerance || Result2F[1] > LineStart2F1[1] + tolerance)
                 {
                     return false;
                 }
@@ -209,14 +210,14 @@ namespace SysaLix.Geometry
             // The same box test is applied to the second segment.
             if (LineStart2F2[0] < LineEnd2F2[0])
             {
-                if (Result2F[0] < LineStart2F2[0] - double.Epsilon || Result2F[0] > LineEnd2F2[0] + double.Epsilon)
+                if (Result2F[0] < LineStart2F2[0] - tolerance || Result2F[0] > LineEnd2F2[0] + tolerance)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Result2F[0] < LineEnd2F2[0] - double.Epsilon || Result2F[0] > LineStart2F2[0] + double.Epsilon)
+                if (Result2F[0] < LineEnd2F2[0] - tolerance || Result2F[0] > LineStart2F2[0] + tolerance)
                 {
                     return false;
                 }
@@ -224,19 +225,29 @@ namespace SysaLix.Geometry
 
             if (LineStart2F2[1] < LineEnd2F2[1])
             {
-                if (Result2F[1] < LineStart2F2[1] - double.Epsilon || Result2F[1] > LineEnd2F2[1] + double.Epsilon)
+                if (Result2F[1] < LineStart2F2[1] - tolerance || Result2F[1] > LineEnd2F2[1] + tolerance)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Result2F[1] < LineEnd2F2[1] - double.Epsilon || Result2F[1] > LineStart2F2[1] + double.Epsilon)
+                if (Result2F[1] < LineEnd2F2[1] - tolerance || Result2F[1] > LineStart2F2[1] + tolerance)
                 {
                     return false;
                 }
             }
             return true;
+        }
+
+        private static double SegmentTolerance(double[] a, double[] b, double[] c, double[] d)
+        {
+            double scale = 1;
+            foreach (var p in new[] { a, b, c, d })
+            {
+                scale = Math.Max(scale, Math.Max(Math.Abs(p[0]), Math.Abs(p[1])));
+            }
+            return scale * 1e-9;
         }
 
         /// <summary>
@@ -297,16 +308,17 @@ namespace SysaLix.Geometry
             // Only the second pair is bounded as a segment. The first pair is treated as an
             // infinite line.
             if (!GetIntersection4Lines(LineStart2F1, LineEnd2F1, LineStart2F2, LineEnd2F2, Result2F)) return false;
+            double tolerance = SegmentTolerance(LineStart2F1, LineEnd2F1, LineStart2F2, LineEnd2F2);
             if (LineStart2F2[0] < LineEnd2F2[0])
             {
-                if (Result2F[0] < LineStart2F2[0] - double.Epsilon || Result2F[0] > LineEnd2F2[0] + double.Epsilon)
+                if (Result2F[0] < LineStart2F2[0] - tolerance || Result2F[0] > LineEnd2F2[0] + tolerance)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Result2F[0] < LineEnd2F2[0] - double.Epsilon || Result2F[0] > LineStart2F2[0] + double.Epsilon)
+                if (Result2F[0] < LineEnd2F2[0] - tolerance || Result2F[0] > LineStart2F2[0] + tolerance)
                 {
                     return false;
                 }
@@ -314,14 +326,14 @@ namespace SysaLix.Geometry
 
             if (LineStart2F2[1] < LineEnd2F2[1])
             {
-                if (Result2F[1] < LineStart2F2[1] - double.Epsilon || Result2F[1] > LineEnd2F2[1] + double.Epsilon)
+                if (Result2F[1] < LineStart2F2[1] - tolerance || Result2F[1] > LineEnd2F2[1] + tolerance)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Result2F[1] < LineEnd2F2[1] - double.Epsilon || Result2F[1] > LineStart2F2[1] + double.Epsilon)
+                if (Result2F[1] < LineEnd2F2[1] - tolerance || Result2F[1] > LineStart2F2[1] + tolerance)
                 {
                     return false;
                 }
@@ -384,16 +396,17 @@ namespace SysaLix.Geometry
         {
             // The segment test runs first, then the ray test. Both must pass.
             if (!GetIntersection4Lines(LineStart2F1, LineEnd2F1, LineStart2F2, LineEnd2F2, Result2F)) return false;
+            double tolerance = SegmentTolerance(LineStart2F1, LineEnd2F1, LineStart2F2, LineEnd2F2);
             if (LineStart2F2[0] < LineEnd2F2[0])
             {
-                if (Result2F[0] < LineStart2F2[0] - double.Epsilon || Result2F[0] > LineEnd2F2[0] + double.Epsilon)
+                if (Result2F[0] < LineStart2F2[0] - tolerance || Result2F[0] > LineEnd2F2[0] + tolerance)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Result2F[0] < LineEnd2F2[0] - double.Epsilon || Result2F[0] > LineStart2F2[0] + double.Epsilon)
+                if (Result2F[0] < LineEnd2F2[0] - tolerance || Result2F[0] > LineStart2F2[0] + tolerance)
                 {
                     return false;
                 }
@@ -401,14 +414,14 @@ namespace SysaLix.Geometry
 
             if (LineStart2F2[1] < LineEnd2F2[1])
             {
-                if (Result2F[1] < LineStart2F2[1] - double.Epsilon || Result2F[1] > LineEnd2F2[1] + double.Epsilon)
+                if (Result2F[1] < LineStart2F2[1] - tolerance || Result2F[1] > LineEnd2F2[1] + tolerance)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Result2F[1] < LineEnd2F2[1] - double.Epsilon || Result2F[1] > LineStart2F2[1] + double.Epsilon)
+                if (Result2F[1] < LineEnd2F2[1] - tolerance || Result2F[1] > LineStart2F2[1] + tolerance)
                 {
                     return false;
                 }
@@ -420,14 +433,14 @@ namespace SysaLix.Geometry
                 // The ray starts at LineStart2F1 and passes through LineEnd2F1. A crossing behind
                 // the start on either axis is rejected. When the ray is vertical, the else branch
                 // requires x not above the start, which a point on that line meets.
-                if (Result2F[0] < LineStart2F1[0] - double.Epsilon)
+                if (Result2F[0] < LineStart2F1[0] - tolerance)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Result2F[0] > LineStart2F1[0] + double.Epsilon)
+                if (Result2F[0] > LineStart2F1[0] + tolerance)
                 {
                     return false;
                 }
@@ -436,14 +449,14 @@ namespace SysaLix.Geometry
             // The same rule applies on Y, so a horizontal ray is bounded only by its x check.
             if (LineStart2F1[1] < LineEnd2F1[1])
             {
-                if (Result2F[1] < LineStart2F1[1] - double.Epsilon)
+                if (Result2F[1] < LineStart2F1[1] - tolerance)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Result2F[1] > LineStart2F1[1] + double.Epsilon)
+                if (Result2F[1] > LineStart2F1[1] + tolerance)
                 {
                     return false;
                 }

@@ -47,6 +47,9 @@ namespace Tests.SysaLixGeometry
             Assert.True(PointUtility.GetIntersection4Lines(p, q, new PointLF(0, 2), new PointLF(2, 0), out PointLF cross));
             Assert.Equal(1, cross.X, 6);
             Assert.False(PointUtility.GetIntersection4LineSegments(p, new PointLF(1, 1), new PointLF(3, 0), new PointLF(3, 5), out _));
+            // A crossing on a segment at x = 0.1 that rounds to 0.10000000000000002 still lies on it.
+            Assert.True(PointUtility.GetIntersection4LineSegments(new PointLF(0.1, -1), new PointLF(0.1, 1), p, new PointLF(3, 3), out PointLF onBoth));
+            Assert.Equal(0.1, onBoth.X, 6);
             Assert.True(PointUtility.GetIntersection4LineAndLineSegment(p, new PointLF(1, 1), new PointLF(3, 0), new PointLF(3, 5), out PointLF onSegment));
             Assert.Equal(3, onSegment.Y, 6);
             Assert.False(PointUtility.GetIntersection4RayAndLine(new PointLF(1, 1), q, new PointLF(-1, 0), new PointLF(-1, 5), out _));
