@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -171,6 +172,16 @@ namespace Tests.Cameras
             cam.uninit();
             Assert.True(cam.init());
             Assert.Contains("<Exposure>5000</Exposure>", cam.getSetting());
+
+            // Where the decimal separator is a comma, the three gamma values still read and write apart.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                cam.setSetting("<Gamma>0.5,1,1</Gamma>");
+                Assert.Contains("<Gamma>0.5,1,1</Gamma>", cam.getSetting());
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]

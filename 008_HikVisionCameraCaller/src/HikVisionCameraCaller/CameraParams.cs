@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using MvCamCtrl.NET;
 
 namespace HikVisionCameraCaller
@@ -38,9 +39,9 @@ namespace HikVisionCameraCaller
                     // comma-separated values respectively.
                     if (arrGamma.Length == 3)
                     {
-                        m_afGamma[0] = Convert.ToSingle(arrGamma[0]);
-                        m_afGamma[1] = Convert.ToSingle(arrGamma[1]);
-                        m_afGamma[2] = Convert.ToSingle(arrGamma[2]);
+                        m_afGamma[0] = Convert.ToSingle(arrGamma[0], CultureInfo.InvariantCulture);
+                        m_afGamma[1] = Convert.ToSingle(arrGamma[1], CultureInfo.InvariantCulture);
+                        m_afGamma[2] = Convert.ToSingle(arrGamma[2], CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -50,9 +51,9 @@ namespace HikVisionCameraCaller
                     string[] arrWB = str_WB.Split(new char[] { ',' });
                     if (arrWB.Length == 3)
                     {
-                        m_afWhiteBalance[0] = Convert.ToSingle(arrWB[0]);
-                        m_afWhiteBalance[1] = Convert.ToSingle(arrWB[1]);
-                        m_afWhiteBalance[2] = Convert.ToSingle(arrWB[2]);
+                        m_afWhiteBalance[0] = Convert.ToSingle(arrWB[0], CultureInfo.InvariantCulture);
+                        m_afWhiteBalance[1] = Convert.ToSingle(arrWB[1], CultureInfo.InvariantCulture);
+                        m_afWhiteBalance[2] = Convert.ToSingle(arrWB[2], CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -130,8 +131,9 @@ namespace HikVisionCameraCaller
         }
 
         /// <summary>
-        /// Writes every tag, including empty strings, so a reload restores all fields; numbers use
-        /// the current culture's format, the same one formString reads with.
+        /// Writes every tag, including empty strings, so a reload restores all fields; gamma and white
+        /// balance use the invariant culture, other numbers the current culture's format, each read
+        /// back the same way by formString.
         /// </summary>
         public string toString()
         {
@@ -141,8 +143,8 @@ namespace HikVisionCameraCaller
             str += "<PixFmt>" + m_strPixFmt + "</PixFmt>";
             str += "<WBAuto>" + m_strWhiteBalanceAuto + "</WBAuto>";
             str += "<TriggerSource>" + m_strTriggerSource + "</TriggerSource>";
-            str += string.Format("<Gamma>{0},{1},{2}</Gamma>", m_afGamma[0], m_afGamma[1], m_afGamma[2]);
-            str += string.Format("<WB>{0},{1},{2}</WB>", m_afWhiteBalance[0], m_afWhiteBalance[1], m_afWhiteBalance[2]);
+            str += string.Format(CultureInfo.InvariantCulture, "<Gamma>{0},{1},{2}</Gamma>", m_afGamma[0], m_afGamma[1], m_afGamma[2]);
+            str += string.Format(CultureInfo.InvariantCulture, "<WB>{0},{1},{2}</WB>", m_afWhiteBalance[0], m_afWhiteBalance[1], m_afWhiteBalance[2]);
             str += string.Format("<ROI>{0},{1},{2},{3}</ROI>", m_pcROI.X, m_pcROI.Y, m_pcROI.Width, m_pcROI.Height);
             str += string.Format("<Exposure>{0}</Exposure>", m_nExposureUs);
             str += string.Format("<Gain>{0}</Gain>", m_fGain);
