@@ -1070,7 +1070,7 @@ namespace PictureFormatTransformCaller
                 // rather than throwing.
                 if (File.Exists(strFileName + ".info"))
                 {
-                    using (var fsCache = new FileStream(strFileName + ".info", FileMode.Open))
+                    using (var fsCache = new FileStream(strFileName + ".info", FileMode.Open, FileAccess.Read))
                     {
                         byte[] buff = new byte[fsCache.Length];
                         // A single Read call is expected to fill the whole buffer, and its return
@@ -1092,7 +1092,7 @@ namespace PictureFormatTransformCaller
 
                 if (File.Exists(strFileName))
                 {
-                    using (var fsCache = new FileStream(strFileName, FileMode.Open))
+                    using (var fsCache = new FileStream(strFileName, FileMode.Open, FileAccess.Read))
                     {
                         byte[] buff = new byte[fsCache.Length];
                         // The full raw file is read into memory first. Extra trailing bytes beyond
