@@ -1311,6 +1311,12 @@ namespace PictureProcessCaller
 				nHeightDst = 1;
 			}
 			Bitmap GrayDst = new Bitmap(nWidthDst, nHeightDst, PixelFormat.Format8bppIndexed);
+			ColorPalette pPale = GrayDst.Palette;
+			for (int i = 0; i < pPale.Entries.Length; i++)
+			{
+				pPale.Entries[i] = System.Drawing.Color.FromArgb(i, i, i);
+			}
+			GrayDst.Palette = pPale;
 			BitmapData pScanSrc = Gray.LockBits(new Rectangle(0, 0, Gray.Width, Gray.Height), ImageLockMode.ReadWrite, Gray.PixelFormat);
 			BitmapData pScanDst = GrayDst.LockBits(new Rectangle(0, 0, GrayDst.Width, GrayDst.Height), ImageLockMode.ReadWrite, GrayDst.PixelFormat);
 			PictureProcessArithm.DllInterface.scaleSmallDegDll(pScanDst.Scan0, pScanDst.Width, pScanDst.Stride, pScanDst.Height, pScanSrc.Scan0, pScanSrc.Width, pScanSrc.Stride, pScanSrc.Height, Deg);
@@ -1332,6 +1338,12 @@ namespace PictureProcessCaller
 			int nWidthDst = Gray.Width << Deg;
 			int nHeightDst = Gray.Height << Deg;
 			Bitmap GrayDst = new Bitmap(nWidthDst, nHeightDst, PixelFormat.Format8bppIndexed);
+			ColorPalette pPale = GrayDst.Palette;
+			for (int i = 0; i < pPale.Entries.Length; i++)
+			{
+				pPale.Entries[i] = System.Drawing.Color.FromArgb(i, i, i);
+			}
+			GrayDst.Palette = pPale;
 			BitmapData pScanSrc = Gray.LockBits(new Rectangle(0, 0, Gray.Width, Gray.Height), ImageLockMode.ReadWrite, Gray.PixelFormat);
 			BitmapData pScanDst = GrayDst.LockBits(new Rectangle(0, 0, GrayDst.Width, GrayDst.Height), ImageLockMode.ReadWrite, GrayDst.PixelFormat);
 			PictureProcessArithm.DllInterface.scaleLargeDegDll(pScanDst.Scan0, pScanDst.Width, pScanDst.Stride, pScanDst.Height, pScanSrc.Scan0, pScanSrc.Width, pScanSrc.Stride, pScanSrc.Height, Deg);
