@@ -5,6 +5,7 @@ using System.Collections;
 using System.IO.Ports;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace Rectify
@@ -551,7 +552,7 @@ namespace Rectify
 
 				// Output format is "x,y;x,y|x,y;...". ';' separates points and '|' separates rows,
 				// with one decimal each.
-				str += string.Format("{0:F1},{1:F1}", m_acPoints[i].X, m_acPoints[i].Y);
+				str += string.Format(CultureInfo.InvariantCulture, "{0:F1},{1:F1}", m_acPoints[i].X, m_acPoints[i].Y);
 
 				prevPt = m_acPoints[i];
 
@@ -583,7 +584,6 @@ namespace Rectify
 			{
 
 			}
-			edtOutMsg.Text = "纠正信息生成成功.";
 
 			//转移点值，以实现保存正确方向
 			m_pcHead.X = 0;
@@ -596,8 +596,10 @@ namespace Rectify
             IntPtr allocPtr = ptrMtx = Marshal.AllocHGlobal(m_pcBmp.Width * m_pcBmp.Height * 2 * 4);
 			// A grid size of 0 is passed as typed. The value that comes back through ref is
 			// written into the text box.
-			if (DotRectifyArithm.countRectifyMatrix(str, ptrMtx, m_pcBmp.Width, m_pcBmp.Height,ref nGridSize,m_fOffX,m_fOffY))
+			bool bMtxOK = DotRectifyArithm.countRectifyMatrix(str, ptrMtx, m_pcBmp.Width, m_pcBmp.Height,ref nGridSize,m_fOffX,m_fOffY);
+			if (bMtxOK)
 			{
+				edtOutMsg.Text = "纠正信息生成成功.";
 				edtGridSize.Text = nGridSize.ToString();
 
 
@@ -636,10 +638,15 @@ namespace Rectify
                 
 			}
             Marshal.FreeHGlobal(allocPtr);
+            if (!bMtxOK)
+            {
+                edtOutMsg.Text = "纠正矩阵计算失败.";
+                return false;
+            }
             // Layout is "<GridSize>n</GridSize><CenOff>x,y</CenOff>" followed by the point string.
             // btnTest_Click and frmRectiry_Shown parse this layout.
             m_strRectiryString = string.Format("<GridSize>{0}</GridSize>", nGridSize) + 
-				string.Format("<CenOff>{0},{1}</CenOff>",m_fOffX , m_fOffY) +
+				string.Format(CultureInfo.InvariantCulture, "<CenOff>{0},{1}</CenOff>",m_fOffX , m_fOffY) +
 				str;
 
             m_bCreatedOK = true;
@@ -1045,8 +1052,8 @@ namespace Rectify
 				{
 					try
 					{
-						m_fOffX = float.Parse(strCenOffs[0]);
-						m_fOffY = float.Parse(strCenOffs[1]);
+						m_fOffX = float.Parse(strCenOffs[0], CultureInfo.InvariantCulture);
+						m_fOffY = float.Parse(strCenOffs[1], CultureInfo.InvariantCulture);
 					}
 					catch (Exception ex)
 					{
