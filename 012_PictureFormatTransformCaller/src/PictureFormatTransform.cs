@@ -41,7 +41,7 @@ namespace PictureFormatTransformCaller
             /// <summary>
             /// This maps to memcpy in the ntdll library. It is not called by the code shown.
             /// </summary>
-            [DllImport("ntdll.dll", EntryPoint = "memcpy")]
+            [DllImport("ntdll.dll", EntryPoint = "memcpy", CallingConvention = CallingConvention.Cdecl)]
             public static extern IntPtr memcpy(IntPtr dest, IntPtr src, uint _Size);
 
             [DllImport("PictureFormatTransform.dll", EntryPoint = "YUV422Packed_To_DIB", CallingConvention = CallingConvention.Cdecl)]

@@ -725,7 +725,7 @@ namespace EVSArithmCaller
         /// class and classes derived from it. _Size is UInt32, so one call covers at most 4 GB, and
         /// a negative int must not be cast into it. The return value is the _Dst pointer passed in.
         /// </summary>
-        [DllImport("ntdll.dll")]
+        [DllImport("ntdll.dll", CallingConvention = CallingConvention.Cdecl)]
         protected static extern IntPtr memset(IntPtr _Dst, int _Val, UInt32 _Size);
         /// <summary>
         /// memcpy copies _Size bytes from src to dest. The behaviour for overlapping ranges is
@@ -733,7 +733,7 @@ namespace EVSArithmCaller
         /// Both pointers must stay valid and hold at least _Size bytes for the whole call, because
         /// the marshaller does no bounds checking on an IntPtr.
         /// </summary>
-        [DllImport("ntdll.dll")]
+        [DllImport("ntdll.dll", CallingConvention = CallingConvention.Cdecl)]
         protected static extern IntPtr memcpy(IntPtr dest, IntPtr src, UInt32 _Size);
     }
 }
