@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 
@@ -104,10 +105,10 @@ namespace Rectify
                 {
                     try
                     {
-                        rcPhy.X = float.Parse(vs[0]);
-                        rcPhy.Y = float.Parse(vs[1]);
-                        rcPhy.Width = float.Parse(vs[2]);
-                        rcPhy.Height = float.Parse(vs[3]);
+                        rcPhy.X = float.Parse(vs[0], CultureInfo.InvariantCulture);
+                        rcPhy.Y = float.Parse(vs[1], CultureInfo.InvariantCulture);
+                        rcPhy.Width = float.Parse(vs[2], CultureInfo.InvariantCulture);
+                        rcPhy.Height = float.Parse(vs[3], CultureInfo.InvariantCulture);
                     }
                     catch (Exception)
                     {
@@ -183,8 +184,8 @@ namespace Rectify
                             string[] vs = CenOffStr.Split(new char[] { ',' });
                             if (vs.Length == 2)
                             { 
-                                CenOffX = float.Parse(vs[0]);
-                                CenOffY = float.Parse(vs[1]);
+                                CenOffX = float.Parse(vs[0], CultureInfo.InvariantCulture);
+                                CenOffY = float.Parse(vs[1], CultureInfo.InvariantCulture);
                             }
                         }
                         catch (Exception)

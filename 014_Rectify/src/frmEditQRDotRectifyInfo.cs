@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -73,10 +74,10 @@ namespace Rectify
             {
                 try
                 {
-                    rcPhy.X = float.Parse(vs[0]);
-                    rcPhy.Y = float.Parse(vs[1]);
-                    rcPhy.Width = float.Parse(vs[2]);
-                    rcPhy.Height = float.Parse(vs[3]);
+                    rcPhy.X = float.Parse(vs[0], CultureInfo.InvariantCulture);
+                    rcPhy.Y = float.Parse(vs[1], CultureInfo.InvariantCulture);
+                    rcPhy.Width = float.Parse(vs[2], CultureInfo.InvariantCulture);
+                    rcPhy.Height = float.Parse(vs[3], CultureInfo.InvariantCulture);
                 }
                 catch (Exception)
                 {
@@ -159,7 +160,7 @@ namespace Rectify
                 getAndRemoveBody(ref m_CalibrationInfo, "<Resolution>", "</Resolution>");
                 // This inverts analyse: Left, Down, Right-Left, Up-Down. Example: Left 0, Right
                 // 100, Down 10, Up 60 is stored as "0,10,100,50".
-                m_CalibrationInfo = string.Format("<PhyViewRange>{0},{1},{2},{3}</PhyViewRange>",
+                m_CalibrationInfo = string.Format(CultureInfo.InvariantCulture, "<PhyViewRange>{0},{1},{2},{3}</PhyViewRange>",
                     fvLeft, fvDown, fvRight - fvLeft, fvUp - fvDown) + string.Format("<Resolution>{0}</Resolution>", fvRes) + m_CalibrationInfo;
             }
             catch (Exception ex)
