@@ -108,14 +108,14 @@ namespace EVSArithmCaller
                             // Array of per-template pixel pointers, one pointer-sized slot per
                             // template.
                             IntPtr pBmps = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int*) * bmps.Length);
-                            int** xxx = (int**)((IntPtr)pBmps).ToPointer();
+                            int** ppnTmplBmps = (int**)pBmps.ToPointer();
                             for (int i = 0; i < bmps.Length; i++)
                             {
                                 // Each template's pixels are copied into their own unmanaged block
                                 // of Stride times Height bytes, so the bitmaps can be unlocked
                                 // afterwards.
-                                xxx[i] = (int*)(Marshal.AllocHGlobal(ds[i].Stride * bmps[i].Height)).ToPointer();
-                                OCR.memcpy((IntPtr)xxx[i], ds[i].Scan0, (uint)(ds[i].Stride * bmps[i].Height));
+                                ppnTmplBmps[i] = (int*)(Marshal.AllocHGlobal(ds[i].Stride * bmps[i].Height)).ToPointer();
+                                OCR.memcpy((IntPtr)ppnTmplBmps[i], ds[i].Scan0, (uint)(ds[i].Stride * bmps[i].Height));
                             }
 
                             pnCharTmplWidth = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int) * bmps.Length);
@@ -123,16 +123,16 @@ namespace EVSArithmCaller
                             pnCharTmplHeight = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int) * bmps.Length);
                             // One byte per template holds the character that template stands for.
                             pchTmplChars = System.Runtime.InteropServices.Marshal.AllocHGlobal(bmps.Length);
-                            int* bbb = (int*)pnCharTmplWidth.ToPointer();
-                            int* ccc = (int*)pnCharTmplStride.ToPointer();
-                            int* ddd = (int*)pnCharTmplHeight.ToPointer();
-                            byte* eee = (byte*)pchTmplChars.ToPointer();
+                            int* pnWidths = (int*)pnCharTmplWidth.ToPointer();
+                            int* pnStrides = (int*)pnCharTmplStride.ToPointer();
+                            int* pnHeights = (int*)pnCharTmplHeight.ToPointer();
+                            byte* pchChars = (byte*)pchTmplChars.ToPointer();
                             for (int i = 0; i < bmps.Length; i++)
                             {
-                                bbb[i] = ds[i].Width;
-                                ccc[i] = ds[i].Stride;
-                                ddd[i] = ds[i].Height;
-                                eee[i] = chars[i];
+                                pnWidths[i] = ds[i].Width;
+                                pnStrides[i] = ds[i].Stride;
+                                pnHeights[i] = ds[i].Height;
+                                pchChars[i] = chars[i];
                             }
                             // The locks are released only after every copy has finished, because
                             // the copies read from Scan0.
@@ -156,10 +156,10 @@ namespace EVSArithmCaller
                     // Nothing was allocated if ensureValid never ran, so there is nothing to free.
                     if (ppuchCharTmplBmp != IntPtr.Zero)
                     {
-                        int** xxx = (int**)ppuchCharTmplBmp.ToPointer();
+                        int** ppnTmplBmps = (int**)ppuchCharTmplBmp.ToPointer();
                         for (int i = 0; i < bmps.Length; i++)
                         {
-                            Marshal.FreeHGlobal((IntPtr)xxx[i]);
+                            Marshal.FreeHGlobal((IntPtr)ppnTmplBmps[i]);
                         }
                         Marshal.FreeHGlobal(ppuchCharTmplBmp);
                         Marshal.FreeHGlobal(pnCharTmplWidth);

@@ -102,9 +102,9 @@ public partial class FormDarkenRatio : FormBase
             var column = new OLVColumn("位置/光源", "项目");
             column.AspectGetter = rowObject =>
             {
-                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextItem t) return t.PositionName ?? "";
-                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextLightItem tt) return tt.LightData.Name ?? "";
-                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextChannelItem ttt) return $"{ttt.Channel}";
+                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextItem item) return item.PositionName ?? "";
+                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextLightItem lightItem) return lightItem.LightData.Name ?? "";
+                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextChannelItem channelItem) return $"{channelItem.Channel}";
                 return "";
             };
             column.Width = 85;
@@ -115,7 +115,7 @@ public partial class FormDarkenRatio : FormBase
             column.TextAlign = HorizontalAlignment.Right;
             column.AspectGetter = rowObject =>
             {
-                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextChannelItem t) return $"{t.PixelValue:f1}";
+                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextChannelItem channelItem) return $"{channelItem.PixelValue:f1}";
                 return "";
             };
             column.Width = 60;
@@ -125,8 +125,8 @@ public partial class FormDarkenRatio : FormBase
             var column = new OLVColumn("状态", "状态");
             column.AspectGetter = rowObject =>
             {
-                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextItem t) return t.StatusText ?? "";
-                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextChannelItem tt) return tt.StatusText ?? "";
+                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextItem item) return item.StatusText ?? "";
+                if (rowObject is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextChannelItem channelItem) return channelItem.StatusText ?? "";
                 return "";
             };
 
@@ -146,8 +146,8 @@ public partial class FormDarkenRatio : FormBase
         };
         treeListView1.ChildrenGetter = model =>
         {
-            if (model is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextItem t) return t.LightItems;
-            if (model is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextLightItem tt) return tt.Channels;
+            if (model is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextItem item) return item.LightItems;
+            if (model is KeyboardBacklight.Modules.DarkenCalibration.Contexts.DarkenContextLightItem lightItem) return lightItem.Channels;
             // CanExpandGetter only reports position and light items as expandable, so this
             // exception only happens if the two getters fall out of step.
             throw new InvalidOperationException("ChildrenGetter Not Matched");
