@@ -83,17 +83,17 @@ namespace KeyboardBacklight.Material
             {
                 if (item == null) continue;
                 var filePathR = projectStorage.GetFilePath(this, $"{item.Index}_R.raw");
-                var pitR = item.ImagePack?.R;
-                if (pitR != null) FileHelper.SaveLORVILORRawFile(pitR, filePathR, false);
+                var imageR = item.ImagePack?.R;
+                if (imageR != null) FileHelper.SaveLORVILORRawFile(imageR, filePathR, false);
                 var filePathG = projectStorage.GetFilePath(this, $"{item.Index}_G.raw");
-                var pitG = item.ImagePack?.G;
-                if (pitG != null) FileHelper.SaveLORVILORRawFile(pitG, filePathG, false);
+                var imageG = item.ImagePack?.G;
+                if (imageG != null) FileHelper.SaveLORVILORRawFile(imageG, filePathG, false);
                 var filePathB = projectStorage.GetFilePath(this, $"{item.Index}_B.raw");
-                var pitB = item.ImagePack?.B;
-                if (pitB != null) FileHelper.SaveLORVILORRawFile(pitB, filePathB, false);
+                var imageB = item.ImagePack?.B;
+                if (imageB != null) FileHelper.SaveLORVILORRawFile(imageB, filePathB, false);
                 var filePathY = projectStorage.GetFilePath(this, $"{item.Index}_Y.raw");
-                var pitY = item.ImagePack?.Y;
-                if (pitY != null) FileHelper.SaveLORVILORRawFile(pitY, filePathY, false);
+                var imageY = item.ImagePack?.Y;
+                if (imageY != null) FileHelper.SaveLORVILORRawFile(imageY, filePathY, false);
             }
             // The image files are written before the base class saves the rest of the project.
             return base.Save(projectStorage);
