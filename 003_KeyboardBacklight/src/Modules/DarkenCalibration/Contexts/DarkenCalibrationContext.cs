@@ -52,8 +52,7 @@ namespace KeyboardBacklight.Modules.DarkenCalibration.Contexts
             var centerLocation = new PointF(size.Width / 2f, size.Height / 2f);
             // The centre region has the same size as the cell regions and may overlap the middle
             // cells.
-            var item = new DarkenContextItem(context, index++, centerLocation, blockRealWidth, blockRealHeight, true);
-            context._items.Add(item);
+            context._items.Add(new DarkenContextItem(context, index++, centerLocation, blockRealWidth, blockRealHeight, true));
 
             for (int i = 0; i < config.Rows; i++)
             {
@@ -61,8 +60,7 @@ namespace KeyboardBacklight.Modules.DarkenCalibration.Contexts
                 {
                     // Cell centre: for row 0, column 1 this is (375, 100) in the example above.
                     var location = new PointF(blockWidth * j + blockWidth / 2f, blockHeight * i + blockHeight / 2f);
-                    var contextItem = new DarkenContextItem(context, index++, location, blockRealWidth, blockRealHeight, false);
-                    context._items.Add(contextItem);
+                    context._items.Add(new DarkenContextItem(context, index++, location, blockRealWidth, blockRealHeight, false));
                 }
             }
 

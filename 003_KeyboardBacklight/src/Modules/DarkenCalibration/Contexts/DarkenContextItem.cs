@@ -73,8 +73,7 @@ namespace KeyboardBacklight.Modules.DarkenCalibration.Contexts
             LightItems = new DarkenContextLightItem[lightCount];
             for (int i = 0; i < lightCount; i++)
             {
-                var singleLightData = context.CalibrationData.LightData[i];
-                LightItems[i] = new DarkenContextLightItem(this, singleLightData);
+                LightItems[i] = new DarkenContextLightItem(this, context.CalibrationData.LightData[i]);
             }
 
             // The hit rectangle is computed once from the constructor values; later changes to

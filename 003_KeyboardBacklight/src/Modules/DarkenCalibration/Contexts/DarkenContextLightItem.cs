@@ -27,7 +27,7 @@ namespace KeyboardBacklight.Modules.DarkenCalibration.Contexts
                 Channels[i] = new DarkenContextChannelItem(this, (Channel)i);
             }
 
-            Channels[3] = new DarkenContextChannelItem(this, Channel.Y);
+            Channels[(int)Channel.Y] = new DarkenContextChannelItem(this, Channel.Y);
         }
 
         /// <summary>

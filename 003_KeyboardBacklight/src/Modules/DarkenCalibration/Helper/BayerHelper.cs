@@ -22,7 +22,7 @@ namespace KeyboardBacklight.Modules.DarkenCalibration.Helper
         /// </summary>
         public static bool ExtractBayer(this IBitmapData bayer, int bayerType, out BitmapData r, out BitmapData g, out BitmapData b, out BitmapData y)
         {
-            if (bayer.PixelFormat != (PixelFormatInfo)KnownFormat.Gray16)
+            if (bayer.PixelFormat != KnownFormat.Gray16)
             {
                 r = g = b = y = null;
                 return false;
@@ -42,7 +42,7 @@ namespace KeyboardBacklight.Modules.DarkenCalibration.Helper
 
         public static bool ExtractBayerBitmap(this IBitmapData bayer, int bayerType, out System.Drawing.Bitmap r, out System.Drawing.Bitmap g, out System.Drawing.Bitmap b, out System.Drawing.Bitmap y)
         {
-            if (bayer.PixelFormat != (PixelFormatInfo)KnownFormat.Gray16)
+            if (bayer.PixelFormat != KnownFormat.Gray16)
             {
                 r = g = b = y = null;
                 return false;

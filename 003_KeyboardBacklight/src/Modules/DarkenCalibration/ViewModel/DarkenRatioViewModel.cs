@@ -151,7 +151,7 @@ namespace KeyboardBacklight.Modules.DarkenCalibration.ViewModel
                 var center = Context.Items[0];
                 foreach (var item in Context.Items)
                 {
-                    item.StatusText = $"{item.LightItems.Average(l => l.Channels[3].PixelValue / center.LightItems[l.LightIndex].Channels[3].PixelValue):P1}";
+                    item.StatusText = $"{item.LightItems.Average(l => l.Channels[(int)Channel.Y].PixelValue / center.LightItems[l.LightIndex].Channels[(int)Channel.Y].PixelValue):P1}";
                 }
 
                 DataUpdated?.Invoke(this, EventArgs.Empty);
