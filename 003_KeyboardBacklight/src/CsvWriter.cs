@@ -23,8 +23,8 @@ namespace KeyboardBacklight
 
         public ActionResult WriteLv(DesignerContext context, string filePath, DateTime time, string sn, string machineNo)
         {
-            var glows1 = context.GlowItems.Where(d => d.GlowItem.GlowType == GlowType.Char).ToArray();
-            var glows2 = context.GlowItems.Where(d => d.GlowItem.GlowType == GlowType.Indicator).ToArray();
+            var charGlows = context.GlowItems.Where(d => d.GlowItem.GlowType == GlowType.Char).ToArray();
+            var indicatorGlows = context.GlowItems.Where(d => d.GlowItem.GlowType == GlowType.Indicator).ToArray();
             var sb = new StringBuilder();
             // The header is built only when the file does not exist yet, so a change to the column
             // set is not reflected in an existing daily file and its rows will no longer line up
@@ -34,7 +34,7 @@ namespace KeyboardBacklight
                 sb.Append("Time,SerialNumber,Light,Result,AvgLv,MinLv,MaxLv,Uniformity,MinLvKey,MaxLvKey,MinLc,MaxLc,MinLcKey,MaxLcKey");
                 sb.Append(",Region,RegionResult,RegionAvgLv,RegionMinLv,RegionMaxLv,RegionUniformity,RegionMinLvKey,RegionMaxLvKey,RegionMinLc,RegionMaxLc,RegionMinLcKey,RegionMaxLcKey");
 
-                foreach (var name in glows1.Select(d => d.GlowItem.Name))
+                foreach (var name in charGlows.Select(d => d.GlowItem.Name))
                 {
                     sb.Append("," + Escape(name));
                     if (_app.AppConfig.EnableCIExy)
@@ -52,15 +52,15 @@ namespace KeyboardBacklight
                 sb.Append(",Max-MinTransmittance");
                 sb.Append(",AvgTransmittance");
 
-                foreach (var name in glows1.Select(d => d.GlowItem.Name))
+                foreach (var name in charGlows.Select(d => d.GlowItem.Name))
                 {
                     sb.Append("," + Escape(name) + "_Match");
                 }
-                foreach (var name in glows2.Select(d => d.GlowItem.Name))
+                foreach (var name in indicatorGlows.Select(d => d.GlowItem.Name))
                 {
                     sb.Append("," + Escape(name) + "_Match");
                 }
-                foreach (var name in glows2.Select(d => d.GlowItem.Name))
+                foreach (var name in indicatorGlows.Select(d => d.GlowItem.Name))
                 {
                     sb.Append("," + Escape(name) + "_Result");
                 }
@@ -120,7 +120,7 @@ namespace KeyboardBacklight
                         // Key values are written for every Char key in header order; keys outside
                         // the current region still emit their empty cells so the column count
                         // matches the header.
-                        foreach (var lvRes in glows1.Select(d => d.GlowSettings[j].Result))
+                        foreach (var lvRes in charGlows.Select(d => d.GlowSettings[j].Result))
                         {
                             if (!lvRes.GlowItemContext.RegionItems.Contains(region))
                             {
@@ -168,15 +168,15 @@ namespace KeyboardBacklight
 
                         // Match-rate columns follow the same order as the header: Char keys first,
                         // then Indicator keys, then the pass/fail result of each Indicator key.
-                        foreach (var item in glows1.Select(d => d.GlowSettings[j].Result))
+                        foreach (var item in charGlows.Select(d => d.GlowSettings[j].Result))
                         {
                             sb.Append($",{item.MatchRate:F4}");
                         }
-                        foreach (var item in glows2.Select(d => d.GlowSettings[j].Result))
+                        foreach (var item in indicatorGlows.Select(d => d.GlowSettings[j].Result))
                         {
                             sb.Append($",{item.MatchRate:F4}");
                         }
-                        foreach (var item in glows2.Select(d => d.GlowSettings[j].Result))
+                        foreach (var item in indicatorGlows.Select(d => d.GlowSettings[j].Result))
                         {
                             sb.Append("," + (item.IsMatchRatePassed ? "OK" : "NG"));
                         }

@@ -225,9 +225,9 @@ namespace KeyboardBacklight
 
                     break;
                 case "用户登录":
-                    using (var formDepConfig = new FormUserLogin(UserContext) { StartPosition = FormStartPosition.CenterParent })
+                    using (var formUserLogin = new FormUserLogin(UserContext) { StartPosition = FormStartPosition.CenterParent })
                     {
-                        formDepConfig.ShowDialog();
+                        formUserLogin.ShowDialog();
                     }
 
                     break;

@@ -106,29 +106,29 @@ namespace KeyboardBacklight
                 return new ActionResult<KeyboardBacklightTrayItem>(camService.Code, camService.Message) { Data = item };
             }
 
-            var spetrumService = _app.GetSpectrumService(false);
-            if (!spetrumService.Success)
+            var spectrumService = _app.GetSpectrumService(false);
+            if (!spectrumService.Success)
             {
-                return new ActionResult<KeyboardBacklightTrayItem>(spetrumService.Code, spetrumService.Message) { Data = item };
+                return new ActionResult<KeyboardBacklightTrayItem>(spectrumService.Code, spectrumService.Message) { Data = item };
             }
 
             var fetcher = camService.Data;
-            var spectrum = spetrumService.Data;
+            var spectrum = spectrumService.Data;
 
-            var keyboL = _app.GetKeyboardLight(_context.KeyboardLightCtrl);
-            if (!string.IsNullOrWhiteSpace(_context.KeyboardLightCtrl) && keyboL == null)
+            var keyboardLight = _app.GetKeyboardLight(_context.KeyboardLightCtrl);
+            if (!string.IsNullOrWhiteSpace(_context.KeyboardLightCtrl) && keyboardLight == null)
             {
                 return new ActionResult<KeyboardBacklightTrayItem>(-1, "无法获取背光控制组件");
             }
 
-            if (keyboL != null)
+            if (keyboardLight != null)
             {
-                var keyboLredy = keyboL.BeforeStartInspection(trayIndex);
-                if (!keyboLredy.Success)
+                var prepareResult = keyboardLight.BeforeStartInspection(trayIndex);
+                if (!prepareResult.Success)
                 {
                     return new ActionResult<KeyboardBacklightTrayItem>(
-                        keyboLredy.Code,
-                        keyboLredy.Message ?? "未知异常")
+                        prepareResult.Code,
+                        prepareResult.Message ?? "未知异常")
                     { Data = item };
                 }
             }
@@ -144,13 +144,13 @@ namespace KeyboardBacklight
 
                 if (det.Enabled)
                 {
-                    if (keyboL != null)
+                    if (keyboardLight != null)
                     {
                      
 
                         _app.Host.OutputMessage("SetLight");
                         //切换到产品通道
-                        var r1 = keyboL.SetLight(trayIndex, det.Item.Light, KeyboardLightEnv.Inspection,item.SerialNumber);
+                        var r1 = keyboardLight.SetLight(trayIndex, det.Item.Light, KeyboardLightEnv.Inspection,item.SerialNumber);
                         if (!r1.Success)
                         {
                             return new ActionResult<KeyboardBacklightTrayItem>(
@@ -160,10 +160,10 @@ namespace KeyboardBacklight
                     }
 
 
-                    var liteCount = (keyboL?.AutoTuneTimes ?? 0) + 1;
+                    var attemptCount = (keyboardLight?.AutoTuneTimes ?? 0) + 1;
                     try
                     {
-                        for (int x = 0; x < liteCount; x++)
+                        for (int x = 0; x < attemptCount; x++)
                         {
                             _app.Host.OutputMessage($"拍摄图像");
                             var r0 = fetcher.FetchImage(det.Exposure, det.Item.SpectrumWaveData);
@@ -191,9 +191,9 @@ namespace KeyboardBacklight
                                 item.LayerItems[index].WaveData = det.Item.SpectrumWaveData;
                             }
 
-                            if (keyboL != null && det.Item.EnableCurrentReader)
+                            if (keyboardLight != null && det.Item.EnableCurrentReader)
                             {
-                                var curr = keyboL.GetCurrent(trayIndex);
+                                var curr = keyboardLight.GetCurrent(trayIndex);
                                 if (curr >= 0)
                                 {
                                     _app.Host.OutputMessage($"读取电流值：{curr:F0} mA", SysaLix.Cocoa.SDK.MessageLevel.Info);
@@ -218,10 +218,10 @@ namespace KeyboardBacklight
                             }
                             else
                             {
-                                if (keyboL != null)
+                                if (keyboardLight != null)
                                 {
                                     _app.Host.OutputMessage($"检测结果->Layer_{index}->{item.LayerItems[index].Result}", MessageLevel.Info);
-                                    var r2 = keyboL.ReportResult(item.LayerItems[index].Result, item);
+                                    var r2 = keyboardLight.ReportResult(item.LayerItems[index].Result, item);
                                     if (r2.Code == 204)
                                     { //中止绘点命令
                                         break;
@@ -238,7 +238,7 @@ namespace KeyboardBacklight
                                 }
                                 else
                                 {
-                                    if (x + 1 == liteCount)
+                                    if (x + 1 == attemptCount)
                                     {
                                         break;
                                     }
@@ -253,25 +253,25 @@ namespace KeyboardBacklight
                     }
                     finally
                     {
-                        if (keyboL != null)
+                        if (keyboardLight != null)
                         {
-                            keyboL.Stop(item.TrayIndex);
+                            keyboardLight.Stop(item.TrayIndex);
                         }
                     }
                 }
             }
 
-            var rr = item.LayerItems.Where(d => d.Enabled).Select(d => d.Result).ToArray();
+            var layerResults = item.LayerItems.Where(d => d.Enabled).Select(d => d.Result).ToArray();
 
-            if (rr.Any(d => d == ResultType.Error))
+            if (layerResults.Any(d => d == ResultType.Error))
             {
                 item.ResultType = ResultType.Error;
             }
-            else if (rr.Any(d => d == ResultType.NG_Material))
+            else if (layerResults.Any(d => d == ResultType.NG_Material))
             {
                 item.ResultType = ResultType.NG_Material;
             }
-            else if (rr.All(d => d == ResultType.OK))
+            else if (layerResults.All(d => d == ResultType.OK))
             {
                 item.ResultType = ResultType.OK;
             }
@@ -301,16 +301,16 @@ namespace KeyboardBacklight
             if (localMode)
             {
 
-                foreach (var item1 in _context.DetectItems)
+                foreach (var detectItem in _context.DetectItems)
                 {
-                    var col = item1.Index;
-                    item.LayerItems[col].Enabled = item1.Enabled;
+                    var layerIndex = detectItem.Index;
+                    item.LayerItems[layerIndex].Enabled = detectItem.Enabled;
 
-                    if (item1.Enabled)
+                    if (detectItem.Enabled)
                     {
-                        item.LayerItems[col].Exposure = _context.DetectItems[col].Exposure;
+                        item.LayerItems[layerIndex].Exposure = _context.DetectItems[layerIndex].Exposure;
 
-                        item.LayerItems[col].WaveData = _context.DetectItems[col].Item.SpectrumWaveData;
+                        item.LayerItems[layerIndex].WaveData = _context.DetectItems[layerIndex].Item.SpectrumWaveData;
                     }
                 }
 
@@ -325,26 +325,26 @@ namespace KeyboardBacklight
                     }
                 }
 
-                foreach (var item1 in _context.DetectItems.Where(d => d.Enabled))
+                foreach (var detectItem in _context.DetectItems.Where(d => d.Enabled))
                 {
-                    var r1 = _context.StartInspection(_service, item, item1.Index);
+                    var r1 = _context.StartInspection(_service, item, detectItem.Index);
                     if (!r1.Success)
                     {
-                        item.LayerItems[item1.Index].Result = ResultType.Error;
+                        item.LayerItems[detectItem.Index].Result = ResultType.Error;
                     }
                 }
 
-                var rr = item.LayerItems.Where(d => d.Enabled).Select(d => d.Result).ToArray();
+                var localLayerResults = item.LayerItems.Where(d => d.Enabled).Select(d => d.Result).ToArray();
 
-                if (rr.Any(d => d == ResultType.Error))
+                if (localLayerResults.Any(d => d == ResultType.Error))
                 {
                     item.ResultType = ResultType.Error;
                 }
-                else if (rr.Any(d => d == ResultType.NG_Material))
+                else if (localLayerResults.Any(d => d == ResultType.NG_Material))
                 {
                     item.ResultType = ResultType.NG_Material;
                 }
-                else if (rr.All(d => d == ResultType.OK))
+                else if (localLayerResults.All(d => d == ResultType.OK))
                 {
                     item.ResultType = ResultType.OK;
                 }
@@ -362,17 +362,17 @@ namespace KeyboardBacklight
                 return new ActionResult<KeyboardBacklightTrayItem>(camService.Code, camService.Message) { Data = item };
             }
 
-            var spetrumService = _app.GetSpectrumService(false);
-            if (!spetrumService.Success)
+            var spectrumService = _app.GetSpectrumService(false);
+            if (!spectrumService.Success)
             {
-                return new ActionResult<KeyboardBacklightTrayItem>(spetrumService.Code, spetrumService.Message) { Data = item };
+                return new ActionResult<KeyboardBacklightTrayItem>(spectrumService.Code, spectrumService.Message) { Data = item };
             }
 
             var fetcher = camService.Data;
-            var spectrum = spetrumService.Data;
+            var spectrum = spectrumService.Data;
 
-            var keyboL = _app.GetKeyboardLight(_context.KeyboardLightCtrl);
-            if (!string.IsNullOrWhiteSpace(_context.KeyboardLightCtrl) && keyboL == null)
+            var keyboardLight = _app.GetKeyboardLight(_context.KeyboardLightCtrl);
+            if (!string.IsNullOrWhiteSpace(_context.KeyboardLightCtrl) && keyboardLight == null)
             {
                 return new ActionResult<KeyboardBacklightTrayItem>(-1, "无法获取背光控制组件");
             }
@@ -388,10 +388,10 @@ namespace KeyboardBacklight
 
                 if (det.Enabled)
                 {
-                    if (keyboL != null)
+                    if (keyboardLight != null)
                     {
                         //切换到产品通道
-                        var r1 = keyboL.SetLight(trayIndex, det.Item.Light, KeyboardLightEnv.Inspection, item.SerialNumber);
+                        var r1 = keyboardLight.SetLight(trayIndex, det.Item.Light, KeyboardLightEnv.Inspection, item.SerialNumber);
                         if (!r1.Success)
                         {
                             return new ActionResult<KeyboardBacklightTrayItem>(
@@ -425,9 +425,9 @@ namespace KeyboardBacklight
                         item.LayerItems[index].WaveData = det.Item.SpectrumWaveData;
                     }
 
-                    if (keyboL != null && det.Item.EnableCurrentReader)
+                    if (keyboardLight != null && det.Item.EnableCurrentReader)
                     {
-                        var curr = keyboL.GetCurrent(trayIndex);
+                        var curr = keyboardLight.GetCurrent(trayIndex);
                         if (curr >= 0)
                         {
                             _app.Host.OutputMessage($"读取电流值：{curr:F0} mA", SysaLix.Cocoa.SDK.MessageLevel.Info);
@@ -450,17 +450,17 @@ namespace KeyboardBacklight
                 }
             }
 
-            var ff = item.LayerItems.Where(d => d.Enabled).Select(d => d.Result).ToArray();
+            var layerResults = item.LayerItems.Where(d => d.Enabled).Select(d => d.Result).ToArray();
 
-            if (ff.Any(d => d == ResultType.Error))
+            if (layerResults.Any(d => d == ResultType.Error))
             {
                 item.ResultType = ResultType.Error;
             }
-            else if (ff.Any(d => d == ResultType.NG_Material))
+            else if (layerResults.Any(d => d == ResultType.NG_Material))
             {
                 item.ResultType = ResultType.NG_Material;
             }
-            else if (ff.All(d => d == ResultType.OK))
+            else if (layerResults.All(d => d == ResultType.OK))
             {
                 item.ResultType = ResultType.OK;
             }

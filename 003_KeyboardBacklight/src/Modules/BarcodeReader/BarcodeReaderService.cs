@@ -89,17 +89,17 @@ namespace KeyboardBacklight.Modules.BarcodeReader
                                 matchedCount = 0;
                                 // Length of the line without the terminator; an empty line rewinds
                                 // and reports an empty string.
-                                var position = (int)(_memoryStream.Position - newLine.Length);
-                                if (position < 1)
+                                var lineLength = (int)(_memoryStream.Position - newLine.Length);
+                                if (lineLength < 1)
                                 {
                                     _memoryStream.Seek(0, SeekOrigin.Begin);
                                     OnLineReceived(string.Empty);
                                     continue;
                                 }
 
-                                var dataArray = new byte[position];
+                                var dataArray = new byte[lineLength];
                                 _memoryStream.Seek(0, SeekOrigin.Begin);
-                                _memoryStream.Read(dataArray, 0, position);
+                                _memoryStream.Read(dataArray, 0, lineLength);
                                 // Rewinds so the next line overwrites the buffer; old bytes beyond
                                 // the position stay but are never read.
                                 _memoryStream.Seek(0, SeekOrigin.Begin);

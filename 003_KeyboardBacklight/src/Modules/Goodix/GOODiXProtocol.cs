@@ -187,9 +187,9 @@ namespace KeyboardBacklight.Modules.Goodix
                                     // Every waiting handle is offered the same notification, so it
                                     // is removed once per handle that accepts it; removing an
                                     // already removed item is harmless.
-                                    foreach (var tuple in _waitNotifyHandles)
+                                    foreach (var handle in _waitNotifyHandles)
                                     {
-                                        if (tuple.Set(notifyResponse))
+                                        if (handle.Set(notifyResponse))
                                         {
                                             _notifyQueue.Remove(notifyResponse);
                                         }

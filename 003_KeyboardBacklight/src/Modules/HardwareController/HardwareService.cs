@@ -86,16 +86,16 @@ namespace KeyboardBacklight.Modules.HardwareController
 
                 // The heartbeat alternates 0 and 1 only after a successful write, so the PLC sees
                 // no change while writes fail.
-                var heartbe = Task.Run(() =>
+                var heartbeatTask = Task.Run(() =>
                 {
                     var heartBitValue = (ushort)0;
                     while (!cancellationToken.IsCancellationRequested)
                     {
                         Thread.Sleep(Config.HeartbeatInterval);
-                        var beatReult = mxClient.WriteUint16(Config.HeartbeatAddress, heartBitValue);
+                        var beatResult = mxClient.WriteUint16(Config.HeartbeatAddress, heartBitValue);
                         // A result of 0 means success, and connection state follows only the
                         // latest write.
-                        if (beatReult == 0)
+                        if (beatResult == 0)
                         {
                             SetConnected(context, true);
                             heartBitValue = (ushort)((heartBitValue + 1) % 2);
@@ -228,7 +228,7 @@ namespace KeyboardBacklight.Modules.HardwareController
 
                 // DoWork blocks here until all three loops see cancellation; an exception in any
                 // task surfaces as an AggregateException.
-                Task.WaitAll(event2, event1, heartbe);
+                Task.WaitAll(event2, event1, heartbeatTask);
                 return ActionResult.OK;
             }
             finally

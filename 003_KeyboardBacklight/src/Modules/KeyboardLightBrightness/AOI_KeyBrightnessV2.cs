@@ -67,14 +67,14 @@ namespace KeyboardBacklight.Modules.KeyboardLightBrightness
                 CountBrightness(data.Scan0, data.Width, data.Stride, data.Height, thresh, bresultPtr, bresultBufferSize);
                 // The result is read as an ANSI string up to the first zero byte, with records
                 // separated by ';' and fields by ','.
-                var rstxml = Marshal.PtrToStringAnsi(bresultPtr);
+                var resultText = Marshal.PtrToStringAnsi(bresultPtr);
 
                 try
                 {
                     // Only records holding a comma are kept, which drops the empty piece after a
                     // trailing ';'; each record needs four fields, or indexing throws and the
                     // parse error result is returned.
-                    var ret = rstxml.Split(';').Where(d => d.Contains(","))
+                    var ret = resultText.Split(';').Where(d => d.Contains(","))
                         .Select(d =>
                         {
                             var arr = d.Split(',');
@@ -140,13 +140,13 @@ namespace KeyboardBacklight.Modules.KeyboardLightBrightness
             var rctIn = Marshal.AllocHGlobal(rectangleArray.Length * 4 * 4);
             // Each rectangle is packed as four ints (X, Y, Width, Height), 16 bytes per entry,
             // with fractional parts truncated toward zero.
-            int* rquatIn = (int*)rctIn.ToPointer();
+            int* rectInts = (int*)rctIn.ToPointer();
             for (int i = 0; i < rectangleArray.Length; i++)
             {
-                rquatIn[i * 4] = (int)rectangleArray[i].X;
-                rquatIn[i * 4 + 1] = (int)rectangleArray[i].Y;
-                rquatIn[i * 4 + 2] = (int)rectangleArray[i].Width;
-                rquatIn[i * 4 + 3] = (int)rectangleArray[i].Height;
+                rectInts[i * 4] = (int)rectangleArray[i].X;
+                rectInts[i * 4 + 1] = (int)rectangleArray[i].Y;
+                rectInts[i * 4 + 2] = (int)rectangleArray[i].Width;
+                rectInts[i * 4 + 3] = (int)rectangleArray[i].Height;
             }
 
             //2.加载模板活动区
@@ -201,9 +201,9 @@ namespace KeyboardBacklight.Modules.KeyboardLightBrightness
 
             // Slot 0 is the main 16-bit image and the extra images follow in order; every one is
             // passed with grayData16.Stride, so all must share that stride.
-            var allGays = new IntPtr[1 + gray16Ext.Length];
-            allGays[0] = grayData16.Scan0;
-            Array.ConvertAll(gray16Ext, d => d.Scan0).CopyTo(allGays, 1);
+            var allGrays = new IntPtr[1 + gray16Ext.Length];
+            allGrays[0] = grayData16.Scan0;
+            Array.ConvertAll(gray16Ext, d => d.Scan0).CopyTo(allGrays, 1);
 
             // The native call gets the ROI centres, not their top-left corners, together with each
             // ROI's size.
@@ -217,7 +217,7 @@ namespace KeyboardBacklight.Modules.KeyboardLightBrightness
             using (var bmpTmpL = rl.ToBitmap())
             using (var bmpTmpR = rr.ToBitmap())
             {
-                RepositionExt16(allGays, allGays.Length, grayData16.Stride,
+                RepositionExt16(allGrays, allGrays.Length, grayData16.Stride,
                                        grayData8.Scan0, grayData8.Width, grayData8.Stride, grayData8.Height,
                                        rl.Scan0, rl.Width, rl.Stride, rl.Height,
                                        rr.Scan0, rr.Width, rr.Stride, rr.Height,
@@ -249,22 +249,22 @@ namespace KeyboardBacklight.Modules.KeyboardLightBrightness
             try
             {
 
-                int* rquatIn = (int*)rctIn.ToPointer();
+                int* rectInts = (int*)rctIn.ToPointer();
                 for (int i = 0; i < rectArray.Length; i++)
                 {
-                    rquatIn[i * 4] = (int)rectArray[i].X;
-                    rquatIn[i * 4 + 1] = (int)rectArray[i].Y;
-                    rquatIn[i * 4 + 2] = (int)rectArray[i].Width;
-                    rquatIn[i * 4 + 3] = (int)rectArray[i].Height;
+                    rectInts[i * 4] = (int)rectArray[i].X;
+                    rectInts[i * 4 + 1] = (int)rectArray[i].Y;
+                    rectInts[i * 4 + 2] = (int)rectArray[i].Width;
+                    rectInts[i * 4 + 3] = (int)rectArray[i].Height;
                 }
 
-                rquatIn = (int*)ignoreIn.ToPointer();
+                rectInts = (int*)ignoreIn.ToPointer();
                 for (int i = 0; i < ignoreRectArray.Length; i++)
                 {
-                    rquatIn[i * 4] = (int)ignoreRectArray[i].X;
-                    rquatIn[i * 4 + 1] = (int)ignoreRectArray[i].Y;
-                    rquatIn[i * 4 + 2] = (int)ignoreRectArray[i].Width;
-                    rquatIn[i * 4 + 3] = (int)ignoreRectArray[i].Height;
+                    rectInts[i * 4] = (int)ignoreRectArray[i].X;
+                    rectInts[i * 4 + 1] = (int)ignoreRectArray[i].Y;
+                    rectInts[i * 4 + 2] = (int)ignoreRectArray[i].Width;
+                    rectInts[i * 4 + 3] = (int)ignoreRectArray[i].Height;
                 }
 
                 //2.计算面积

@@ -34,10 +34,10 @@ public partial class FormDarkenRatio : FormBase
         _context = viewModel.Context;
         InitTreeListView();
 
-        foreach (var t in _data.LightData)
+        foreach (var light in _data.LightData)
         {
-            var button = new ToolStripButton(t.Name);
-            button.Tag = t;
+            var button = new ToolStripButton(light.Name);
+            button.Tag = light;
             button.Click += Button_Click;
             contextMenuStrip1.Items.Add(button);
         }
