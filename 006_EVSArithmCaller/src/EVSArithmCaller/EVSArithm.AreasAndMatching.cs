@@ -661,19 +661,19 @@ namespace EVSArithmCaller
                 GrayAligned2GrayDll(BmpData.Scan0, ptrWork, pcGray.Width, pcGray.Height);
             }
 
-            float[] arrPointX = new float[200];
-            float[] arrPointY = new float[200];
+            float[] afPhyCoords = new float[200];
+            float[] afPixCoords = new float[200];
             int num = 0;
             unsafe
             {
-                fixed (float* pPointX = &arrPointX[0])
+                fixed (float* pPointX = &afPhyCoords[0])
                 {
-                    fixed (float* pPointY = &arrPointY[0])
+                    fixed (float* pPointY = &afPixCoords[0])
                     {
                         // The two arrays hold up to 100 points each as x,y pairs, so 200 floats
                         // apiece. The ordering of the arguments puts the matched pair from
-                        // arrPointY into pcPix1 and pcPix2, and scales it against the pair from
-                        // arrPointX.
+                        // afPixCoords into pcPix1 and pcPix2, and scales it against the pair from
+                        // afPhyCoords.
                         num = countPosWithQRDll(ptrWork, pcGray.Width, pcGray.Height,
                              new IntPtr(pPointX), new IntPtr(pPointY), 100, nDenoise, false);
                     }
@@ -687,36 +687,36 @@ namespace EVSArithmCaller
 
             pcGray.UnlockBits(BmpData);
 
-            PointF[] sarrPointX = new PointF[num];
-            PointF[] sarrPointY = new PointF[num];
+            PointF[] apcPhyPts = new PointF[num];
+            PointF[] apcPixPts = new PointF[num];
             for (int i = 0; i < num; i++)
             {
-                sarrPointX[i].X = arrPointX[i * 2];
-                sarrPointX[i].Y = arrPointX[i * 2 + 1];
-                sarrPointY[i].X = arrPointY[i * 2];
-                sarrPointY[i].Y = arrPointY[i * 2 + 1];
+                apcPhyPts[i].X = afPhyCoords[i * 2];
+                apcPhyPts[i].Y = afPhyCoords[i * 2 + 1];
+                apcPixPts[i].X = afPixCoords[i * 2];
+                apcPixPts[i].Y = afPixCoords[i * 2 + 1];
             }
 
             // Finds the farthest-apart pair in the second point set and measures the same index
             // pair in the first set. The return value is first distance over second distance, e.g.
             // 500 / 50 gives 10.
             float dMaxLen = 0;
-            float dPixel = 0;
-            for (int i = 0; i < sarrPointY.Length; ++i)
+            float dPhyLen = 0;
+            for (int i = 0; i < apcPixPts.Length; ++i)
             {
-                for (int j = i + 1; j < sarrPointY.Length; ++j)
+                for (int j = i + 1; j < apcPixPts.Length; ++j)
                 {
-                    float x = sarrPointY[i].X - sarrPointY[j].X;
-                    float y = sarrPointY[i].Y - sarrPointY[j].Y;
+                    float x = apcPixPts[i].X - apcPixPts[j].X;
+                    float y = apcPixPts[i].Y - apcPixPts[j].Y;
                     float dLen = (float)Math.Sqrt(x * x + y * y);
                     if (dLen > dMaxLen)
                     {
                         dMaxLen = dLen;
-                        pcPix1 = sarrPointY[i];
-                        pcPix2 = sarrPointY[j];
-                        x = sarrPointX[i].X - sarrPointX[j].X;
-                        y = sarrPointX[i].Y - sarrPointX[j].Y;
-                        dPixel = (float)Math.Sqrt(x * x + y * y);
+                        pcPix1 = apcPixPts[i];
+                        pcPix2 = apcPixPts[j];
+                        x = apcPhyPts[i].X - apcPhyPts[j].X;
+                        y = apcPhyPts[i].Y - apcPhyPts[j].Y;
+                        dPhyLen = (float)Math.Sqrt(x * x + y * y);
                     }
                 }
             }
@@ -725,7 +725,7 @@ namespace EVSArithmCaller
             // Pairs closer than 0.1 are treated as no result, which keeps the division from
             // blowing up; in that case 0 is returned.
             if (dMaxLen > 0.1)
-                retVal = dPixel / dMaxLen;
+                retVal = dPhyLen / dMaxLen;
 
             return retVal;
         }
@@ -918,7 +918,7 @@ namespace EVSArithmCaller
                             // the same rule as matchGray8.
                             num = countMatchGray8ExtDll(nID,
                                 srcData.Scan0, srcData.Width, srcData.Stride, srcData.Height,
-                                fMaxRot, fMinShapeMatch, fMinMatchRatio, new IntPtr(pRetVal), 1024, nMaxObjectNum * 2, nMaxObjectNum, IntPtr.Zero);
+                                fMaxRot, fMinShapeMatch, fMinMatchRatio, new IntPtr(pRetVal), pfRetVal.Length, nMaxObjectNum * 2, nMaxObjectNum, IntPtr.Zero);
                         }
                     }
 

@@ -466,12 +466,12 @@ namespace EVSArithmCaller
                                         // The second scan's vertices go into the upper half of the
                                         // buffer, so both edges stay available for pairing. The
                                         // result line itself is overwritten and not used.
-                                        IntPtr pp = new IntPtr(ptrv + nSegNum * 2);
+                                        IntPtr pVerts2 = new IntPtr(ptrv + nSegNum * 2);
                                         bRight = GraspLineDll(bitmapData.Scan0, bitmapData.Width, bitmapData.Stride, bitmapData.Height,
                                                 pcROI.Height / 2, pcROI.Width / 2, pcROI.X + pcROI.Width / 2, pcROI.Y + pcROI.Height / 2,
                                                 -90, nSegNum, nDenoiseWidth, 1, nContrast,
                                                 nScanType, 0, false, 0, 3,
-                                                pResultLine, pp);
+                                                pResultLine, pVerts2);
                                 }
                                 break;
                             case 1:
@@ -482,12 +482,12 @@ namespace EVSArithmCaller
                                                     pResultLine, pVerts);
                                 if (bRight)
                                 {
-                                    IntPtr pp = new IntPtr(ptrv + nSegNum * 2);
+                                    IntPtr pVerts2 = new IntPtr(ptrv + nSegNum * 2);
                                     bRight = GraspLineDll(bitmapData.Scan0, bitmapData.Width, bitmapData.Stride, bitmapData.Height,
                                                         pcROI.Width / 2, pcROI.Height / 2, pcROI.X + pcROI.Width / 2, pcROI.Y + pcROI.Height / 2,
                                                         180, nSegNum, nDenoiseWidth, 1, nContrast,
                                                         nScanType, 0, false, 0, 3,
-                                                        pResultLine, pp);
+                                                        pResultLine, pVerts2);
                                 }
                                 break;
                             default: break;
@@ -674,12 +674,12 @@ namespace EVSArithmCaller
                                 {
                                     // As in detectIntevalMaxMinXY, the facing edge's vertices go
                                     // into the upper half of the shared buffer.
-                                    IntPtr pp = new IntPtr(ptrv + nSegNum * 2);
+                                    IntPtr pVerts2 = new IntPtr(ptrv + nSegNum * 2);
                                     bRight = GraspLineDll(bitmapData.Scan0, bitmapData.Width, bitmapData.Stride, bitmapData.Height,
                                                                     pcROI.Height / 2, pcROI.Width / 2, pcROI.X + pcROI.Width / 2, pcROI.Y + pcROI.Height / 2,
                                                                     -90, nSegNum, nDenoiseWidth, 1, nContrast,
                                                                     nScanType, 0, false, 0, 3,
-                                                                    pResultLine, pp);
+                                                                    pResultLine, pVerts2);
                                 }
                                 break;
                             case 1:
@@ -690,12 +690,12 @@ namespace EVSArithmCaller
                                                     pResultLine, pVerts);
                                 if (bRight)
                                 {
-                                    IntPtr pp = new IntPtr(ptrv + nSegNum * 2);
+                                    IntPtr pVerts2 = new IntPtr(ptrv + nSegNum * 2);
                                     bRight = GraspLineDll(bitmapData.Scan0, bitmapData.Width, bitmapData.Stride, bitmapData.Height,
                                                         pcROI.Width / 2, pcROI.Height / 2, pcROI.X + pcROI.Width / 2, pcROI.Y + pcROI.Height / 2,
                                                         180, nSegNum, nDenoiseWidth, 1, nContrast,
                                                         nScanType, 0, false, 0, 3,
-                                                        pResultLine, pp);
+                                                        pResultLine, pVerts2);
                                 }
                                 break;
                             default: break;
@@ -957,7 +957,7 @@ namespace EVSArithmCaller
                 }
                 if (Points.Count >= 3)
                 {
-                    double[] fpos = new double[Points.Count * 2];
+                    double[] adFitPos = new double[Points.Count * 2];
                     double a, b;
                     // When the peaks spread more in Y than in X, the axes are swapped, so the fit
                     // y = a*x + b stays well defined for near-vertical lines.
@@ -965,27 +965,27 @@ namespace EVSArithmCaller
                     {
                         for (int i = 0; i < Points.Count; i++)
                         {
-                            fpos[i * 2] = Points[i].Y;
-                            fpos[i * 2 + 1] = Points[i].X;
+                            adFitPos[i * 2] = Points[i].Y;
+                            adFitPos[i * 2 + 1] = Points[i].X;
                         }
                     }
                     else
                     {
                         for (int i = 0; i < Points.Count; i++)
                         {
-                            fpos[i * 2] = Points[i].X;
-                            fpos[i * 2 + 1] = Points[i].Y;
+                            adFitPos[i * 2] = Points[i].X;
+                            adFitPos[i * 2 + 1] = Points[i].Y;
                         }
                     }
-                    // The fit uses fpos as interleaved (independent, dependent) pairs in peak
+                    // The fit uses adFitPos as interleaved (independent, dependent) pairs in peak
                     // order.
-                    SysaLix.Geometry.ShapeUtility.GetLineByFitting(fpos, out a, out b);
+                    SysaLix.Geometry.ShapeUtility.GetLineByFitting(adFitPos, out a, out b);
                     // The ends use the first and last peaks' independent coordinates, evaluated on
                     // the fitted line. For example, peaks (10,5), (20,7) and (30,9) give a=0.2 and
                     // b=3, so the line runs from (10,5) to (30,9).
-                    StartPoint.X = (float)fpos[0];
+                    StartPoint.X = (float)adFitPos[0];
                     StartPoint.Y = (float)(a * StartPoint.X + b);
-                    EndPoint.X = (float)fpos[fpos.Length - 2];
+                    EndPoint.X = (float)adFitPos[adFitPos.Length - 2];
                     EndPoint.Y = (float)(a * EndPoint.X + b);
                     // When the axes were swapped, they are swapped back so both ends are in image
                     // coordinates.

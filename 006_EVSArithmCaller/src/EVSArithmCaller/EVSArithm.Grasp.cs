@@ -476,8 +476,7 @@ namespace EVSArithmCaller
                 }
                 // The deviation is taken over the kept points only. With fewer than 3 points it is
                 // 0.
-                float AvDev1 = getDeviationCircle(apcVerts, pcCenter, fRadius);
-                AverageDev = AvDev1;
+                AverageDev = getDeviationCircle(apcVerts, pcCenter, fRadius);
     
                 return true;
             }
@@ -720,8 +719,8 @@ namespace EVSArithmCaller
      
             for (int i = 0; i < Verts.Length; i++)
             {
-                float tempX = (float)Verts[i].X - Center.X;
-                float tempY = (float)Verts[i].Y - Center.Y;
+                float tempX = Verts[i].X - Center.X;
+                float tempY = Verts[i].Y - Center.Y;
                 double dev = Math.Abs(Math.Sqrt(tempX*tempX+tempY*tempY)-Radius);
 
                 while(deviationList.Contains(dev))
@@ -805,7 +804,7 @@ namespace EVSArithmCaller
                     // and then turned 90 degrees. The new centre is the line's midpoint moved by
                     // that offset, so the new ROI begins one step past the line. For example, 35 +
                     // 2 moves the centre 37 pixels.
-                    double newPosyScale = ((double)(nROIHalfWidth + nROIHalfWidthIncrement)) / (double)modu;
+                    double newPosyScale = ((double)(nROIHalfWidth + nROIHalfWidthIncrement)) / modu;
                     dx1 *= newPosyScale;
                     dy1 *= newPosyScale;
                     SysaLix.Geometry.VectorUtility.RotateVector(ref dx1, ref dy1, -90);
@@ -847,9 +846,7 @@ namespace EVSArithmCaller
                 }
 
                 // The fit quality is measured from the kept points only.
-                float AverageDev1=getDeviationLine(apcVerts, apcLine[0], apcLine[1]);
-
-                AverageDev = AverageDev1;
+                AverageDev = getDeviationLine(apcVerts, apcLine[0], apcLine[1]);
                 return true;
             }
             else

@@ -136,13 +136,13 @@ namespace EVSArithmCaller
             verts = new int[0];
             HaveOKROI = false;
             HaveNGROI = false;
-            int vertNum = 0, ngvertNum = 0, ngRegionCount = 0;
+            int vertNum = 0, ngvertNum = 0, nRegionCount = 0;
             if ((apcOKROI != null) && (apcOKROI.Length >= 3))   //OKROI
             {
                 HaveOKROI = true;
                 vertNum = apcOKROI.Length;
                 // The OK polygon counts as a region so that it gets room for its end-marker pair.
-                ngRegionCount++;
+                nRegionCount++;
                 if (apcNGROI != null)                           //NGROI
                 {
                     for (int i=0; i<apcNGROI.Length; i++)
@@ -151,12 +151,12 @@ namespace EVSArithmCaller
                         {
                             HaveNGROI = true;
                             ngvertNum += apcNGROI[i].Length;
-                            ngRegionCount++;
+                            nRegionCount++;
                         }
                     }
                 }
             }
-            verts = new int[(vertNum + ngvertNum + ngRegionCount) * 2];
+            verts = new int[(vertNum + ngvertNum + nRegionCount) * 2];
             int j = 0;
             if (HaveOKROI)
             {
@@ -626,16 +626,16 @@ namespace EVSArithmCaller
                 {
                     fixed (int* pnInfo = &nInfo[0])
                     {
-                        float away = fBaseRadius;
-                        float inaway = fInnerRadius;
+                        float fStartRadius = fBaseRadius;
+                        float fEndRadius = fInnerRadius;
                         // In the outward case, the inner radius equals the base radius, so the
                         // outer radius is passed as the second distance instead.
-                        if (Math.Abs(fInnerRadius - away) < 0.01)
+                        if (Math.Abs(fInnerRadius - fStartRadius) < 0.01)
                         {
-                            inaway = fOuterRadius;
+                            fEndRadius = fOuterRadius;
                         }
                         nFlawNo = getAreasInRingStripDll(bmpSpread.Scan0, bmpSpread.Width, bmpSpread.Stride, bmpSpread.Height,
-                            nFlawContrast, nScanWidth, bWhite, bBlack, 0, 999999999, new IntPtr((void*)pnInfo), 1024, false, away, inaway, new int[0], 0, false, false);
+                            nFlawContrast, nScanWidth, bWhite, bBlack, 0, 999999999, new IntPtr((void*)pnInfo), nInfo.Length, false, fStartRadius, fEndRadius, new int[0], 0, false, false);
                     }
                 }
                 apcPosition = new Point[nFlawNo];
@@ -651,7 +651,7 @@ namespace EVSArithmCaller
                 {
                     fEndAngle = fEndAngle - 360;
                 }
-                float temp = fEndAngle - fStartAngle;
+                float fAngleSpan = fEndAngle - fStartAngle;
                 for (int i = 0; i < nFlawNo; i++)
                 {
                     apcAreaAndHeight[i].X = nInfo[i*5+4];
@@ -664,12 +664,12 @@ namespace EVSArithmCaller
                     // the inner radius. Example: column 157 of 628 with a 0–360 span gives 90
                     // degrees. The radius vector is then rotated by that angle about the fitted
                     // centre.
-                    float ftempX = (float)nTempX / (float)bmpSpread.Width * temp + fStartAngle;
-                    float ftempY = fInnerRadius + nTempY;
-                    float fZERO = 0;
-                    Geometry.rotateVector2D(ref ftempY, ref fZERO, ftempX);
-                    apcPosition[i].X = (int)(fCRTInfo[0] + ftempY);
-                    apcPosition[i].Y = (int)(fCRTInfo[1] + fZERO);
+                    float fFlawAngle = (float)nTempX / (float)bmpSpread.Width * fAngleSpan + fStartAngle;
+                    float fOffsetX = fInnerRadius + nTempY;
+                    float fOffsetY = 0;
+                    Geometry.rotateVector2D(ref fOffsetX, ref fOffsetY, fFlawAngle);
+                    apcPosition[i].X = (int)(fCRTInfo[0] + fOffsetX);
+                    apcPosition[i].Y = (int)(fCRTInfo[1] + fOffsetY);
                 }
 
                 if (Mask != null)

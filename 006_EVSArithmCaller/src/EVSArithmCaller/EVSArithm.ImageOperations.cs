@@ -497,17 +497,17 @@ namespace EVSArithmCaller
                 return false;
             }
             int[] acOKAndNGPoints;
-            bool bNoNG;
-            bool bNoOK;
+            bool bHaveNG;
+            bool bHaveOK;
             // The optional OK and NG region outlines are flattened into one int array of x,y
             // pairs, so the point count passed on is Length / 2.
-            buildOKNGInfo(out acOKAndNGPoints, out bNoOK, out bNoNG, apcOKROI, apcNGROI);
+            buildOKNGInfo(out acOKAndNGPoints, out bHaveOK, out bHaveNG, apcOKROI, apcNGROI);
 
             BitmapData bmpData = pcGray.LockBits(new System.Drawing.Rectangle(0, 0, pcGray.Width, pcGray.Height),
                                     System.Drawing.Imaging.ImageLockMode.ReadWrite, pcGray.PixelFormat);
             float fX = 0, fY = 0;
             getBarycenterDll(bmpData.Scan0, bmpData.Width, bmpData.Stride, bmpData.Height, nContrast, bFindBright, 
-                ref fX, ref fY, acOKAndNGPoints,(acOKAndNGPoints.Length / 2),bNoOK,bNoNG);
+                ref fX, ref fY, acOKAndNGPoints,(acOKAndNGPoints.Length / 2),bHaveOK,bHaveNG);
             pcCen.X = fX;pcCen.Y = fY;
             pcGray.UnlockBits(bmpData);
 
@@ -528,16 +528,16 @@ namespace EVSArithmCaller
                 return false;
             }
             int[] acOKAndNGPoints;
-            bool bNoNG;
-            bool bNoOK;
-            buildOKNGInfo(out acOKAndNGPoints, out bNoOK, out bNoNG, apcOKROI, apcNGROI);
+            bool bHaveNG;
+            bool bHaveOK;
+            buildOKNGInfo(out acOKAndNGPoints, out bHaveOK, out bHaveNG, apcOKROI, apcNGROI);
 
             BitmapData bmpData = pcGray.LockBits(new System.Drawing.Rectangle(0, 0, pcGray.Width, pcGray.Height),
                                     System.Drawing.Imaging.ImageLockMode.ReadWrite, pcGray.PixelFormat);
             float fX = 0, fY = 0;
             getBarycenterOfBrightOrDarkAreaDll(bmpData.Scan0, bmpData.Width, bmpData.Stride, bmpData.Height,
                 nBackVal, bBright, bDark, nMinContrast,
-                ref fX, ref fY, acOKAndNGPoints, (acOKAndNGPoints.Length / 2), bNoOK, bNoNG);
+                ref fX, ref fY, acOKAndNGPoints, (acOKAndNGPoints.Length / 2), bHaveOK, bHaveNG);
             pcCen.X = fX; pcCen.Y = fY;
             pcGray.UnlockBits(bmpData);
 
@@ -562,9 +562,9 @@ namespace EVSArithmCaller
                 return false;
             }
             int[] acOKAndNGPoints;
-            bool bNoNG;
-            bool bNoOK;
-            buildOKNGInfo(out acOKAndNGPoints, out bNoOK, out bNoNG, apcOKROI, apcNGROI);
+            bool bHaveNG;
+            bool bHaveOK;
+            buildOKNGInfo(out acOKAndNGPoints, out bHaveOK, out bHaveNG, apcOKROI, apcNGROI);
             BitmapData bmpData = pcGray.LockBits(new System.Drawing.Rectangle(0, 0, pcGray.Width, pcGray.Height),
                                     System.Drawing.Imaging.ImageLockMode.ReadWrite, pcGray.PixelFormat);
             BitmapData bmpTmplData = pcGrayTmpl.LockBits(new System.Drawing.Rectangle(0, 0, pcGrayTmpl.Width, pcGrayTmpl.Height),
@@ -577,7 +577,7 @@ namespace EVSArithmCaller
             if(!DetectFlawsDll(bmpTmplData.Scan0, bmpTmplData.Width, bmpTmplData.Stride, bmpTmplData.Height,
                 bmpData.Scan0, bmpData.Width, bmpData.Stride, bmpData.Height, fMaxRot, 
                 nFlawSize, nFlawContrast, nMaxFlawWidth, fMinMatch,
-                strFlaws, 1024,acOKAndNGPoints, (acOKAndNGPoints.Length / 2), bNoOK, bNoNG))
+                strFlaws, 1024,acOKAndNGPoints, (acOKAndNGPoints.Length / 2), bHaveOK, bHaveNG))
             {
                 LastError = "匹配失败.";
                 Marshal.FreeHGlobal(strFlaws);
@@ -713,16 +713,16 @@ namespace EVSArithmCaller
                                 // as the edge position.
                                 tmpPoint.X = (pfLine[0] + pfLine[2]) / 2;
                                 tmpPoint.Y = (pfLine[1] + pfLine[3]) / 2;
-                                float nScanExtPixel = 0;
+                                float fScanExtPixel = 0;
                                 switch(nDir)
                                 {
                                     // The cut is 1 pixel past the nearer line endpoint, so the
                                     // same edge is not found again. The new window centre lies
                                     // halfway between that cut and the ROI border.
-                                    case 0: nScanExtPixel = pfLine[1] - 1;if (pfLine[1] > pfLine[3])nScanExtPixel = pfLine[3] - 1;nCenterY = (int)(nScanExtPixel + pcROI.Top) / 2; nWidth = (int)(nScanExtPixel - pcROI.Top); break;
-                                    case 1: nScanExtPixel = pfLine[1] + 1; if (pfLine[1] < pfLine[3])nScanExtPixel = pfLine[3] + 1; nWidth = (int)(pcROI.Bottom - nScanExtPixel); nCenterY = (int)(pcROI.Bottom + nScanExtPixel) / 2; break;
-                                    case 2: nScanExtPixel = pfLine[0] - 1; if (pfLine[0] > pfLine[2])nScanExtPixel = pfLine[2] - 1;nCenterX = (int)(nScanExtPixel + pcROI.Left) / 2; nWidth = (int)(nScanExtPixel - pcROI.Left); break;
-                                    default: nScanExtPixel = pfLine[0] + 1; if (pfLine[0] < pfLine[2])nScanExtPixel = pfLine[2] + 1; nCenterX = (int)(pcROI.Right  + nScanExtPixel) / 2; nWidth = (int)(pcROI.Right - nScanExtPixel); break;
+                                    case 0: fScanExtPixel = pfLine[1] - 1;if (pfLine[1] > pfLine[3])fScanExtPixel = pfLine[3] - 1;nCenterY = (int)(fScanExtPixel + pcROI.Top) / 2; nWidth = (int)(fScanExtPixel - pcROI.Top); break;
+                                    case 1: fScanExtPixel = pfLine[1] + 1; if (pfLine[1] < pfLine[3])fScanExtPixel = pfLine[3] + 1; nWidth = (int)(pcROI.Bottom - fScanExtPixel); nCenterY = (int)(pcROI.Bottom + fScanExtPixel) / 2; break;
+                                    case 2: fScanExtPixel = pfLine[0] - 1; if (pfLine[0] > pfLine[2])fScanExtPixel = pfLine[2] - 1;nCenterX = (int)(fScanExtPixel + pcROI.Left) / 2; nWidth = (int)(fScanExtPixel - pcROI.Left); break;
+                                    default: fScanExtPixel = pfLine[0] + 1; if (pfLine[0] < pfLine[2])fScanExtPixel = pfLine[2] + 1; nCenterX = (int)(pcROI.Right  + fScanExtPixel) / 2; nWidth = (int)(pcROI.Right - fScanExtPixel); break;
                                 }
                                 pcPositionTemp.Add(tmpPoint);
                             }

@@ -25,9 +25,9 @@ namespace EVSArithmCaller
             }
             if(fOuterRadius < fInnerRadius)
             {
-                float fFlag = fInnerRadius;
+                float fTemp = fInnerRadius;
                 fInnerRadius = fOuterRadius;
-                fOuterRadius = fFlag;
+                fOuterRadius = fTemp;
             }
             Boolean bRetVal = true;
             float fAngleRange = fEndAngle - fStartAngle;
@@ -112,7 +112,7 @@ namespace EVSArithmCaller
                     nMinPeakHeight = 1;
                 }
                 List<PointLF> pntPeaks = new List<PointLF>();
-                PointLF pntFlag = new PointLF();
+                PointLF pntPeak = new PointLF();
                 for (int i = 1; i < afResultPos.Length - 1; i++)
                 {
                     int nNeigbourhoodLower = i - nSearchRadius;
@@ -157,9 +157,9 @@ namespace EVSArithmCaller
                         // one peak is never counted again from an overlapping window.
                         i += nSearchRadius * 2;   //找到一个峰值就径直跳过和它相关的邻域
                         //将结果点记录进Points
-                        pntFlag.X = afScanedPole[nMaxPosIndex * 2] ;
-                        pntFlag.Y = afScanedPole[nMaxPosIndex * 2 + 1] ;
-                        pntPeaks.Add(pntFlag);
+                        pntPeak.X = afScanedPole[nMaxPosIndex * 2] ;
+                        pntPeak.Y = afScanedPole[nMaxPosIndex * 2 + 1] ;
+                        pntPeaks.Add(pntPeak);
                     }
                 }
                 // At least three points are needed to fit a circle. The error text below says
@@ -260,9 +260,9 @@ namespace EVSArithmCaller
                     // grasp calls then use the same order and differ only in the direction flag.
                     if (nOuterRadius < nInnerRadius)
                     {
-                        Int32 nFlag = nOuterRadius;
+                        Int32 nTemp = nOuterRadius;
                         nOuterRadius = nInnerRadius;
-                        nInnerRadius = nFlag;
+                        nInnerRadius = nTemp;
                     }
                     Boolean bRetOuter = GraspCircleDll(pcGrayData.Scan0, pcGrayData.Width, pcGrayData.Stride, pcGray.Height, nCenterX, nCenterY, nOuterRadius, nInnerRadius, fStartAngle, fEndAngle, true, nScanType,
                                             nContrastThreshold, nSectorNum, nDenoiseWidth, 1, 0, bStabilize, nStabilizeWidth, nSubPixDeg, pCircle, pOuterVerts);
@@ -371,9 +371,9 @@ namespace EVSArithmCaller
                     IntPtr pInnerVerts = new IntPtr(pfVerts + nSectorNum * 2);
                     if (nOuterRadius < nInnerRadius)
                     {
-                        Int32 nFlag = nOuterRadius;
+                        Int32 nTemp = nOuterRadius;
                         nOuterRadius = nInnerRadius;
-                        nInnerRadius = nFlag;
+                        nInnerRadius = nTemp;
                     }
                     Boolean bRetOuter = GraspCircleDll(pcGrayData.Scan0, pcGrayData.Width, pcGrayData.Stride, pcGray.Height, nCenterX, nCenterY, nOuterRadius, nInnerRadius, fStartAngle, fEndAngle, true, nScanType, 
                                             nContrastThreshold, nSectorNum, nDenoiseWidth, 1, 0, bStabilize, nStabilizeWidth, nSubPixDeg, pCircle, pOuterVerts);
@@ -480,7 +480,7 @@ namespace EVSArithmCaller
                 }
 
                 #region 搜索最小外接矩形的旋转角度
-                float[] Flag = new float[4];
+                float[] afBestBox = new float[4];
                 float fBestAngle = 0;
                 float fStartAngle = 0;
                 float fMinArea = float.MaxValue;
@@ -521,14 +521,14 @@ namespace EVSArithmCaller
                         float w = fMaxX0 - fMinX0;
                         float h = fMaxY0 - fMinY0;
                         // Rotations where every point falls on one line (w or h is 0) are
-                        // rejected. If all rotations fail, Flag stays zero and the outputs are all
-                        // zero.
+                        // rejected. If all rotations fail, afBestBox stays zero and the outputs are
+                        // all zero.
                         if (w > 0 && h > 0 && w * h < fMinArea)
                         {
-                            Flag[0] = fMaxY0;
-                            Flag[1] = fMinY0;
-                            Flag[2] = fMinX0;
-                            Flag[3] = fMaxX0;
+                            afBestBox[0] = fMaxY0;
+                            afBestBox[1] = fMinY0;
+                            afBestBox[2] = fMinX0;
+                            afBestBox[3] = fMaxX0;
                             fMinArea = w * h;
                             fBestAngle = fStartAngle + z * fStep;
                         }
@@ -540,24 +540,24 @@ namespace EVSArithmCaller
 
                 // The box centre is found in the rotated frame, then turned back by -fBestAngle
                 // into image coordinates.
-                pcCen.X = (Flag[2] + Flag[3]) / 2;
-                pcCen.Y = (Flag[0] + Flag[1]) / 2;
+                pcCen.X = (afBestBox[2] + afBestBox[3]) / 2;
+                pcCen.Y = (afBestBox[0] + afBestBox[1]) / 2;
                 fX = pcCen.X;
                 fY = pcCen.Y;
                 Sin = (float)Math.Sin(-fBestAngle / 180 * 3.14159F);
                 Cos = (float)Math.Cos(-fBestAngle / 180 * 3.14159F);
                 pcCen.X = Cos * fX - Sin * fY;
                 pcCen.Y = Sin * fX + Cos * fY;
-                fMax = Flag[3] - Flag[2];
-                fMin = Flag[0] - Flag[1];
+                fMax = afBestBox[3] - afBestBox[2];
+                fMin = afBestBox[0] - afBestBox[1];
                 fAngle = -fBestAngle;
                 // fMax is always the long side. When height beats width, the reported angle turns
                 // by 90° to follow the long side, and is then wrapped into -180..180.
                 if (fMin > fMax)
                 {
-                    float fFlag = fMax;
+                    float fTemp = fMax;
                     fMax = fMin;
-                    fMin = fFlag;
+                    fMin = fTemp;
                     fAngle = fAngle + 90;
                 }
                 while (fAngle < -180)
@@ -808,7 +808,7 @@ namespace EVSArithmCaller
                         pcPosition[i].Y = (Edges[i * 2].Y + Edges[i * 2 + 1].Y) / 2.0f;
                         pfPositionAngles[i] = (afAngles[i * 2] + afAngles[i * 2 + 1]) / 2;
                         //计算角度:
-                        float fAngleDif1 = (float)Math.Abs(pfPositionAngles[i] - pfPositionAngles[i - 1]);
+                        float fAngleDif1 = Math.Abs(pfPositionAngles[i] - pfPositionAngles[i - 1]);
                         float fAngleDif2 = 360.0f - fAngleDif1;
                         for (; fAngleDif2 > 180f; fAngleDif2 -= 360.0f) ;
                         for (; fAngleDif2 < -180f; fAngleDif2 += 360) ;
@@ -864,8 +864,7 @@ namespace EVSArithmCaller
                         pcPosition[i * 2 + 1].X = Edges[i * 2 + 1].X;
                         pcPosition[i * 2 + 1].Y = Edges[i * 2 + 1].Y;
                         //计算间隔:
-                        float fDif = (float)Math.Abs(afAngles[i * 2] - afAngles[i * 2 + 1]);
-                        afIntercepts[i] = fDif;
+                        afIntercepts[i] = Math.Abs(afAngles[i * 2] - afAngles[i * 2 + 1]);
                     }
 
                 }

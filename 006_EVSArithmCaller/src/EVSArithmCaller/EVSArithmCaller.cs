@@ -203,7 +203,7 @@ namespace EVSArithmCaller
 
             BitmapData bitmapData = pcGray.LockBits(new Rectangle(0, 0, pcGray.Width, pcGray.Height), ImageLockMode.ReadWrite, PixelFormat.Format8bppIndexed);
 
-            applyROI2BmpDll(bitmapData.Scan0, (int)bitmapData.Width, (int)bitmapData.Stride, (int)bitmapData.Height, aryntInfo, aryntInfo.Length / 2, bUseOK, bUseNG);
+            applyROI2BmpDll(bitmapData.Scan0, bitmapData.Width, bitmapData.Stride, bitmapData.Height, aryntInfo, aryntInfo.Length / 2, bUseOK, bUseNG);
 
             pcGray.UnlockBits(bitmapData);
 
@@ -235,13 +235,13 @@ namespace EVSArithmCaller
             // is 100, so Stride equals Width and the locked data is passed directly.
             if (pcGray.Width + 3 >> 2 << 2 != pcGray.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcGray.Width * pcGray.Height);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcGray.Width * pcGray.Height);
                 // Copies from stride-padded rows into the packed buffer, because the native
                 // converter is given only width and height and no stride.
-                GrayAligned2GrayDll(yData, hw8AlignedY, pcGray.Width, pcGray.Height);
-                Gray2DIBDll(hw8AlignedY, dDIBData, pcGray.Width, pcGray.Height);
+                GrayAligned2GrayDll(yData, hw8PackedY, pcGray.Width, pcGray.Height);
+                Gray2DIBDll(hw8PackedY, dDIBData, pcGray.Width, pcGray.Height);
                 // The unmanaged buffer is freed right after use. It is not tracked anywhere else.
-                Marshal.FreeHGlobal(hw8AlignedY);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {
@@ -276,12 +276,12 @@ namespace EVSArithmCaller
             // padded rows.
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedR = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                DIBGetRChannelDll(dDIBData, hw8AlignedR, pcBmp.Width, pcBmp.Height);
+                IntPtr hw8PackedR = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                DIBGetRChannelDll(dDIBData, hw8PackedR, pcBmp.Width, pcBmp.Height);
                 // The direction is the reverse of the input case: from the packed buffer into the
                 // stride-aligned bitmap.
-                Gray2GrayAlignedDll(hw8AlignedR, rData, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedR);
+                Gray2GrayAlignedDll(hw8PackedR, rData, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedR);
             }
             else
             {
@@ -309,10 +309,10 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedG = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                DIBGetGChannelDll(dDIBData, hw8AlignedG, pcBmp.Width, pcBmp.Height);
-                Gray2GrayAlignedDll(hw8AlignedG, gData, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedG);
+                IntPtr hw8PackedG = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                DIBGetGChannelDll(dDIBData, hw8PackedG, pcBmp.Width, pcBmp.Height);
+                Gray2GrayAlignedDll(hw8PackedG, gData, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedG);
             }
             else
             {
@@ -340,10 +340,10 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedB = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                DIBGetBChannelDll(dDIBData, hw8AlignedB, pcBmp.Width, pcBmp.Height);
-                Gray2GrayAlignedDll(hw8AlignedB, bData, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedB);
+                IntPtr hw8PackedB = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                DIBGetBChannelDll(dDIBData, hw8PackedB, pcBmp.Width, pcBmp.Height);
+                Gray2GrayAlignedDll(hw8PackedB, bData, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedB);
             }
             else
             {
@@ -393,13 +393,13 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                GrayAligned2GrayDll(pY, hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                expandDll(hw8AlignedY, pcBmp.Width, pcBmp.Height, nTimes);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                GrayAligned2GrayDll(pY, hw8PackedY, pcBmp.Width, pcBmp.Height);
+                expandDll(hw8PackedY, pcBmp.Width, pcBmp.Height, nTimes);
                 // The result must be copied back into the locked bits. Otherwise the bitmap keeps
                 // its old pixels, because the processing happened on the temporary buffer.
-                Gray2GrayAlignedDll(hw8AlignedY, pY, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedY);
+                Gray2GrayAlignedDll(hw8PackedY, pY, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {
@@ -427,11 +427,11 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                GrayAligned2GrayDll(pY, hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                erodeDll(hw8AlignedY, pcBmp.Width, pcBmp.Height, nTimes);
-                Gray2GrayAlignedDll(hw8AlignedY, pY, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedY);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                GrayAligned2GrayDll(pY, hw8PackedY, pcBmp.Width, pcBmp.Height);
+                erodeDll(hw8PackedY, pcBmp.Width, pcBmp.Height, nTimes);
+                Gray2GrayAlignedDll(hw8PackedY, pY, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {
@@ -459,11 +459,11 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                GrayAligned2GrayDll(pY, hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                AutoThresholdDll(hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                Gray2GrayAlignedDll(hw8AlignedY, pY, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedY);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                GrayAligned2GrayDll(pY, hw8PackedY, pcBmp.Width, pcBmp.Height);
+                AutoThresholdDll(hw8PackedY, pcBmp.Width, pcBmp.Height);
+                Gray2GrayAlignedDll(hw8PackedY, pY, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {
@@ -487,11 +487,11 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                GrayAligned2GrayDll(pY, hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                inverseGrayDll(hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                Gray2GrayAlignedDll(hw8AlignedY, pY, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedY);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                GrayAligned2GrayDll(pY, hw8PackedY, pcBmp.Width, pcBmp.Height);
+                inverseGrayDll(hw8PackedY, pcBmp.Width, pcBmp.Height);
+                Gray2GrayAlignedDll(hw8PackedY, pY, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {
@@ -518,11 +518,11 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                GrayAligned2GrayDll(pY, hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                GammaDll(hw8AlignedY, pcBmp.Width, pcBmp.Height, fGamma);
-                Gray2GrayAlignedDll(hw8AlignedY, pY, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedY);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                GrayAligned2GrayDll(pY, hw8PackedY, pcBmp.Width, pcBmp.Height);
+                GammaDll(hw8PackedY, pcBmp.Width, pcBmp.Height, fGamma);
+                Gray2GrayAlignedDll(hw8PackedY, pY, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {
@@ -549,11 +549,11 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                GrayAligned2GrayDll(pY, hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                fitHistogramDll(hw8AlignedY, pcBmp.Width, pcBmp.Height, fBlackCut, fWhiteCut);
-                Gray2GrayAlignedDll(hw8AlignedY, pY, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedY);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                GrayAligned2GrayDll(pY, hw8PackedY, pcBmp.Width, pcBmp.Height);
+                fitHistogramDll(hw8PackedY, pcBmp.Width, pcBmp.Height, fBlackCut, fWhiteCut);
+                Gray2GrayAlignedDll(hw8PackedY, pY, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {
@@ -580,11 +580,11 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                GrayAligned2GrayDll(pY, hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                AdjustGrayDll(hw8AlignedY, pcBmp.Width, pcBmp.Height, nAddBrightNess);
-                Gray2GrayAlignedDll(hw8AlignedY, pY, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedY);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                GrayAligned2GrayDll(pY, hw8PackedY, pcBmp.Width, pcBmp.Height);
+                AdjustGrayDll(hw8PackedY, pcBmp.Width, pcBmp.Height, nAddBrightNess);
+                Gray2GrayAlignedDll(hw8PackedY, pY, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {
@@ -607,11 +607,11 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                GrayAligned2GrayDll(pY, hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                findDetailDll(hw8AlignedY, pcBmp.Width, pcBmp.Height, nMaxDetailWidth, bHer, bVer, bBorderCut);
-                Gray2GrayAlignedDll(hw8AlignedY, pY, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedY);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                GrayAligned2GrayDll(pY, hw8PackedY, pcBmp.Width, pcBmp.Height);
+                findDetailDll(hw8PackedY, pcBmp.Width, pcBmp.Height, nMaxDetailWidth, bHer, bVer, bBorderCut);
+                Gray2GrayAlignedDll(hw8PackedY, pY, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {
@@ -639,11 +639,11 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                GrayAligned2GrayDll(pY, hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                filterDetailDll(hw8AlignedY, pcBmp.Width, pcBmp.Height, nMaxDetailWidth, bHer, bVer, bBorderCut);
-                Gray2GrayAlignedDll(hw8AlignedY, pY, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedY);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                GrayAligned2GrayDll(pY, hw8PackedY, pcBmp.Width, pcBmp.Height);
+                filterDetailDll(hw8PackedY, pcBmp.Width, pcBmp.Height, nMaxDetailWidth, bHer, bVer, bBorderCut);
+                Gray2GrayAlignedDll(hw8PackedY, pY, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {
@@ -671,11 +671,11 @@ namespace EVSArithmCaller
 
             if (pcBmp.Width + 3 >> 2 << 2 != pcBmp.Width)
             {
-                IntPtr hw8AlignedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
-                GrayAligned2GrayDll(pY, hw8AlignedY, pcBmp.Width, pcBmp.Height);
-                filterAreaDll(hw8AlignedY, pcBmp.Width, pcBmp.Height, nMinArea, nMaxArea);
-                Gray2GrayAlignedDll(hw8AlignedY, pY, pcBmp.Width, pcBmp.Height);
-                Marshal.FreeHGlobal(hw8AlignedY);
+                IntPtr hw8PackedY = Marshal.AllocHGlobal(pcBmp.Width * pcBmp.Height);
+                GrayAligned2GrayDll(pY, hw8PackedY, pcBmp.Width, pcBmp.Height);
+                filterAreaDll(hw8PackedY, pcBmp.Width, pcBmp.Height, nMinArea, nMaxArea);
+                Gray2GrayAlignedDll(hw8PackedY, pY, pcBmp.Width, pcBmp.Height);
+                Marshal.FreeHGlobal(hw8PackedY);
             }
             else
             {

@@ -83,11 +83,11 @@ namespace EVSArithmCaller
             s = (float)Math.Sin(angle / 180d * 3.14159);
             c = (float)Math.Cos(angle / 180d * 3.14159);
 
-            afMtx[0] = (float)c;
-            afMtx[3] = -(float)s;
+            afMtx[0] = c;
+            afMtx[3] = -s;
             afMtx[6] = 0;
-            afMtx[1] = (float)s;
-            afMtx[4] = (float)c;
+            afMtx[1] = s;
+            afMtx[4] = c;
             afMtx[7] = 0;
             afMtx[2] = 0;
             afMtx[5] = 0;

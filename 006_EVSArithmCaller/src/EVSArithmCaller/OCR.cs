@@ -279,7 +279,7 @@ namespace EVSArithmCaller
                 {
                     nRet = getCharAreasDll(data.Scan0, data.Width, data.Stride, data.Height
                                                     , bHer, nAreaSegThresh, nMainAreaThresh, nMinWidth, nMaxWidth, nMinHeight, nMargin, nBlurRadius, bDeviationProject
-                                                    , nSegLen, (IntPtr)ppnROIs, 1024);
+                                                    , nSegLen, (IntPtr)ppnROIs, nROIs.Length);
                 }
             }
 

@@ -24,19 +24,19 @@ namespace EVSArithmCaller
         {
             // Each line is reduced to its midpoint, so a change in angle or length along the line
             // does not affect the correction.
-            float[] pcLineOfPixelTmpl = new float[2];
-            float[] pcLineOfPixel = new float[2];
+            float[] afMidTmpl = new float[2];
+            float[] afMid = new float[2];
 
-            pcLineOfPixelTmpl[0] = (pcLineTmpl.end.X + pcLineTmpl.start.X) / 2;
-            pcLineOfPixelTmpl[1] = (pcLineTmpl.end.Y + pcLineTmpl.start.Y) / 2;
-            pcLineOfPixel[0] = (pcLine.end.X + pcLine.start.X) / 2;
-            pcLineOfPixel[1] = (pcLine.end.Y + pcLine.start.Y) / 2;
+            afMidTmpl[0] = (pcLineTmpl.end.X + pcLineTmpl.start.X) / 2;
+            afMidTmpl[1] = (pcLineTmpl.end.Y + pcLineTmpl.start.Y) / 2;
+            afMid[0] = (pcLine.end.X + pcLine.start.X) / 2;
+            afMid[1] = (pcLine.end.Y + pcLine.start.Y) / 2;
 
 
             // Translation only, with no rotation. For example, a template midpoint of (50,10) and
             // an actual midpoint of (52,15) give an offset of (2,5).
-            float offsetX = pcLineOfPixel[0] - pcLineOfPixelTmpl[0];
-            float offsetY = pcLineOfPixel[1] - pcLineOfPixelTmpl[1];
+            float offsetX = afMid[0] - afMidTmpl[0];
+            float offsetY = afMid[1] - afMidTmpl[1];
 
             if (afMatrix.Length != 9)
                 afMatrix = new float[9];

@@ -116,16 +116,16 @@ namespace EVSArithmCaller
                 Reliability = info.Reliability;
             }
 
-            var originPointInROI = new float[] { 1, 0, 0, 0,
-                                                 1, 0, 0, 0,
-                                                 1 };
+            var afStepMtx = new float[] { 1, 0, 0, 0,
+                                          1, 0, 0, 0,
+                                          1 };
 
-            var newPointInROI = new float[] { 1, 0, 0, 0,
-                                              1, 0, 0, 0,
-                                              1 };
+            var afTmpMtx = new float[] { 1, 0, 0, 0,
+                                         1, 0, 0, 0,
+                                         1 };
 
-            Matrix.loadIdentityMatrix(originPointInROI);
-            Matrix.loadIdentityMatrix(newPointInROI);
+            Matrix.loadIdentityMatrix(afStepMtx);
+            Matrix.loadIdentityMatrix(afTmpMtx);
             // Each step is applied as new = step × current, so the order is: move the template
             // base point (in image coordinates) to the origin, rotate by the match angle, then
             // move it to the matched point (in image coordinates).
@@ -134,19 +134,19 @@ namespace EVSArithmCaller
                 Matrix.translationMatrix(
                     -(pcTemplateBasePos.X + pcROI.X),
                     -(pcTemplateBasePos.Y + pcROI.Y),
-                    originPointInROI);
-                Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                Matrix.copyMatrix(newPointInROI, afMatrix);
+                    afStepMtx);
+                Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                Matrix.copyMatrix(afTmpMtx, afMatrix);
 
-                Matrix.rotationMatrix(info.Angle, originPointInROI);
-                Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                Matrix.copyMatrix(newPointInROI, afMatrix);
+                Matrix.rotationMatrix(info.Angle, afStepMtx);
+                Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                Matrix.copyMatrix(afTmpMtx, afMatrix);
 
                 // OffX and OffY are relative to the ROI, so the ROI offset is added back here to
                 // give full-image coordinates.
-                Matrix.translationMatrix(info.OffX + pcROI.X, info.OffY + pcROI.Y, originPointInROI);
-                Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                Matrix.copyMatrix(newPointInROI, afMatrix);
+                Matrix.translationMatrix(info.OffX + pcROI.X, info.OffY + pcROI.Y, afStepMtx);
+                Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                Matrix.copyMatrix(afTmpMtx, afMatrix);
             }
             else
             {
@@ -222,13 +222,13 @@ namespace EVSArithmCaller
 
             if (nAcc < 2) nAcc = 2;
 
-            PointF info1 = new PointF();
+            PointF pcMarkPos1 = new PointF();
 
             if (pcROI1.Width == pcGray.Width && pcROI1.Height == pcGray.Height || pcROI1.Width == 0 || pcROI1.Height == 0)
             {
                 var info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate1, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
-                info1.X = info.OffX;
-                info1.Y = info.OffY;
+                pcMarkPos1.X = info.OffX;
+                pcMarkPos1.Y = info.OffY;
 
                 Reliability1 = info.Reliability;
             }
@@ -243,19 +243,19 @@ namespace EVSArithmCaller
                 Bitmap pcClone = pcGray.Clone(pcROI1, pcGray.PixelFormat);
                 var info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate1, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
 
-                info1.X = info.OffX;
-                info1.Y = info.OffY;
+                pcMarkPos1.X = info.OffX;
+                pcMarkPos1.Y = info.OffY;
                 pcClone.Dispose();
 
                 Reliability1 = info.Reliability;
             }
 
-            PointF info2 = new PointF();
+            PointF pcMarkPos2 = new PointF();
             if (pcROI2.Width == pcGray.Width && pcROI2.Height == pcGray.Height || pcROI2.Width == 0 || pcROI2.Height == 0)
             {
                 var info = EVSArithm.Instance.findMark(pcGray, pcGrayTemplate2, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
-                info2.X = info.OffX;
-                info2.Y = info.OffY;
+                pcMarkPos2.X = info.OffX;
+                pcMarkPos2.Y = info.OffY;
 
                 Reliability2 = info.Reliability;
             }
@@ -269,8 +269,8 @@ namespace EVSArithmCaller
 
                 Bitmap pcClone = pcGray.Clone(pcROI2, pcGray.PixelFormat);
                 var info = EVSArithm.Instance.findMark(pcClone, pcGrayTemplate2, nAcc, nAcc, false, false, bInverseSensative) ?? new EVSArithm.MatchInfo();
-                info2.X = info.OffX;
-                info2.Y = info.OffY;
+                pcMarkPos2.X = info.OffX;
+                pcMarkPos2.Y = info.OffY;
                 pcClone.Dispose();
 
                 Reliability2 = info.Reliability;
@@ -283,22 +283,22 @@ namespace EVSArithmCaller
 
             // This is the same vector between the two marks that were found. The angle between the
             // two vectors is the rotation of the part.
-            var xy = new float[] { info2.X + pcROI2.X - (info1.X + pcROI1.X),
-                                   info2.Y + pcROI2.Y - (info1.Y + pcROI1.Y) };
+            var xy = new float[] { pcMarkPos2.X + pcROI2.X - (pcMarkPos1.X + pcROI1.X),
+                                   pcMarkPos2.Y + pcROI2.Y - (pcMarkPos1.Y + pcROI1.Y) };
 
             //配准角度
             var angle = Geometry.Angle2D(tmplxy[0], tmplxy[1], xy[0], xy[1]);
 
-            var originPointInROI = new float[] { 1, 0, 0, 0,
-                                                 1, 0, 0, 0,
-                                                 1 };
+            var afStepMtx = new float[] { 1, 0, 0, 0,
+                                          1, 0, 0, 0,
+                                          1 };
 
-            var newPointInROI = new float[] { 1, 0, 0, 0,
-                                              1, 0, 0, 0,
-                                              1 };
+            var afTmpMtx = new float[] { 1, 0, 0, 0,
+                                         1, 0, 0, 0,
+                                         1 };
 
-            Matrix.loadIdentityMatrix(originPointInROI);
-            Matrix.loadIdentityMatrix(newPointInROI);
+            Matrix.loadIdentityMatrix(afStepMtx);
+            Matrix.loadIdentityMatrix(afTmpMtx);
             Matrix.loadIdentityMatrix(afMatrix);
 
             // The rotation pivots on mark 1, so mark 1 in the template maps exactly onto mark 1 as
@@ -307,19 +307,19 @@ namespace EVSArithmCaller
             Matrix.translationMatrix(
                 -(pcTemplateBasePos1.X + pcROI1.X),
                 -(pcTemplateBasePos1.Y + pcROI1.Y),
-                originPointInROI);
-            Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-            Matrix.copyMatrix(newPointInROI, afMatrix);
+                afStepMtx);
+            Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+            Matrix.copyMatrix(afTmpMtx, afMatrix);
 
 
 
-            Matrix.rotationMatrix(angle, originPointInROI);
-            Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-            Matrix.copyMatrix(newPointInROI, afMatrix);
+            Matrix.rotationMatrix(angle, afStepMtx);
+            Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+            Matrix.copyMatrix(afTmpMtx, afMatrix);
 
-            Matrix.translationMatrix(info1.X + pcROI1.X, info1.Y + pcROI1.Y, originPointInROI);
-            Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-            Matrix.copyMatrix(newPointInROI, afMatrix);
+            Matrix.translationMatrix(pcMarkPos1.X + pcROI1.X, pcMarkPos1.Y + pcROI1.Y, afStepMtx);
+            Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+            Matrix.copyMatrix(afTmpMtx, afMatrix);
 
             // This method always returns true. The caller must check Reliability1 and Reliability2
             // to judge the match.
@@ -414,17 +414,17 @@ namespace EVSArithmCaller
             float xshift = pcTemplateBaryCenter.X - GrayBaryCenter.X;
             float yshift = pcTemplateBaryCenter.Y - GrayBaryCenter.Y;
 
-            var originPointInROI = new float[] { 1, 0, 0, 0,
-                                                 1, 0, 0, 0,
-                                                 1 };
+            var afStepMtx = new float[] { 1, 0, 0, 0,
+                                          1, 0, 0, 0,
+                                          1 };
 
-            var newPointInROI = new float[] { 1, 0, 0, 0,
-                                              1, 0, 0, 0,
-                                              1 };
+            var afTmpMtx = new float[] { 1, 0, 0, 0,
+                                         1, 0, 0, 0,
+                                         1 };
 
 
-            Matrix.loadIdentityMatrix(originPointInROI);
-            Matrix.loadIdentityMatrix(newPointInROI);
+            Matrix.loadIdentityMatrix(afStepMtx);
+            Matrix.loadIdentityMatrix(afTmpMtx);
 
             Matrix.translationMatrix(-xshift, -yshift, afMatrix);
 
@@ -479,7 +479,7 @@ namespace EVSArithmCaller
 
             // Only line 1 sets the rotation angle. Line 2 is used only to find the intersection
             // point.
-            var anlge = Geometry.Angle2D(vector1Tmpl[0], vector1Tmpl[1], vector1[0], vector1[1]);
+            var fAngle = Geometry.Angle2D(vector1Tmpl[0], vector1Tmpl[1], vector1[0], vector1[1]);
 
 
             //计算交点差
@@ -502,32 +502,32 @@ namespace EVSArithmCaller
                  Geometry.getLine2DIntersection(lineA1, lineB1, lineC1, lineD1, lineI2))
             {
 
-                var originPointInROI = new float[] { 1, 0, 0, 0,
-                                                 1, 0, 0, 0,
-                                                 1 };
+                var afStepMtx = new float[] { 1, 0, 0, 0,
+                                          1, 0, 0, 0,
+                                          1 };
 
-                var newPointInROI = new float[] { 1, 0, 0, 0,
-                                              1, 0, 0, 0,
-                                              1 };
+                var afTmpMtx = new float[] { 1, 0, 0, 0,
+                                         1, 0, 0, 0,
+                                         1 };
 
-                Matrix.loadIdentityMatrix(originPointInROI);
-                Matrix.loadIdentityMatrix(newPointInROI);
+                Matrix.loadIdentityMatrix(afStepMtx);
+                Matrix.loadIdentityMatrix(afTmpMtx);
 
                 // Rotation is about the template intersection point. That point is then moved onto
                 // the measured intersection point.
-                Matrix.translationMatrix(-lineI1[0], -lineI1[1], originPointInROI);
-                Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                Matrix.copyMatrix(newPointInROI, afMatrix);
+                Matrix.translationMatrix(-lineI1[0], -lineI1[1], afStepMtx);
+                Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                Matrix.copyMatrix(afTmpMtx, afMatrix);
 
                 //旋转角
-                Matrix.rotationMatrix(anlge, originPointInROI);
-                Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                Matrix.copyMatrix(newPointInROI, afMatrix);
+                Matrix.rotationMatrix(fAngle, afStepMtx);
+                Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                Matrix.copyMatrix(afTmpMtx, afMatrix);
 
                 //回到测量交点
-                Matrix.translationMatrix(lineI2[0], lineI2[1], originPointInROI);
-                Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                Matrix.copyMatrix(newPointInROI, afMatrix);
+                Matrix.translationMatrix(lineI2[0], lineI2[1], afStepMtx);
+                Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                Matrix.copyMatrix(afTmpMtx, afMatrix);
                 return true;
             }
             else

@@ -130,29 +130,29 @@ namespace EVSArithmCaller
                 {   //匹配率大于最低匹配率
                     if (afMatrix.Length != 9)
                         afMatrix = new float[9];
-                    var originPointInROI = new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
-                    var newPointInROI = new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
-                    Matrix.loadIdentityMatrix(originPointInROI);
-                    Matrix.loadIdentityMatrix(newPointInROI);
+                    var afStepMtx = new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
+                    var afTmpMtx = new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
+                    Matrix.loadIdentityMatrix(afStepMtx);
+                    Matrix.loadIdentityMatrix(afTmpMtx);
                     Matrix.loadIdentityMatrix(afMatrix);
                     // Here the template centre is not scaled by 2^nAcc, unlike in
                     // PositionCorrectMatchBaseShape.
                     Matrix.translationMatrix(
                         -nTemplateCenter.X,
                         -nTemplateCenter.Y,
-                        originPointInROI);
-                    Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                    Matrix.copyMatrix(newPointInROI, afMatrix);
-                    Matrix.rotationMatrix(stMatchInfo.Angle, originPointInROI);
-                    Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                    Matrix.copyMatrix(newPointInROI, afMatrix);
+                        afStepMtx);
+                    Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                    Matrix.copyMatrix(afTmpMtx, afMatrix);
+                    Matrix.rotationMatrix(stMatchInfo.Angle, afStepMtx);
+                    Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                    Matrix.copyMatrix(afTmpMtx, afMatrix);
                     // OffX and OffY are treated as offsets from the centre of the scaled image.
                     // They are made absolute by adding half the width and height, then multiplied
                     // by 2^nAcc to return to full resolution. For example, with OffX=10, width 160
                     // and nAcc=1, the result is (10+80)*2=180.
-                    Matrix.translationMatrix((stMatchInfo.OffX + (pcBmp8.Width >> 1)) * (1 << nAcc), (stMatchInfo.OffY + (pcBmp8.Height >> 1)) * (1 << nAcc), originPointInROI);
-                    Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                    Matrix.copyMatrix(newPointInROI, afMatrix);
+                    Matrix.translationMatrix((stMatchInfo.OffX + (pcBmp8.Width >> 1)) * (1 << nAcc), (stMatchInfo.OffY + (pcBmp8.Height >> 1)) * (1 << nAcc), afStepMtx);
+                    Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                    Matrix.copyMatrix(afTmpMtx, afMatrix);
                     bRetCorrect = true;
                 }
                 else
@@ -223,25 +223,25 @@ namespace EVSArithmCaller
                 {   //匹配率大于最低匹配率
                     if (afMatrix.Length != 9)
                         afMatrix = new float[9];
-                    var originPointInROI = new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
-                    var newPointInROI = new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
-                    Matrix.loadIdentityMatrix(originPointInROI);
-                    Matrix.loadIdentityMatrix(newPointInROI);
+                    var afStepMtx = new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
+                    var afTmpMtx = new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
+                    Matrix.loadIdentityMatrix(afStepMtx);
+                    Matrix.loadIdentityMatrix(afTmpMtx);
                     Matrix.loadIdentityMatrix(afMatrix);
                     // The template centre is given at the downscaled resolution and is multiplied
                     // back up to full resolution here.
                     Matrix.translationMatrix(
                         -nTemplateCenter.X * (1 << nAcc),
                         -nTemplateCenter.Y * (1 << nAcc),
-                        originPointInROI);
-                    Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                    Matrix.copyMatrix(newPointInROI, afMatrix);
-                    Matrix.rotationMatrix(stMatchInfo.Angle, originPointInROI);
-                    Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                    Matrix.copyMatrix(newPointInROI, afMatrix);
-                    Matrix.translationMatrix((stMatchInfo.OffX + (pcBmp8.Width >> 1)) * (1 << nAcc), (stMatchInfo.OffY + (pcBmp8.Height >> 1)) * (1 << nAcc), originPointInROI);
-                    Matrix.multiplyMatrix(originPointInROI, afMatrix, newPointInROI);
-                    Matrix.copyMatrix(newPointInROI, afMatrix);
+                        afStepMtx);
+                    Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                    Matrix.copyMatrix(afTmpMtx, afMatrix);
+                    Matrix.rotationMatrix(stMatchInfo.Angle, afStepMtx);
+                    Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                    Matrix.copyMatrix(afTmpMtx, afMatrix);
+                    Matrix.translationMatrix((stMatchInfo.OffX + (pcBmp8.Width >> 1)) * (1 << nAcc), (stMatchInfo.OffY + (pcBmp8.Height >> 1)) * (1 << nAcc), afStepMtx);
+                    Matrix.multiplyMatrix(afStepMtx, afMatrix, afTmpMtx);
+                    Matrix.copyMatrix(afTmpMtx, afMatrix);
                     bRetCorrect = true;
                 }
                 else

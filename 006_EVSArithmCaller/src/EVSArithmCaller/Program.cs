@@ -15,8 +15,8 @@ namespace EVSArithmCaller
         {
             // Test entry point: it loads an image (the first argument, else the local default), turns
             // it into 8-bit gray and runs burr detection along three points that lie roughly on one line.
-            Bitmap a = new Bitmap(args.Length > 0 ? args[0] : "D:\\临时\\新建文件夹\\1.png");
-            if (!EVSArithm.Instance.DIB2Gray(ref a))
+            Bitmap pcBmp = new Bitmap(args.Length > 0 ? args[0] : "D:\\临时\\新建文件夹\\1.png");
+            if (!EVSArithm.Instance.DIB2Gray(ref pcBmp))
             {
                 Console.WriteLine(EVSArithm.LastError);
                 return;
@@ -26,7 +26,7 @@ namespace EVSArithmCaller
             apc[1].X = 200.03278f; apc[1].Y = 246.6746f;
             apc[2].X = 266.96613f; apc[2].Y = 250.00159f;
             EVSArithm.FlawInfo[] pcFlaws;
-            if (!EVSArithm.Instance.detectBorderBurrs(a, apc, 1, 10, 20, 20, 30, out pcFlaws, null))
+            if (!EVSArithm.Instance.detectBorderBurrs(pcBmp, apc, 1, 10, 20, 20, 30, out pcFlaws, null))
             {
                 Console.WriteLine(EVSArithm.LastError);
                 return;
