@@ -20,14 +20,14 @@ namespace SysaLix.Geometry
         {
             // The vertical angle is the elevation from the X-Z plane, with Y as up; a zero vector
             // gives 0.
-            double fVectorLength = (double)Math.Sqrt(X * X + Y * Y + Z * Z);
+            double fVectorLength = Math.Sqrt(X * X + Y * Y + Z * Z);
             if (fVectorLength < double.Epsilon)
             {
                 AngleV = 0.0f;
             }
             else
             {
-                AngleV = (double)Math.Asin(Y / fVectorLength) * (180.0 / Math.PI);
+                AngleV = Math.Asin(Y / fVectorLength) * (180.0 / Math.PI);
             }
 
             // Z near zero means the vector points along ±X; this avoids dividing by zero in X/Z.
@@ -47,7 +47,7 @@ namespace SysaLix.Geometry
             {
                 // Atan covers only -90..90 degrees; adding π when Z is negative moves the result
                 // into the back half.
-                AngleH = (double)Math.Atan(X / Z);
+                AngleH = Math.Atan(X / Z);
                 if (Z < 0)
                 {
                     AngleH = AngleH + Math.PI;
@@ -111,7 +111,7 @@ namespace SysaLix.Geometry
         /// <returns>夹角（度为单位）</returns>
         public static double GetAngle4Vector(double x1, double y1, double z1, double x2, double y2, double z2)
         {
-            double z = x1 * x2 + y1 * y2 + z1 * z2;
+            double dot = x1 * x2 + y1 * y2 + z1 * z2;
             double mod1 = Math.Sqrt(x1 * x1 + y1 * y1 + z1 * z1);
             double mod2 = Math.Sqrt(x2 * x2 + y2 * y2 + z2 * z2);
             // If either vector is near zero the angle is undefined, and 0 is returned.
@@ -121,7 +121,7 @@ namespace SysaLix.Geometry
             }
             // Rounding can push the cosine slightly past ±1, which would make Acos return NaN, so
             // it is clamped.
-            double r = z / (mod1 * mod2);
+            double r = dot / (mod1 * mod2);
             if (r > 1)
             {
                 r = 1;
@@ -163,8 +163,7 @@ namespace SysaLix.Geometry
             VectorUtility.Normalize(ref x1_1, ref y1_1);
             VectorUtility.Normalize(ref x2_2, ref y2_2);
 
-            double dAngle = AngleUtility.GetAngle4Vector(x1_1, y1_1, x2_2, y2_2);
-            return dAngle;
+            return AngleUtility.GetAngle4Vector(x1_1, y1_1, x2_2, y2_2);
         }
 
         /// <summary>

@@ -72,24 +72,23 @@ namespace SysaLix.Geometry
                 if (PositionUtility.IsPointAtLineSegment(LineStart2F, LineEnd2F, Point2FTemp, 0.0001f))
                 {
                     double[] XY3 = { Point2F[0] - Point2FTemp[0], Point2F[1] - Point2FTemp[1] };
-                    return (double)Math.Sqrt(XY3[0] * XY3[0] + XY3[1] * XY3[1]);
+                    return Math.Sqrt(XY3[0] * XY3[0] + XY3[1] * XY3[1]);
                 }
 
-                // Otherwise the nearest end point gives the distance. Despite the names, these are
-                // plain distances, not squares.
+                // Otherwise the nearest end point gives the distance.
                 double[] XY1 = { Point2F[0] - LineStart2F[0], Point2F[1] - LineStart2F[1] };
-                double fDist1Sqr = (double)Math.Sqrt(XY1[0] * XY1[0] + XY1[1] * XY1[1]);
+                double dDist1 = Math.Sqrt(XY1[0] * XY1[0] + XY1[1] * XY1[1]);
 
                 double[] XY2 = { Point2F[0] - LineEnd2F[0], Point2F[1] - LineEnd2F[1] };
-                double fDist2Sqr = (double)Math.Sqrt(XY2[0] * XY2[0] + XY2[1] * XY2[1]);
+                double dDist2 = Math.Sqrt(XY2[0] * XY2[0] + XY2[1] * XY2[1]);
 
-                if (fDist1Sqr < fDist2Sqr)
+                if (dDist1 < dDist2)
                 {
-                    return fDist1Sqr;
+                    return dDist1;
                 }
                 else
                 {
-                    return fDist2Sqr;
+                    return dDist2;
                 }
             }
             // When no intersection is found, for example if the segment's ends coincide, the
@@ -145,9 +144,8 @@ namespace SysaLix.Geometry
             double[] afIntersection = new double[2];
             if (PointUtility.GetIntersection4Lines(afLineStart, afLineEnd, afPoint, afLineTemp, afIntersection))
             {
-                double[] dotResult = { afPoint[0] - afIntersection[0], afPoint[1] - afIntersection[1] };
-                double distance = Math.Sqrt(dotResult[0] * dotResult[0] + dotResult[1] * dotResult[1]);
-                return distance;
+                double[] diff = { afPoint[0] - afIntersection[0], afPoint[1] - afIntersection[1] };
+                return Math.Sqrt(diff[0] * diff[0] + diff[1] * diff[1]);
             }
             // Returns 0 when no intersection is found, which reads the same as a point lying on
             // the line.
@@ -203,9 +201,8 @@ namespace SysaLix.Geometry
             // writes the foot point into it.
             if (PointUtility.GetIntersection4Lines(afLineStart, afLineEnd, afPoint, afLineTemp, pedal))
             {
-                double[] dotResult = { afPoint[0] - pedal[0], afPoint[1] - pedal[1] };
-                double distance = Math.Sqrt(dotResult[0] * dotResult[0] + dotResult[1] * dotResult[1]);
-                return distance;
+                double[] diff = { afPoint[0] - pedal[0], afPoint[1] - pedal[1] };
+                return Math.Sqrt(diff[0] * diff[0] + diff[1] * diff[1]);
             }
             // On failure the distance is 0, and pedal keeps whatever the intersection call left in
             // it.

@@ -377,8 +377,8 @@ namespace SysaLix.Geometry
                 // y range and computes x from it.
                 float minValue = points.Select(p => p.Y).Min();
                 float maxValue = points.Select(p => p.Y).Max();
-                beginPoint = new PointF((float)(k * minValue + b), (float)minValue);
-                endPoint = new PointF((float)(k * maxValue + b), (float)maxValue);
+                beginPoint = new PointF((float)(k * minValue + b), minValue);
+                endPoint = new PointF((float)(k * maxValue + b), maxValue);
             }
             return true;
         }

@@ -351,15 +351,14 @@ namespace SysaLix.Geometry
             // vertex back to the first.
             for (int i = 0; i < VertNum; i++)
             {
-                int j = i;
                 int j2 = (i + 1) % VertNum;
-                double fParam1 = Vert2Fs[j * 2] - Point2F[0];
-                double fParam2 = Vert2Fs[j * 2 + 1] - Point2F[1];
-                double fParam3 = Vert2Fs[j2 * 2] - Point2F[0];
-                double fParam4 = Vert2Fs[j2 * 2 + 1] - Point2F[1];
+                double dx1 = Vert2Fs[i * 2] - Point2F[0];
+                double dy1 = Vert2Fs[i * 2 + 1] - Point2F[1];
+                double dx2 = Vert2Fs[j2 * 2] - Point2F[0];
+                double dy2 = Vert2Fs[j2 * 2 + 1] - Point2F[1];
                 // The signed angle is in degrees, yet the total is compared against 2π below.
                 // Inside a simple polygon the total is about ±360, far above 2π.
-                fAngle += AngleUtility.GetAngle4Vector(fParam1, fParam2, fParam3, fParam4);
+                fAngle += AngleUtility.GetAngle4Vector(dx1, dy1, dx2, dy2);
             }
 
             // Outside the polygon the angles cancel to near zero; the 0.01 margin absorbs
@@ -387,16 +386,16 @@ namespace SysaLix.Geometry
             }
 
             // Flattens the points to x, y, x, y, ... as the array overload expects.
-            List<double> dd = new List<double>();
+            List<double> coords = new List<double>();
             foreach (var p in points)
             {
-                dd.Add(p.X);
-                dd.Add(p.Y);
+                coords.Add(p.X);
+                coords.Add(p.Y);
             }
 
             return IsPointInPolygon(
                 new double[] { point.X, point.Y },
-                dd.ToArray(),
+                coords.ToArray(),
                 points.Length);
         }
 
@@ -414,16 +413,16 @@ namespace SysaLix.Geometry
                 return false;
             }
 
-            List<double> dd = new List<double>();
+            List<double> coords = new List<double>();
             foreach (var p in points)
             {
-                dd.Add(p.X);
-                dd.Add(p.Y);
+                coords.Add(p.X);
+                coords.Add(p.Y);
             }
 
             return IsPointInPolygon(
                 new double[] { point.X, point.Y },
-                dd.ToArray(),
+                coords.ToArray(),
                 points.Length);
         }
 
@@ -457,14 +456,14 @@ namespace SysaLix.Geometry
             {
                 return false;
             }
-            List<double> dd = new List<double>();
+            List<double> coords = new List<double>();
             foreach (var p in points)
             {
-                dd.Add(p.X);
-                dd.Add(p.Y);
+                coords.Add(p.X);
+                coords.Add(p.Y);
             }
 
-            return IsPolygonCountClockwise(dd.ToArray(), points.Length);
+            return IsPolygonCountClockwise(coords.ToArray(), points.Length);
         }
 
         /// <summary>
@@ -479,14 +478,14 @@ namespace SysaLix.Geometry
             {
                 return false;
             }
-            List<double> dd = new List<double>();
+            List<double> coords = new List<double>();
             foreach (var p in points)
             {
-                dd.Add(p.X);
-                dd.Add(p.Y);
+                coords.Add(p.X);
+                coords.Add(p.Y);
             }
 
-            return IsPolygonCountClockwise(dd.ToArray(), points.Length);
+            return IsPolygonCountClockwise(coords.ToArray(), points.Length);
         }
     }
 }

@@ -44,16 +44,16 @@ namespace SysaLix.Geometry
                 // a tiny or negative product, which is then left without the square root.
                 double triArea = p * (p - a) * (p - b) * (p - c);
                 if (triArea > double.Epsilon) triArea = Math.Sqrt(triArea);
-                double[] d = new double[2];
-                d[0] = ((double)(vert2[0] - vert1[0]));
-                d[1] = ((double)(vert2[1] - vert1[1]));
-                double[] f = new double[2];
-                f[0] = ((double)(vert3[0] - vert1[0]));
-                f[1] = ((double)(vert3[1] - vert1[1]));
+                double[] edge1 = new double[2];
+                edge1[0] = vert2[0] - vert1[0];
+                edge1[1] = vert2[1] - vert1[1];
+                double[] edge2 = new double[2];
+                edge2[0] = vert3[0] - vert1[0];
+                edge2[1] = vert3[1] - vert1[1];
                 // The z of the cross product (vi-v0)×(vi+1-v0) sets the sign. A zero value counts
                 // as negative. For the square (0,0),(1,0),(1,1),(0,1), both triangles are +0.5,
                 // giving +1.
-                if ((d[0] * f[1] - f[0] * d[1]) < double.Epsilon)
+                if ((edge1[0] * edge2[1] - edge2[0] * edge1[1]) < double.Epsilon)
                 {
                     area = area - triArea;
                 }
@@ -337,41 +337,41 @@ namespace SysaLix.Geometry
 
             // These are the power sums of the centred coordinates: Σx, Σy, Σx², Σy², Σx³, Σy³,
             // Σxy, Σxy², Σx²y.
-            double index1 = 0.0, index2 = 0.0, index3 = 0.0, index4 = 0.0;
-            double index5 = 0.0, index6 = 0.0, index7 = 0.0, index8 = 0.0, index9 = 0.0;
+            double sumX = 0.0, sumY = 0.0, sumXX = 0.0, sumYY = 0.0;
+            double sumXXX = 0.0, sumYYY = 0.0, sumXY = 0.0, sumXYY = 0.0, sumXXY = 0.0;
             for (int i = 0; i < n; i++)
             {
-                double a = (double)Point2F2f[2 * i];
-                double b = (double)Point2F2f[2 * i + 1];
-                index1 += a;
-                index2 += b;
-                index3 += a * a;
-                index4 += b * b;
-                index5 += a * a * a;
-                index6 += b * b * b;
-                index7 += a * b;
-                index8 += a * b * b;
-                index9 += a * a * b;
+                double a = Point2F2f[2 * i];
+                double b = Point2F2f[2 * i + 1];
+                sumX += a;
+                sumY += b;
+                sumXX += a * a;
+                sumYY += b * b;
+                sumXXX += a * a * a;
+                sumYYY += b * b * b;
+                sumXY += a * b;
+                sumXYY += a * b * b;
+                sumXXY += a * a * b;
             }
-            double ind0 = n, ind1 = ind0 * index3 - index1 * index1, ind2 = ind0 * index7 - index1 * index2, ind3 = ind0 * index5 + ind0 * index8 - (index3 + index4) * index1;
-            double ind4 = ind0 * index4 - index2 * index2, ind5 = ind0 * index9 + ind0 * index6 - (index3 + index4) * index2;
+            double ind0 = n, ind1 = ind0 * sumXX - sumX * sumX, ind2 = ind0 * sumXY - sumX * sumY, ind3 = ind0 * sumXXX + ind0 * sumXYY - (sumXX + sumYY) * sumX;
+            double ind4 = ind0 * sumYY - sumY * sumY, ind5 = ind0 * sumXXY + ind0 * sumYYY - (sumXX + sumYY) * sumY;
             // ind6, ind7 and ind8 are D, E and F from the normal equations. Collinear points make
             // the denominator zero.
             double ind6 = (ind5 * ind2 - ind3 * ind4) / (ind1 * ind4 - ind2 * ind2);
             double ind7 = (ind5 * ind1 - ind3 * ind2) / (ind2 * ind2 - ind4 * ind1);
-            double ind8 = -(ind6 * index1 + ind7 * index2 + index3 + index4) / ind0;
+            double ind8 = -(ind6 * sumX + ind7 * sumY + sumXX + sumYY) / ind0;
             // The centre is (-D/2, -E/2) and the radius is √(D² + E² - 4F)/2, both in centred
             // coordinates.
             double xCen = ind6 / -2.0, yCen = ind7 / -2.0, radius = Math.Sqrt(ind6 * ind6 + ind7 * ind7 - 4 * ind8) / 2.0;
-            fCenX = xCen + (double)meanX;
-            fCenY = yCen + (double)meanY;
+            fCenX = xCen + meanX;
+            fCenY = yCen + meanY;
             fRadius = radius;
             // The centring is undone, so the caller's array is returned with its original values
             // apart from float rounding.
             for (int i = 0; i < n; i++)
             {
-                Point2F2f[i * 2] += (double)meanX;
-                Point2F2f[i * 2 + 1] += (double)meanY;
+                Point2F2f[i * 2] += meanX;
+                Point2F2f[i * 2 + 1] += meanY;
             }
         }
 

@@ -66,22 +66,17 @@ namespace SysaLix.Geometry
 
 			// Reciprocal of the determinant of A's axis vectors. If they are parallel or zero this
 			// is infinite and every transformed point becomes NaN or infinity. Example: AX=(2,0),
-			// AY=(0,1) gives t5 = 0.5.
-			double t5 = 1 / (a0 * a3 - a2 * a1);
+			// AY=(0,1) gives dInvDet = 0.5.
+			double dInvDet = 1 / (a0 * a3 - a2 * a1);
 
-			// Inverse of [[a0,a2],[a1,a3]] is t5*[[a3,-a2],[-a1,a0]]; these four terms are that
+			// Inverse of [[a0,a2],[a1,a3]] is dInvDet*[[a3,-a2],[-a1,a0]]; M.c..M.f below hold that
 			// inverse.
-			double t17 = a3 * t5;
-			double t20 = -a2 * t5;
-			double t23 = -a1 * t5;
-			double t26 = a0 * t5;
-
 			M.a = A.BasePoint.X;
 			M.b = A.BasePoint.Y;
-			M.c = t17;
-			M.d = t20;
-			M.e = t23;
-			M.f = t26;
+			M.c = a3 * dInvDet;
+			M.d = -a2 * dInvDet;
+			M.e = -a1 * dInvDet;
+			M.f = a0 * dInvDet;
 			M.g = BX[0];
 			M.h = BX[1];
 			M.i = BY[0];
@@ -100,7 +95,7 @@ namespace SysaLix.Geometry
         {
 			// Order matters: subtract A's origin, express the offset in A's axes, rebuild it from
 			// B's axes, then add B's origin.
-			double[] p0 = { (double)p.X - M.a, (double)p.Y - M.b };
+			double[] p0 = { p.X - M.a, p.Y - M.b };
 			// Example with A axes (2,0),(0,1) at origin: the point (4,3) gives axis coordinates
 			// p1=2, p2=3.
 			double p1 = M.c * p0[0] + M.d * p0[1];

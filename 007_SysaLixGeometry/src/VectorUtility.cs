@@ -24,8 +24,8 @@ namespace SysaLix.Geometry
                 double ox = v.X;
                 double oy = v.Y;
 
-                double sins = (double)Math.Sin(s);
-                double coss = (double)Math.Cos(s);
+                double sins = Math.Sin(s);
+                double coss = Math.Cos(s);
 
                 // Standard counter-clockwise rotation. Example: (1,0) rotated by 90 gives about
                 // (0,1).
@@ -116,15 +116,15 @@ namespace SysaLix.Geometry
         /// <returns>叉乘积</returns>
         public static double CrossProduct(double[] Point2F, double[] Point2F1, double[] Point2F2)
         {
-            double[] xx01 = new double[2];
-            xx01[0] = Point2F1[0] - Point2F[0];
-            xx01[1] = Point2F1[1] - Point2F[1];
+            double[] v01 = new double[2];
+            v01[0] = Point2F1[0] - Point2F[0];
+            v01[1] = Point2F1[1] - Point2F[1];
 
-            double[] xx02 = new double[2];
-            xx02[0] = Point2F2[0] - Point2F[0];
-            xx02[1] = Point2F2[1] - Point2F[1];
+            double[] v02 = new double[2];
+            v02[0] = Point2F2[0] - Point2F[0];
+            v02[1] = Point2F2[1] - Point2F[1];
 
-            return xx01[0] * xx02[1] - xx02[0] * xx01[1];
+            return v01[0] * v02[1] - v02[0] * v01[1];
         }
 
         /// <summary>
