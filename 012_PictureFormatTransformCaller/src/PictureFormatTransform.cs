@@ -327,10 +327,10 @@ namespace PictureFormatTransformCaller
             if (Gray8.PixelFormat == PixelFormat.Format8bppIndexed)
             {
                 pcBmp = new Bitmap(Gray8.Width, Gray8.Height, PixelFormat.Format24bppRgb);
-                BitmapData dataDIB = Gray8.LockBits(new Rectangle(0, 0, Gray8.Width, Gray8.Height), ImageLockMode.ReadWrite, Gray8.PixelFormat);
+                BitmapData dataGray8 = Gray8.LockBits(new Rectangle(0, 0, Gray8.Width, Gray8.Height), ImageLockMode.ReadWrite, Gray8.PixelFormat);
                 BitmapData data = pcBmp.LockBits(new Rectangle(0, 0, pcBmp.Width, pcBmp.Height), ImageLockMode.ReadWrite, pcBmp.PixelFormat);
-                DllInterface.Gray8_To_DIBDll(true, dataDIB.Scan0, data.Scan0, Gray8.Width, Gray8.Height);
-                Gray8.UnlockBits(dataDIB);
+                DllInterface.Gray8_To_DIBDll(true, dataGray8.Scan0, data.Scan0, Gray8.Width, Gray8.Height);
+                Gray8.UnlockBits(dataGray8);
                 pcBmp.UnlockBits(data);
             }
             return pcBmp;
@@ -816,10 +816,10 @@ namespace PictureFormatTransformCaller
             if (DIB.PixelFormat == PixelFormat.Format24bppRgb)
             {
                 pcBmp = new Bitmap(DIB.Width, DIB.Height, PixelFormat.Format8bppIndexed);
-                BitmapData dataG16 = DIB.LockBits(new Rectangle(0, 0, DIB.Width, DIB.Height), ImageLockMode.ReadWrite, DIB.PixelFormat);
+                BitmapData dataDIB = DIB.LockBits(new Rectangle(0, 0, DIB.Width, DIB.Height), ImageLockMode.ReadWrite, DIB.PixelFormat);
                 BitmapData data = pcBmp.LockBits(new Rectangle(0, 0, pcBmp.Width, pcBmp.Height), ImageLockMode.ReadWrite, pcBmp.PixelFormat);
-                DllInterface.getChannelDll(dataG16.Scan0, data.Scan0, DIB.Width, DIB.Height, dataG16.Stride, data.Stride, nBGR);
-                DIB.UnlockBits(dataG16);
+                DllInterface.getChannelDll(dataDIB.Scan0, data.Scan0, DIB.Width, DIB.Height, dataDIB.Stride, data.Stride, nBGR);
+                DIB.UnlockBits(dataDIB);
                 pcBmp.UnlockBits(data);
 
                 ColorPalette pcPal = pcBmp.Palette;
@@ -871,17 +871,17 @@ namespace PictureFormatTransformCaller
                 && ChannelB.Height == ChannelR.Height)
             {
                 pcBmp = new Bitmap(ChannelR.Width, ChannelR.Height, PixelFormat.Format24bppRgb);
-                BitmapData dataGray16R = ChannelR.LockBits(new Rectangle(0, 0, ChannelR.Width, ChannelR.Height), ImageLockMode.ReadWrite, ChannelR.PixelFormat);
-                BitmapData dataGray16G = ChannelG.LockBits(new Rectangle(0, 0, ChannelG.Width, ChannelG.Height), ImageLockMode.ReadWrite, ChannelG.PixelFormat);
-                BitmapData dataGray16B = ChannelB.LockBits(new Rectangle(0, 0, ChannelB.Width, ChannelB.Height), ImageLockMode.ReadWrite, ChannelB.PixelFormat);
+                BitmapData dataGray8R = ChannelR.LockBits(new Rectangle(0, 0, ChannelR.Width, ChannelR.Height), ImageLockMode.ReadWrite, ChannelR.PixelFormat);
+                BitmapData dataGray8G = ChannelG.LockBits(new Rectangle(0, 0, ChannelG.Width, ChannelG.Height), ImageLockMode.ReadWrite, ChannelG.PixelFormat);
+                BitmapData dataGray8B = ChannelB.LockBits(new Rectangle(0, 0, ChannelB.Width, ChannelB.Height), ImageLockMode.ReadWrite, ChannelB.PixelFormat);
                 BitmapData data = pcBmp.LockBits(new Rectangle(0, 0, pcBmp.Width, pcBmp.Height), ImageLockMode.ReadWrite, pcBmp.PixelFormat);
                 // Only the R channel's stride is passed for all three gray planes. This is correct
                 // because the guard above requires the same format and size for all of them, and
                 // so the same stride.
-                DllInterface.fromChannelDll(data.Scan0, dataGray16B.Scan0, dataGray16G.Scan0, dataGray16R.Scan0, ChannelR.Width, ChannelR.Height, data.Stride, dataGray16R.Stride);
-                ChannelR.UnlockBits(dataGray16R);
-                ChannelG.UnlockBits(dataGray16G);
-                ChannelB.UnlockBits(dataGray16B);
+                DllInterface.fromChannelDll(data.Scan0, dataGray8B.Scan0, dataGray8G.Scan0, dataGray8R.Scan0, ChannelR.Width, ChannelR.Height, data.Stride, dataGray8R.Stride);
+                ChannelR.UnlockBits(dataGray8R);
+                ChannelG.UnlockBits(dataGray8G);
+                ChannelB.UnlockBits(dataGray8B);
                 pcBmp.UnlockBits(data);
             }
             return pcBmp;
@@ -1107,15 +1107,15 @@ namespace PictureFormatTransformCaller
                         // 4096 x 2 = 33,554,432 bytes are required.
                         if (fsCache.Length >= (long)nWidth * nHeight * 2)
                         {
-                            IntPtr ptrSrc = data.Scan0;
+                            IntPtr ptrDst = data.Scan0;
                             for (int i = 0; i < nHeight; i++)
                             {
                                 // The file rows are tightly packed at nWidth * 2 bytes each, while
                                 // the bitmap rows advance by data.Stride, which may be larger
                                 // because of padding. For example, with a width of 3 each file row
                                 // is 6 bytes, but the bitmap stride is 8 bytes.
-                                Marshal.Copy(buff, i * nWidth * 2, ptrSrc, nWidth * 2);
-                                ptrSrc += data.Stride;
+                                Marshal.Copy(buff, i * nWidth * 2, ptrDst, nWidth * 2);
+                                ptrDst += data.Stride;
                             }
                             bmp.UnlockBits(data);
 

@@ -243,7 +243,7 @@ namespace PictureProcessCaller
                     try
                     {
                         if (strParam.Length >= 1)
-                            nGrayMean = (int)Convert.ToInt32(strParam[0]);
+                            nGrayMean = Convert.ToInt32(strParam[0]);
                     }
                     catch (System.Exception ) { }
 

@@ -1631,7 +1631,6 @@ namespace PictureProcessCaller
 				return false;
 			}
 			BitmapData pScanMono = pcMono.LockBits(new Rectangle(0, 0, pcMono.Width, pcMono.Height), ImageLockMode.ReadWrite, pcMono.PixelFormat);
-			IntPtr puchMono = pScanMono.Scan0;
 			PictureProcessArithm.DllInterface.filterAreaDll(pScanMono.Scan0, pScanMono.Width, pScanMono.Stride, pScanMono.Height, MinArea, MaxArea, WhiteArea);
 			gray8.UnlockBits(pScanMono);
 			return true;
@@ -1648,7 +1647,6 @@ namespace PictureProcessCaller
 				return false;
 			}
 			BitmapData pScanMono = pcMono.LockBits(new Rectangle(0, 0, pcMono.Width, pcMono.Height), ImageLockMode.ReadWrite, pcMono.PixelFormat);
-			IntPtr puchMono = pScanMono.Scan0;
 			PictureProcessArithm.DllInterface.keepAreaDll(pScanMono.Scan0, pScanMono.Width, pScanMono.Stride, pScanMono.Height, MinArea, MaxArea, WhiteArea);
 			gray8.UnlockBits(pScanMono);
 			return true;

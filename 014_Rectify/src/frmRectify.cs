@@ -49,7 +49,7 @@ namespace Rectify
 			cmbScale.SelectedIndex = 0;
 
 			// The form works on its own clone, and Dispose in FormClosing touches only that copy.
-			// The palette getter returns a copy, so it must be assigned back at 526 to take
+			// The palette getter returns a copy, so it must be assigned back below to take
 			// effect.
 			m_pcBmp = (Bitmap)pcBmp.Clone();
 			
@@ -161,8 +161,8 @@ namespace Rectify
 			int nWidth = Math.Abs(m_pcCur.X - m_pcClick.X);
 			int nHeight = Math.Abs(m_pcCur.Y - m_pcClick.Y);
 
-			ArrayList a = new ArrayList();
-			ArrayList b = new ArrayList();
+			ArrayList lstKept = new ArrayList();
+			ArrayList lstRemoved = new ArrayList();
 
 			if (m_acPoints.Length != 0)
 			{
@@ -188,27 +188,27 @@ namespace Rectify
 					if (fX > nLeft && fY > nTop && fX < nLeft + nWidth && fY < nTop + nHeight)
 					{
 						//在删除块范围内，放入删除序列
-						b.Add(m_acPoints[i]);
+						lstRemoved.Add(m_acPoints[i]);
 					}
 					else
 					{
 						//在删除块范围外，放入点列表
-						a.Add(m_acPoints[i]);
+						lstKept.Add(m_acPoints[i]);
 					}
 				}
 			}
 
-			m_acPoints = new PointF[a.Count];
+			m_acPoints = new PointF[lstKept.Count];
 			for (int i = 0; i < m_acPoints.Length; i++)
 			{
-				m_acPoints[i] = (PointF)a[i];
+				m_acPoints[i] = (PointF)lstKept[i];
 			}
 
 			// Replaces any earlier batch, so Undo restores only the most recent deletion.
-			m_acRemoved = new PointF[b.Count];
+			m_acRemoved = new PointF[lstRemoved.Count];
 			for (int i = 0; i < m_acRemoved.Length; i++)
 			{
-				m_acRemoved[i] = (PointF)b[i];
+				m_acRemoved[i] = (PointF)lstRemoved[i];
 			}
 
 			rearrangePoints();
@@ -315,7 +315,7 @@ namespace Rectify
 					float dy = t.Y - prev.Y;
 
 					// Distance is Manhattan (|dx|+|dy|), not Euclidean.
-					float fDis = (float)(Math.Abs(dx) + Math.Abs(dy));
+					float fDis = Math.Abs(dx) + Math.Abs(dy);
 
 					if (fDis < fMinDis1)
 					{
@@ -421,7 +421,7 @@ namespace Rectify
 		//求两个向量的夹角（方向角）
 		private float Angle(float x1, float y1, float x2, float y2)
 		{
-			float fModel = x1 * x2 + y1 * y2;
+			float fDot = x1 * x2 + y1 * y2;
 			float fLen1 = (float)Math.Sqrt(x1 * x1 + y1 * y1);
 			float fLen2 = (float)Math.Sqrt(x2 * x2 + y2 * y2);
 
@@ -430,7 +430,7 @@ namespace Rectify
 				return 0;
 			}
 
-			float fCos = fModel / (fLen1 * fLen2);
+			float fCos = fDot / (fLen1 * fLen2);
 			if (fCos > 1.0)
 			{
 				fCos = 1;
