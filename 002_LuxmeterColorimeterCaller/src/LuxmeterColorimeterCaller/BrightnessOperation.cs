@@ -66,16 +66,15 @@ namespace LuxmeterColorimeterCaller
             {
                 // Arrays are pinned so the native call reads stable addresses; an empty LuxInfos
                 // throws here on index 0.
-                fixed (int* a = &dPictures_X[0])
+                fixed (int* pX = &dPictures_X[0])
                 {
-                    fixed (int* b = &dPictures_Y[0])
+                    fixed (int* pY = &dPictures_Y[0])
                     {
-                        fixed (float* c = &dBrightness[0])
+                        fixed (float* pBrightness = &dBrightness[0])
                         {
                             // Returned value is the estimated centre brightness; the six ratios
                             // are written into DarkenRatio.
-                            float avg = assessDarkenRatio(PicWidth, PicHeight, CenterBrightness, new IntPtr(a), new IntPtr(b), new IntPtr(c), LuxInfos.Length, DarkenRatio); // 样本图像的中心亮度（除以样本图像的曝光）
-                            return avg;
+                            return assessDarkenRatio(PicWidth, PicHeight, CenterBrightness, new IntPtr(pX), new IntPtr(pY), new IntPtr(pBrightness), LuxInfos.Length, DarkenRatio); // 样本图像的中心亮度（除以样本图像的曝光）
                         }
                     }
                 }
@@ -116,8 +115,7 @@ namespace LuxmeterColorimeterCaller
             // The native routine fills exactly twelve coefficients, which DarkenCorrect later
             // passes to DarkenCorrect2.
             DarkenRatio12 = new double[12];
-            float avg = assessDarkenRatio2(PicWidth, PicHeight, dPictures_X, dPictures_Y, dBrightness, LuxInfos.Length, DarkenRatio12); // 样本图像的中心亮度（除以样本图像的曝光）
-            return avg;
+            return assessDarkenRatio2(PicWidth, PicHeight, dPictures_X, dPictures_Y, dBrightness, LuxInfos.Length, DarkenRatio12); // 样本图像的中心亮度（除以样本图像的曝光）
         }
 
         public static bool DarkenCorrect(Bitmap Gray16, double[] DarkenRatio12)

@@ -606,11 +606,11 @@ namespace LuxmeterColorimeterCaller
             float L1, a1, b1, L2, a2, b2;
             RGB2Lab(R1, G1, B1, out L1, out a1, out b1);
             RGB2Lab(R2, G2, B2, out L2, out a2, out b2);
-            float _sL = 1.0f;
+            float kL = 1.0f;
             float kc = 1.0f;
             float kh = 1.0f;
             if (Textile)
-                _sL = 2.0f;
+                kL = 2.0f;
 
             var da = a2 - a1;
             var db = b2 - b1;
@@ -621,10 +621,10 @@ namespace LuxmeterColorimeterCaller
             // ΔH² is taken as Δa² + Δb² − ΔC². It is zero when the two colours differ only in
             // chroma; float rounding can leave it slightly below zero, which counts as zero.
             var dHab = (float)Math.Sqrt(Math.Max(0, da * da + db * db - dCab * dCab));
-            float k1 = 1f;
+            float sL = 1f;
             var sC = 1.0f + 0.045f * C1;
             var sH = 1.0f + 0.015f * C1;
-            var dLKLsl = dL / (_sL * k1);
+            var dLKLsl = dL / (kL * sL);
             var dCkCsc = dCab / (kc * sC);
             var dHkHsh = dHab / (kh * sH);
             return (float)Math.Sqrt(dLKLsl * dLKLsl + dCkCsc * dCkCsc + dHkHsh * dHkHsh);
@@ -638,11 +638,11 @@ namespace LuxmeterColorimeterCaller
             XYZ2Lab(X1, Y1, Z1, out L, out a, out b);
             float L0, a0, b0;
             XYZ2Lab(X2, Y2, Z2, out L0, out a0, out b0);
-            float _sL = 1.0f;
+            float kL = 1.0f;
             float kc = 1.0f;
             float kh = 1.0f;
             if (Textile)
-                _sL = 2.0f;
+                kL = 2.0f;
 
             var da = a0 - a;
             var db = b0 - b;
@@ -651,10 +651,10 @@ namespace LuxmeterColorimeterCaller
             var dCab = C2 - C1;
             var dL = L0 - L;
             var dHab = (float)Math.Sqrt(Math.Max(0, da * da + db * db - dCab * dCab));
-            float k1 = 1f;
+            float sL = 1f;
             var sC = 1.0f + 0.045f * C1;
             var sH = 1.0f + 0.015f * C1;
-            var dLKLsl = dL / (_sL * k1);
+            var dLKLsl = dL / (kL * sL);
             var dCkCsc = dCab / (kc * sC);
             var dHkHsh = dHab / (kh * sH);
             return (float)Math.Sqrt(dLKLsl * dLKLsl + dCkCsc * dCkCsc + dHkHsh * dHkHsh);
@@ -676,10 +676,10 @@ namespace LuxmeterColorimeterCaller
             float L1, a1, b1, L2, a2, b2;
             RGB2Lab(R1, G1, B1, out L1, out a1, out b1);
             RGB2Lab(R2, G2, B2, out L2, out a2, out b2);
-            float _sL = 1.0f;
+            float kL = 1.0f;
             float kc = 1.0f;
             if (Textile)
-                _sL = 2.0f;
+                kL = 2.0f;
             var da = a2 - a1;
             var db = b2 - b1;
             var C1 = (float)CaiDu(a1, b1);
@@ -705,7 +705,7 @@ namespace LuxmeterColorimeterCaller
             else
                 T = 0.36f + (float)(Math.Abs(0.4f * Math.Cos((h1 + 35) * Math.PI / 180)));
             float sH = (F * T + 1 - F) * sC;
-            var dLlsL = dL / (_sL * sL);
+            var dLlsL = dL / (kL * sL);
             var dCcsC = dCab / (kc * sC);
             var dHsH = dHab / sH;
             return (float)Math.Sqrt(dLlsL * dLlsL + dCcsC * dCcsC + dHsH * dHsH);
@@ -719,10 +719,10 @@ namespace LuxmeterColorimeterCaller
             XYZ2Lab(X1, Y1, Z1, out L, out a, out b);
             float L0, a0, b0;
             XYZ2Lab(X2, Y2, Z2, out L0, out a0, out b0);
-            float _sL = 1.0f;
+            float kL = 1.0f;
             float kc = 1.0f;
             if (Textile)
-                _sL = 2.0f;
+                kL = 2.0f;
             var da = a0 - a;
             var db = b0 - b;
             var C1 = (float)CaiDu(a, b);
@@ -742,7 +742,7 @@ namespace LuxmeterColorimeterCaller
             else
                 T = 0.36f + (float)(Math.Abs(0.4f * Math.Cos((h1 + 35) * Math.PI / 180)));
             float sH = (F * T + 1 - F) * sC;
-            var dLlsL = dL / (_sL * sL);
+            var dLlsL = dL / (kL * sL);
             var dCcsC = dCab / (kc * sC);
             var dHsH = dHab / sH;
             return (float)Math.Sqrt(dLlsL * dLlsL + dCcsC * dCcsC + dHsH * dHsH);
@@ -797,7 +797,7 @@ namespace LuxmeterColorimeterCaller
             Kl = 1;
             Kc = 1;
             Kh = 1;
-            double dhp, dHp1,Hbp,Rt;
+            double dhp, hbarP,LbarP,CbarP;
             
             // G rescales a* for low-chroma pairs. With mean chroma near 0 it is 0.5, so a* is
             // multiplied by 1.5. At high mean chroma it tends to 0. Only a* is changed; L and b
@@ -836,34 +836,34 @@ namespace LuxmeterColorimeterCaller
             // ΔH' = 2·√(C1'C2')·sin(Δh'/2). PI·dhp/360 is Δh'/2 in radians.
             dHp = 2 * Math.Sin(Math.PI * dhp / 360) * Math.Pow((CabP * CabP0),0.5);
             
-            Hbp = (L + L0) / 2;
-            Rt = (CabP + CabP0) / 2;
-            dHp1 = (hbP + hbP0) / 2;
+            LbarP = (L + L0) / 2;
+            CbarP = (CabP + CabP0) / 2;
+            hbarP = (hbP + hbP0) / 2;
             // When chroma is about 0 the mean hue becomes the plain sum of the two hues.
             // Otherwise, for hues more than 180° apart, 180 is added or taken away so the mean
             // lands on the short arc.
             if (CabP * CabP0 < 0.00001)
-                dHp1 *= 2;
+                hbarP *= 2;
             else if ((Math.Abs(hbP - hbP0) > 180) && (hbP + hbP0 < 360))
-                dHp1 = dHp1 + 180;
+                hbarP = hbarP + 180;
             else if ((Math.Abs(hbP - hbP0) > 180) && (hbP + hbP0 >= 360))
-                dHp1 = dHp1 - 180;
+                hbarP = hbarP - 180;
         
             double Sl, Sc, Sh, RT;
-            double aa;
+            double hueWeight;
             // The lightness weight is smallest at mean L = 50 and grows toward both ends.
-            Sl = 1 + 0.015 * Math.Pow(Hbp - 50, 2) / Math.Pow((20 + Math.Pow((Hbp - 50), 2)), 0.5);
-            Sc = 1 + 0.045 * Rt;
-            aa = 1 - 0.17 * Math.Cos((dHp1 - 30) * Math.PI / 180) + 0.24 * Math.Cos(2 * dHp1 * Math.PI / 180) + 0.32 * Math.Cos((3 * dHp1 + 6) * Math.PI / 180) - 0.2 * Math.Cos((4 * dHp1 - 63) * Math.PI / 180);
-            Sh = 1 + 0.015 * Rt * aa;
+            Sl = 1 + 0.015 * Math.Pow(LbarP - 50, 2) / Math.Pow((20 + Math.Pow((LbarP - 50), 2)), 0.5);
+            Sc = 1 + 0.045 * CbarP;
+            hueWeight = 1 - 0.17 * Math.Cos((hbarP - 30) * Math.PI / 180) + 0.24 * Math.Cos(2 * hbarP * Math.PI / 180) + 0.32 * Math.Cos((3 * hbarP + 6) * Math.PI / 180) - 0.2 * Math.Cos((4 * hbarP - 63) * Math.PI / 180);
+            Sh = 1 + 0.015 * CbarP * hueWeight;
            
             double CabP7;
-            CabP7 = Math.Pow(Rt, 7);
+            CabP7 = Math.Pow(CbarP, 7);
             // RT rises from 0 toward 2 as mean chroma grows. Together with the Δθ bump around 275°
             // it forms the rotation term T, which couples chroma and hue differences in the blue
             // region.
             RT = 2 * Math.Pow(CabP7 / (CabP7 + Math.Pow(25, 7)), 0.5);
-            dbp = 30 * Math.Exp(-Math.Pow((dHp1 - 275) / 25, 2));
+            dbp = 30 * Math.Exp(-Math.Pow((hbarP - 275) / 25, 2));
             T = -Math.Sin(2 * dbp * Math.PI / 180) * RT;
             double dl, dc, dH;
             dl = dLp / (Kl * Sl);

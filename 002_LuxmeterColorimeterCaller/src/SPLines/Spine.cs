@@ -226,15 +226,15 @@ namespace SPLines
                     T1 = N - 1;
                 }
                 float T2 = T - T1;
-                float aa = funcs[T1*2 + 0].aa;
-                float bb = funcs[T1*2 + 0].bb;
-                float cc = funcs[T1*2 + 0].cc;
-                float DD = funcs[T1*2 + 1].aa;
-                float EE = funcs[T1*2 + 1].bb;
-                float FF = funcs[T1*2 + 1].cc;
+                float xaa = funcs[T1*2 + 0].aa;
+                float xbb = funcs[T1*2 + 0].bb;
+                float xcc = funcs[T1*2 + 0].cc;
+                float yaa = funcs[T1*2 + 1].aa;
+                float ybb = funcs[T1*2 + 1].bb;
+                float ycc = funcs[T1*2 + 1].cc;
                 //重点是这个值X轴与Y轴的贝塞尔
-                float ax = cc + bb * T2 + aa * T2 * T2;
-                float ay = FF + EE * T2 + DD * T2 * T2;
+                float ax = xcc + xbb * T2 + xaa * T2 * T2;
+                float ay = ycc + ybb * T2 + yaa * T2 * T2;
                 adXYBuff[k * 2 + 0] = ax;
                 adXYBuff[k * 2 + 1] = ay;
             }
