@@ -261,27 +261,27 @@ namespace Spectrometer
         public bool getDeviceName(int Index, out string Name)
         {
             Name = "";
-            byte[] bytESN = new byte[100];
-            int ErrNO = LTs_GetDeviceName(Index, bytESN);
+            byte[] bytName = new byte[100];
+            int ErrNO = LTs_GetDeviceName(Index, bytName);
             if (ErrNO < 0)
             {
                 updateLastError(ErrNO);
                 return false;
             }
-            Name = Encoding.GetEncoding("utf-8").GetString(bytESN).TrimEnd('\0');
+            Name = Encoding.GetEncoding("utf-8").GetString(bytName).TrimEnd('\0');
             return true;
         }
         public bool getVersionInfo(int Index, out string VerInfo)
         {
             VerInfo = "";
-            byte[] bytESN = new byte[100];
-            int ErrNO = LTs_GetVersionInfo(Index, bytESN);
+            byte[] bytVerInfo = new byte[100];
+            int ErrNO = LTs_GetVersionInfo(Index, bytVerInfo);
             if (ErrNO < 0)
             {
                 updateLastError(ErrNO);
                 return false;
             }
-            VerInfo = Encoding.GetEncoding("utf-8").GetString(bytESN).TrimEnd('\0');
+            VerInfo = Encoding.GetEncoding("utf-8").GetString(bytVerInfo).TrimEnd('\0');
             return true;
         }
         public bool setIntegralTimeMS(int Index,int TimeMS)

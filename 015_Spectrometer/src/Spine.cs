@@ -167,7 +167,7 @@ namespace Spectrometer
             if (N < 3)
                 return;
             // An odd nBuffLen leaves the last slot NaN.
-            int nPointNum = ((int)(nBuffLen / 2));
+            int nPointNum = nBuffLen / 2;
             // N quadratic segments, each with an X entry and a Y entry.
             Func[] dFuncBuff = new Func[N * 2];
             Func fU1 = new Func();
@@ -186,39 +186,39 @@ namespace Spectrometer
             fU3.cc = 0.0f;
             for (int i = -1; i <= N - 2; i++)
             {
-                float[] dTemp1 = new float[2];
-                float[] dTemp2 = new float[2];
+                float[] dPrevPt = new float[2];
+                float[] dNextPt = new float[2];
                 // Repeating the first point makes the curve start exactly on it; the last segment
                 // does the same at the end.
                 if (-1 == i)
                 {
-                    dTemp1[0] = x[0];
-                    dTemp1[1] = y[0];
-                    dTemp2[0] = x[1];
-                    dTemp2[1] = y[1];
+                    dPrevPt[0] = x[0];
+                    dPrevPt[1] = y[0];
+                    dNextPt[0] = x[1];
+                    dNextPt[1] = y[1];
                 }
                 else if (N - 2 == i)
                 {
-                    dTemp1[0] = x[N - 2];
-                    dTemp1[1] = y[N - 2];
-                    dTemp2[0] = x[N - 1];
-                    dTemp2[1] = y[N - 1];
+                    dPrevPt[0] = x[N - 2];
+                    dPrevPt[1] = y[N - 2];
+                    dNextPt[0] = x[N - 1];
+                    dNextPt[1] = y[N - 1];
                 }
                 else
                 {
-                    dTemp1[0] = x[i];
-                    dTemp1[1] = y[i];
-                    dTemp2[0] = x[i + 2];
-                    dTemp2[1] = y[i + 2];
+                    dPrevPt[0] = x[i];
+                    dPrevPt[1] = y[i];
+                    dNextPt[0] = x[i + 2];
+                    dNextPt[1] = y[i + 2];
                 }
 
-                dFuncBuff[(i + 1) * 2].aa = dTemp1[0] * fU1.aa + x[i + 1] * fU2.aa + dTemp2[0] * fU3.aa;
-                dFuncBuff[(i + 1) * 2].bb = dTemp1[0] * fU1.bb + x[i + 1] * fU2.bb + dTemp2[0] * fU3.bb;
-                dFuncBuff[(i + 1) * 2].cc = dTemp1[0] * fU1.cc + x[i + 1] * fU2.cc + dTemp2[0] * fU3.cc;
+                dFuncBuff[(i + 1) * 2].aa = dPrevPt[0] * fU1.aa + x[i + 1] * fU2.aa + dNextPt[0] * fU3.aa;
+                dFuncBuff[(i + 1) * 2].bb = dPrevPt[0] * fU1.bb + x[i + 1] * fU2.bb + dNextPt[0] * fU3.bb;
+                dFuncBuff[(i + 1) * 2].cc = dPrevPt[0] * fU1.cc + x[i + 1] * fU2.cc + dNextPt[0] * fU3.cc;
 
-                dFuncBuff[(i + 1) * 2 + 1].aa = dTemp1[1] * fU1.aa + y[i + 1] * fU2.aa + dTemp2[1] * fU3.aa;
-                dFuncBuff[(i + 1) * 2 + 1].bb = dTemp1[1] * fU1.bb + y[i + 1] * fU2.bb + dTemp2[1] * fU3.bb;
-                dFuncBuff[(i + 1) * 2 + 1].cc = dTemp1[1] * fU1.cc + y[i + 1] * fU2.cc + dTemp2[1] * fU3.cc;
+                dFuncBuff[(i + 1) * 2 + 1].aa = dPrevPt[1] * fU1.aa + y[i + 1] * fU2.aa + dNextPt[1] * fU3.aa;
+                dFuncBuff[(i + 1) * 2 + 1].bb = dPrevPt[1] * fU1.bb + y[i + 1] * fU2.bb + dNextPt[1] * fU3.bb;
+                dFuncBuff[(i + 1) * 2 + 1].cc = dPrevPt[1] * fU1.cc + y[i + 1] * fU2.cc + dNextPt[1] * fU3.cc;
             }
 
             // The first output point is pinned to the first control point.

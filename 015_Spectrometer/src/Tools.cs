@@ -261,7 +261,7 @@ namespace Spectrometer
         {
             Extremums = new int[0];
             // The native call writes at most 100 extremum indices.
-            int[] MaxOPD = new int[100];
+            int[] ExtremumBuff = new int[100];
             float[] WaveIntensity = new float[Waves.Length];
             float[] WaveLen = new float[Waves.Length];
             for (int i = 0; i < Waves.Length; i++)
@@ -271,19 +271,19 @@ namespace Spectrometer
             }
             // Passed by ref, so the caller receives whatever value the native call leaves in it.
             Tolerance = 0;
-            int num = getOPD(WaveLen, WaveIntensity, WaveIntensity.Length, MaxOPD, MaxOPD.Length, ref Tolerance);
+            int num = getOPD(WaveLen, WaveIntensity, WaveIntensity.Length, ExtremumBuff, ExtremumBuff.Length, ref Tolerance);
             int valid = 0;
             // The index list is taken to end at the first negative entry, or after 100 entries.
-            for (int i = 0; i < MaxOPD.Length; i++)
+            for (int i = 0; i < ExtremumBuff.Length; i++)
             {
-                if (MaxOPD[i] < 0)
+                if (ExtremumBuff[i] < 0)
                     break;
                 valid++;
             }
             Extremums = new int[valid];
             for(int i=0; i<valid; i++)
             {
-                Extremums[i] = MaxOPD[i];
+                Extremums[i] = ExtremumBuff[i];
             }
             // Returns the native count, which can differ from Extremums.Length.
             return num;
@@ -392,12 +392,12 @@ namespace Spectrometer
                         Info[i].ReadIntensity = 1;
                     // ratio = (Real/maxReal) / (Read/maxRead). For example, Real 50 of 100 and
                     // Read 200 of 800 give 0.5 / 0.25 = 2.
-                    float readRatio = Info[i].RealIntensity / fMaxReal;
-                    float realRatio = Info[i].ReadIntensity / fMaxRead;
-                    float ratio = readRatio / realRatio;
-                    float ratio2 = readRatio;
+                    float realRatio = Info[i].RealIntensity / fMaxReal;
+                    float readRatio = Info[i].ReadIntensity / fMaxRead;
+                    float ratio = realRatio / readRatio;
+                    float ratio2 = realRatio;
                     // ratio2 is the smaller of the two normalised values.
-                    ratio2 = realRatio < ratio2 ? realRatio : ratio2;
+                    ratio2 = readRatio < ratio2 ? readRatio : ratio2;
                     if (ratio2 < 0.01) //读数在使用范围内，不需要拉伸过渡
                     {
                         // Below 1%, the gain is eased toward 1 by using ratio2/0.01 as the

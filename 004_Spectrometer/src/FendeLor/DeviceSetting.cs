@@ -319,10 +319,10 @@ namespace FendeLor
         {
             int curSelected = cmbDevice.SelectedIndex;
             cmbDevice.Items.Clear();
-            int channel = 0;
+            int camIndex = 0;
             while (true)
             {
-                string sn = CameraMgr.Environment.getInstance("LORVILORSpectrometer").getCameraSN(channel++);
+                string sn = CameraMgr.Environment.getInstance("LORVILORSpectrometer").getCameraSN(camIndex++);
                 if (sn.Length <= 0) break;
                 cmbDevice.Items.Add(sn);
             }
@@ -361,9 +361,9 @@ namespace FendeLor
                             return;
                         }
                         CameraMgr.Environment.getInstance("LORVILORSpectrometer").triggerCamera(cmbDevice.SelectedIndex);
-                        Bitmap recvColor = null;
+                        Bitmap recvFrame = null;
                         uint nFrameCount = 0;
-                        if (!CameraMgr.Environment.getInstance("LORVILORSpectrometer").fetchImage(cmbDevice.SelectedIndex, ref recvColor, ref nFrameCount, 3000))
+                        if (!CameraMgr.Environment.getInstance("LORVILORSpectrometer").fetchImage(cmbDevice.SelectedIndex, ref recvFrame, ref nFrameCount, 3000))
                         {
                             curParams.m_nExposureUs = exposure;
                             curParams.m_strTriggerSource = triggerSource;
@@ -376,21 +376,21 @@ namespace FendeLor
                         CameraMgr.Environment.getInstance("LORVILORSpectrometer").setParam(cmbDevice.SelectedIndex, curParams);
                         // Only 8-bit indexed and 16-bit gray frames are kept. 16-bit frames are
                         // reduced to 8-bit before they are displayed.
-                        if (recvColor.PixelFormat == PixelFormat.Format16bppGrayScale)
+                        if (recvFrame.PixelFormat == PixelFormat.Format16bppGrayScale)
                         {
-                            Bitmap recv8 = PictureFormatTransform.Instance.Gray16_To_Gray8Histogram(recvColor, 0.001f, 0.001f);
-                            recvColor.Dispose();
-                            recvColor = recv8;
+                            Bitmap recv8 = PictureFormatTransform.Instance.Gray16_To_Gray8Histogram(recvFrame, 0.001f, 0.001f);
+                            recvFrame.Dispose();
+                            recvFrame = recv8;
                         }
-                        else if (recvColor.PixelFormat != PixelFormat.Format8bppIndexed)
+                        else if (recvFrame.PixelFormat != PixelFormat.Format8bppIndexed)
                         {
-                            recvColor.Dispose();
+                            recvFrame.Dispose();
                             MessageBox.Show("图像格式必须为8位或16位灰度");
                             return;
                         }
                         // Replacing Image does not dispose the old bitmap, so it is disposed here.
                         pbView.Image?.Dispose();
-                        pbView.Image = recvColor;
+                        pbView.Image = recvFrame;
                     }
                     else
                     {
@@ -679,10 +679,10 @@ namespace FendeLor
         private void btnAutoSkew_Click(object sender, EventArgs e)
         {
             // This works on the displayed frame, which a grab has already reduced to 8-bit.
-            Bitmap recvColor = (Bitmap)pbView.Image;
-            bool ok;
+            Bitmap recvFrame = (Bitmap)pbView.Image;
+            bool overExposed;
             int skew;
-            if (!LORVILORSpectrometerSDK.Instance.GetSkew(recvColor, out ok, out skew))
+            if (!LORVILORSpectrometerSDK.Instance.GetSkew(recvFrame, out overExposed, out skew))
             {
                 MessageBox.Show("图像必须为8位或16位");
                 return;

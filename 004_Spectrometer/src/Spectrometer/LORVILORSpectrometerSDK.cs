@@ -111,7 +111,7 @@ namespace Spectrometer
                     posStr += ChannelPos[i].ToString("F3");
                 }
                 return ExposureMS.ToString() + "," + SoftTrigger.ToString() + "," +
-                    BlackLevel.ToString() + "," + posStr.ToString() + "," + Skew.ToString() + "," + SampleLine.ToString();
+                    BlackLevel.ToString() + "," + posStr + "," + Skew.ToString() + "," + SampleLine.ToString();
             }
         }
 
@@ -472,7 +472,7 @@ namespace Spectrometer
             {
                 // The native routine fills this temporary float buffer, which is then copied into
                 // the Intensity fields so WaveLen is left untouched.
-                float[] Posn = new float[Bmp.Width];
+                float[] Intensity = new float[Bmp.Width];
                 System.Drawing.Imaging.BitmapData bmpData = Bmp.LockBits(new System.Drawing.Rectangle(0, 0,
                     Bmp.Width, Bmp.Height),
                     System.Drawing.Imaging.ImageLockMode.ReadWrite,
@@ -480,19 +480,19 @@ namespace Spectrometer
                 if (Bmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format16bppGrayScale)
                 {
                     Bmp16ToData(bmpData.Scan0, bmpData.Width, bmpData.Stride, bmpData.Height,
-                    ChannelPos, Skew, BlackLevel, Posn, SampleLineNum, ref OverExposed);
+                    ChannelPos, Skew, BlackLevel, Intensity, SampleLineNum, ref OverExposed);
                 }
                 else
                 {
                     Bmp8ToData(bmpData.Scan0, bmpData.Width, bmpData.Stride, bmpData.Height,
-                    ChannelPos, Skew, BlackLevel, Posn, SampleLineNum, ref OverExposed);
+                    ChannelPos, Skew, BlackLevel, Intensity, SampleLineNum, ref OverExposed);
                 }
                 // The bits are unlocked only after the native call returns, because Scan0 is valid
                 // only while the bitmap is locked.
                 Bmp.UnlockBits(bmpData);
-                for (int i = 0; i < Posn.Length; i++)
+                for (int i = 0; i < Intensity.Length; i++)
                 {
-                    Data[i].Intensity = Posn[i];
+                    Data[i].Intensity = Intensity[i];
                 }
             }
             else
@@ -882,15 +882,15 @@ namespace Spectrometer
                 // to 101 pixels. It is never narrower than 3 per side.
                 int nHalfWidth = (int)(Data.Length * BlackLevelRatio / 2);
                 if (nHalfWidth < 3) nHalfWidth = 3;
-                float MinLun = 0;
+                float DarkLevel = 0;
                 int nMark = 0;
-                float LunPx = Data[0].Intensity;
-                //寻找lunPx最小的nMark下标
+                float MinIntensity = Data[0].Intensity;
+                //寻找MinIntensity最小的nMark下标
                 for (int i = 1; i < Data.Length; i++)
                 {
-                    if (Data[i].Intensity < LunPx)
+                    if (Data[i].Intensity < MinIntensity)
                     {
-                        LunPx = Data[i].Intensity;
+                        MinIntensity = Data[i].Intensity;
                         nMark = i;
                     }
                 }
@@ -906,10 +906,10 @@ namespace Spectrometer
                 darkLst.Sort();
                 // The median of the dark window becomes the black level. Values are then reduced
                 // by it, truncated to int and floored at 0.
-                MinLun = darkLst[darkLst.Count / 2];
+                DarkLevel = darkLst[darkLst.Count / 2];
                 for (int i = 0; i < Data.Length; i++)
                 {
-                    int ret = (int)(Data[i].Intensity - MinLun);
+                    int ret = (int)(Data[i].Intensity - DarkLevel);
                     Data[i].Intensity = (ret > 0 ? ret : 0);
                 }
                 return true;
@@ -1039,15 +1039,15 @@ namespace Spectrometer
                                 LastError = CameraMgr.Environment.getInstance("LORVILORSpectrometer").LastError;
                                 break;
                             }
-                            bool o;
+                            bool overExposed;
                             int skew;
-                            if (refreshData(CameraIndex) == false || GetSkew(m_Bmp[CameraIndex], out o, out skew) == false)
+                            if (refreshData(CameraIndex) == false || GetSkew(m_Bmp[CameraIndex], out overExposed, out skew) == false)
                             {
                                 break;
                             }
                             else
                             {
-                                if (o == false)
+                                if (overExposed == false)
                                 {
                                     m_SettingsLst[CameraIndex].Skew = skew;
                                     saveSettings();
@@ -1105,7 +1105,7 @@ namespace Spectrometer
                         cp.m_strTriggerSource = "Software";
                         if (CameraMgr.Environment.getInstance("LORVILORSpectrometer").setParam(CameraIndex, cp))
                         {
-                            bool o;
+                            bool overExposed;
                             int bak = m_SettingsLst[CameraIndex].BlackLevel;
                             // BlackLevel is zeroed while measuring so the raw average is taken
                             // without subtracting the old level; it is restored from bak if any
@@ -1113,21 +1113,21 @@ namespace Spectrometer
                             m_SettingsLst[CameraIndex].BlackLevel = 0;
                             bool success = false;
                             // 第一帧数据KKPSpec无法更新，先刷新一次数据再取
-                            WaveData[] dataOBLATEC = new WaveData[] { };
+                            WaveData[] darkData = new WaveData[] { };
                             // Two refreshData calls run before reading, so the value read comes
                             // from the second captured frame, not the first one after the
                             // parameter change.
-                            if (refreshData(CameraIndex) && refreshData(CameraIndex) && getData(CameraIndex, 0, ref dataOBLATEC, out o))
+                            if (refreshData(CameraIndex) && refreshData(CameraIndex) && getData(CameraIndex, 0, ref darkData, out overExposed))
                             {
                                 double sum = 0;
-                                for(int i=0;i<dataOBLATEC.Length;i++)
+                                for(int i=0;i<darkData.Length;i++)
                                 {
-                                    sum += dataOBLATEC[i].Intensity;
+                                    sum += darkData[i].Intensity;
                                 }
                                 // The new black level is the mean intensity over every pixel of
                                 // channel 0, truncated to int. For example, a sum of 10240 over
                                 // 1024 pixels gives 10.
-                                m_SettingsLst[CameraIndex].BlackLevel = (int)(sum / dataOBLATEC.Length);
+                                m_SettingsLst[CameraIndex].BlackLevel = (int)(sum / darkData.Length);
                                 saveSettings();
                                 success = true;
                             }
