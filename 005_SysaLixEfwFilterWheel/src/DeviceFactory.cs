@@ -13,10 +13,10 @@ namespace SysaLix.EfwFilterWheel
 		public ActionResult<int[]> GetDeviceList()
 		{
 			// Each index from 0 to GetNum() - 1 maps to one ID.
-			int cameraCount = EFWdll.GetNum();
+			int deviceCount = EFWdll.GetNum();
 
-			int[] devIds = new int[cameraCount];
-			for (var i = 0; i < cameraCount; i++)
+			int[] devIds = new int[deviceCount];
+			for (var i = 0; i < deviceCount; i++)
 			{
 				// The return code is ignored, so a failed lookup stores whatever ID the driver
 				// left.

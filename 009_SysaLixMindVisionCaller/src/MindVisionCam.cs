@@ -210,11 +210,8 @@ namespace SysaLix.MindVisionCaller
                                 m_pcCurBmpTmp1 = Marshal.AllocHGlobal(m_nCurBmpLen);
                             }
                         }
-                        System.IntPtr RawDataPtr;
-                        byte* pSrc = (byte*)pFrameBuffer.ToPointer();
-                        RawDataPtr = new System.IntPtr(pSrc);
                         // Each packed camera row goes to the start of a padded buffer row.
-                        for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nBmpWidth, RawDataPtr + y * (int)m_nWidth, m_nWidth);
+                        for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nBmpWidth, pFrameBuffer + y * (int)m_nWidth, m_nWidth);
                     }
                     break;
                 // Every other media type (Bayer and colour raw frames) is processed into 24-bit colour.
@@ -243,12 +240,7 @@ namespace SysaLix.MindVisionCaller
                         // The SDK converts the raw frame into m_ImageBuffer, and that buffer, not
                         // pFrameBuffer, is the one copied for colour frames.
                         SdkInterface.MVSDK.MvApi.CameraImageProcess(m_hCamera, pFrameBuffer, m_ImageBuffer, ref pFrameHead);
-                        System.IntPtr ptr = IntPtr.Zero;
-                        ptr = (IntPtr)m_ImageBuffer;
-                        System.IntPtr RawDataPtr;
-                        byte* pSrc = (byte*)ptr.ToPointer();
-                        RawDataPtr = new System.IntPtr(pSrc);
-                        for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nBmpWidth, RawDataPtr + y * (int)m_nWidth * 3, m_nWidth * 3);
+                        for (int y = 0; y < m_nHeight; ++y) memcpy(m_pcCurBmpTmp + y * nBmpWidth, m_ImageBuffer + y * (int)m_nWidth * 3, m_nWidth * 3);
                     }
                     break;
             }
@@ -284,8 +276,8 @@ namespace SysaLix.MindVisionCaller
         }
         public override bool GigeForceIP(string strAddress, string strSubNet, string strDefaultGateWay)
         {
-            IPAddress ad = IPAddress.Parse(strAddress);
-            UInt32 ad1 = (uint)((ulong)IPAddress.NetworkToHostOrder(ad.Address) >> 32);
+            IPAddress ipAddr = IPAddress.Parse(strAddress);
+            UInt32 uAddr = (uint)((ulong)IPAddress.NetworkToHostOrder(ipAddr.Address) >> 32);
             return false;
         }
         public override bool GigeNetInfo(out string strAddress, out string strSubNet, out string strDefaultGateWay)
@@ -560,10 +552,10 @@ namespace SysaLix.MindVisionCaller
             {
                 Params.m_nTriggerDelayUs = (int)nDelay;
             }
-            int fGain = 0;
-            if (SdkInterface.MVSDK.MvApi.CameraGetAnalogGain(m_hCamera, ref fGain) == SdkInterface.MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS)
+            int nGain = 0;
+            if (SdkInterface.MVSDK.MvApi.CameraGetAnalogGain(m_hCamera, ref nGain) == SdkInterface.MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS)
             {
-                Params.m_fGain = fGain;
+                Params.m_fGain = nGain;
             }
             double dExp = 0;
             if (SdkInterface.MVSDK.MvApi.CameraGetExposureTime(m_hCamera, ref dExp) == SdkInterface.MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS)

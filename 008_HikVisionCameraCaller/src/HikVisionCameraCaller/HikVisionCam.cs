@@ -502,8 +502,8 @@ namespace HikVisionCameraCaller
         /// </summary>
         public override bool GigeForceIP(string strAddress, string strSubNet, string strDefaultGateWay)
         {
-            var subAddr = System.Net.IPAddress.Parse(strAddress);
-            var uAddr = (uint)((ulong)System.Net.IPAddress.NetworkToHostOrder(subAddr.Address) >> 32);
+            var ipAddr = System.Net.IPAddress.Parse(strAddress);
+            var uAddr = (uint)((ulong)System.Net.IPAddress.NetworkToHostOrder(ipAddr.Address) >> 32);
             MyCamera.MV_CC_DEVICE_INFO_LIST stDevInfoList = new MyCamera.MV_CC_DEVICE_INFO_LIST();
             if (MyCamera.MV_OK == MyCamera.MV_CC_EnumDevices_NET((uint)MyCamera.MV_GIGE_DEVICE | (uint)MyCamera.MV_USB_DEVICE, ref stDevInfoList))
             {
@@ -562,8 +562,7 @@ namespace HikVisionCameraCaller
                             strAddress = ip.ToString();
                             ip = new System.Net.IPAddress((uint)System.Net.IPAddress.HostToNetworkOrder((int)gigeInfo.nCurrentSubNetMask));
                             strSubNet = ip.ToString();
-                            var subGate = (uint)System.Net.IPAddress.HostToNetworkOrder((int)gigeInfo.nDefultGateWay);
-                            ip = new System.Net.IPAddress(subGate);
+                            ip = new System.Net.IPAddress((uint)System.Net.IPAddress.HostToNetworkOrder((int)gigeInfo.nDefultGateWay));
                             strDefaultGateWay = ip.ToString();
                             return true;
                         }
@@ -1062,7 +1061,7 @@ namespace HikVisionCameraCaller
                         // Map the camera's integer ratio range onto 0..4. With nMin 1, nMax 4095
                         // and a current value of 2048: (2047 / 4094) * 4 = 2.0.
                         float fRatio = ((float)uDetCur) / uDet;
-                        Params.m_afWhiteBalance[i] = (float)(4 * fRatio);
+                        Params.m_afWhiteBalance[i] = 4 * fRatio;
                     }
                 }
             }
@@ -1297,8 +1296,8 @@ namespace HikVisionCameraCaller
                                 var uMax = stIntValue.nMax;
                                 var uMin = stIntValue.nMin;
                                 var uDet = uMax - uMin;
-                                var uDetCur = (uint)(fRatio * uDet + uMin + 0.5);
-                                m_pcDev.MV_CC_SetIntValue_NET("BalanceRatio", uDetCur);
+                                var uNewVal = (uint)(fRatio * uDet + uMin + 0.5);
+                                m_pcDev.MV_CC_SetIntValue_NET("BalanceRatio", uNewVal);
                             }
                         }
                     }
