@@ -210,8 +210,8 @@ namespace SdkInterface.MVSDK
             while (!s_bStopGrab)
             {
                 int nMode = s_nTriggerMode;
-                double dWaitMs = nMode == 0 ? Math.Max(1000.0 / 30, s_dExposureUs / 1000) : s_nTriggerDelayUs / 1000.0;
-                if (nMode != 0 && !s_pcTrigger.WaitOne(100)) continue;
+                double dWaitMs = nMode == (int)emSdkSnapMode.CONTINUATION ? Math.Max(1000.0 / 30, s_dExposureUs / 1000) : s_nTriggerDelayUs / 1000.0;
+                if (nMode != (int)emSdkSnapMode.CONTINUATION && !s_pcTrigger.WaitOne(100)) continue;
                 Thread.Sleep((int)dWaitMs);
                 if (s_bStopGrab) break;
                 var head = new tSdkFrameHead();

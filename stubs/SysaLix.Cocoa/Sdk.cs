@@ -181,8 +181,7 @@ namespace SysaLix.Cocoa.SDK
         public override IActionResult CreateMaterial(string name)
         {
             if (string.IsNullOrWhiteSpace(name) || GetMaterialNames().Contains(name)) return new ActionResult(-1, "物料名称无效或重复");
-            var material = new TMaterial { Name = name };
-            return EditAndSave(material);
+            return EditAndSave(new TMaterial { Name = name });
         }
 
         public override IActionResult EditCurrentMaterial()

@@ -99,7 +99,7 @@ namespace Tests.Vision
         public void DefectDetection_FindsNothingAndLeavesBitmapsUnlocked()
         {
             Bitmap g = Gray();
-            // An empty path used to throw after LockBits and leave the bitmap locked.
+            // An empty path finds nothing and leaves the bitmap unlocked for the next call.
             Assert.True(A.detectBorderBurrs(g, new PointF[0], 1, 10, 20, 20, 30, out EVSArithm.FlawInfo[] flaws));
             Assert.Empty(flaws);
             Assert.True(A.detectBorderBurrs(g, new[] { new PointF(1, 1), new PointF(20, 2) }, 1, 10, 20, 20, 30, out flaws, Gray()));
@@ -165,7 +165,7 @@ namespace Tests.Vision
             Assert.False(content.getCorrectMatrix(1, new PointF(6, 6), Argb(), 10, ref minMatch, Rectangle.Empty, ref m));
             Assert.Equal("图片只支持8位灰度图像.", content.LastError);
 
-            // findMark's null for a non-gray image no longer ends in a NullReferenceException.
+            // For a non-gray image findMark gives null; the correction still succeeds, with reliability 0.
             var mark = (PositionCorrectFindMark)PositionCorrection.getInstance(PositionCorrection.ArithmType.AT_FINDMARK);
             Assert.True(mark.getCorrectMatrix(Argb(), tmpl, new PointF(6, 6), Rectangle.Empty, 2, false, ref m, out float rel));
             Assert.Equal(0f, rel);

@@ -115,8 +115,7 @@ namespace Tests.Spectrometer
             var waves = Wave(200, i => 1000 + 800 * System.Math.Sin(i / 10.0));
             Assert.Equal(new[] { 416f, 479f, 541f }, Tools.getPeak(waves, 5));
             Assert.Equal(new[] { 16, 79, 141 }, Tools.getPeak(waves.Select(w => (float)w.Intensity).ToArray(), 10, 5));
-            int count = Tools.getOPD(waves, out int[] extremes, out float tolerance);
-            Assert.Equal(6, count);
+            Assert.Equal(6, Tools.getOPD(waves, out int[] extremes, out float tolerance));
             Assert.Equal(new[] { 16, 47, 79, 110, 141, 173 }, extremes);
             Assert.Equal(160, tolerance, 0);
         }

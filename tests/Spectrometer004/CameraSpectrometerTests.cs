@@ -50,7 +50,7 @@ namespace Tests.Spectrometer004
             Assert.True(Sdk.useSettings(0, Settings(0, 0, 0.5f, 0.25f)));
             Assert.True(Sdk.refreshData(0));
 
-            // Every row of the frame (this call aborted Mono before), then one channel row as the mean of its 5 sample lines
+            // Every row of the frame, then one channel row as the mean of its 5 sample lines
             float[][] frame = null;
             Assert.True(Sdk.getLineFrameData(0, ref frame, out bool over));
             Assert.False(over);
