@@ -57,9 +57,7 @@ namespace SysaLix.MxComponent.Internal
 
       _dispatcher.Invoke(() =>
       {
-        ret = _mxActUtlType.MxGetCpuType(out var name, out var code);
-        szCpuName0 = name;
-        lplCpuCode0 = code;
+        ret = _mxActUtlType.MxGetCpuType(out szCpuName0, out lplCpuCode0);
       });
 
       szCpuName = szCpuName0;
