@@ -167,23 +167,20 @@ namespace EVSArithmCaller
             // Direction 2 in detectIntevalXY scans the whole strip from both sides at its centre.
             // Direction 3 scans the right and left quarters separately. This flag only chooses
             // between those two searches.
+            bool bFound;
             if (bOut2Inner)
             {
-                if (detectIntevalXY(dstImage, new Rectangle(0, 0, dstImage.Width, dstImage.Height), nScanType, 2, nContrast, nDenoiseWidth, out apcInteval,out fInteval) == false)
-                {
-                    dstImage.Dispose();
-                    return false;
-                }
+                bFound = detectIntevalXY(dstImage, new Rectangle(0, 0, dstImage.Width, dstImage.Height), nScanType, 2, nContrast, nDenoiseWidth, out apcInteval,out fInteval);
             }
             else
             {
-                if (detectIntevalXY(dstImage, new Rectangle(0, 0, dstImage.Width, dstImage.Height), nScanType, 3, nContrast, nDenoiseWidth, out apcInteval, out fInteval) == false)
-                {
-                    dstImage.Dispose();
-                    return false;
-                }
+                bFound = detectIntevalXY(dstImage, new Rectangle(0, 0, dstImage.Width, dstImage.Height), nScanType, 3, nContrast, nDenoiseWidth, out apcInteval, out fInteval);
             }
             dstImage.Dispose();
+            if (bFound == false)
+            {
+                return false;
+            }
             float fAngleValue = 0;
             // The pixel interval is converted to degrees on the same column-to-angle scale as the
             // positions. For example, 31.4 pixels in a 157-wide strip spanning 90 degrees gives 18

@@ -110,18 +110,18 @@ namespace KeyboardBacklight.Modules.BarcodeReader
                     }
                 }
 
-                // Reached only when cancelled; an exception closes the port and returns -1.
-                _serialPort.Close();
-                _memoryStream?.Dispose();
-                _memoryStream = null;
+                // Reached only when cancelled; an exception returns -1. Either way the port is closed.
                 return ActionResult.OK;
             }
             catch (Exception ex)
             {
+                return new ActionResult(-1, ex);
+            }
+            finally
+            {
                 _serialPort.Close();
                 _memoryStream?.Dispose();
                 _memoryStream = null;
-                return new ActionResult(-1, ex);
             }
         }
 
