@@ -18,9 +18,9 @@ namespace KeyboardBacklight.Material
         {
             _item = item;
             _layerItem = layerItem;
-            // Picks the setting at layerItem.Index, so Index must be a valid position in
-            // RegionSettings.
-            RegionSetting = layerItem.RegionSettings[layerItem.Index];
+            // The zone's own setting in this layer, found by the zone's Id as the designer does.
+            RegionSetting = Models.RegionItemContext.FindOrAdd(layerItem.RegionSettings, s => s.Id == item.Id);
+            RegionSetting.Id = item.Id;
         }
 
         #region 对 RegionItem 属性的获取和设置
@@ -37,11 +37,11 @@ namespace KeyboardBacklight.Material
         #region 检测
 
         /// <summary>
-        /// These properties are held on the context only and are not copied into RegionSetting.
+        /// These properties read and write RegionSetting, so edits are stored with the zone.
         /// </summary>
         [System.ComponentModel.Category("B - 分区参数")]
         [System.ComponentModel.DisplayName("LC半径")]
-        public float? LcRadius { get; set; }
+        public float? LcRadius { get => RegionSetting.LcRadius; set => RegionSetting.LcRadius = value; }
 
         #endregion
 
@@ -51,11 +51,11 @@ namespace KeyboardBacklight.Material
 
         [System.ComponentModel.Category("C - 分区判定参数 - AvgLv")]
         [System.ComponentModel.DisplayName("平均亮度上限")]
-        public float? AvgUpperLimit { get; set; }
+        public float? AvgUpperLimit { get => RegionSetting.AvgUpperLimit; set => RegionSetting.AvgUpperLimit = value; }
 
         [System.ComponentModel.Category("C - 分区判定参数 - AvgLv")]
         [System.ComponentModel.DisplayName("平均亮度下限")]
-        public float? AvgLowerLimit { get; set; }
+        public float? AvgLowerLimit { get => RegionSetting.AvgLowerLimit; set => RegionSetting.AvgLowerLimit = value; }
 
         #endregion
 
@@ -63,11 +63,11 @@ namespace KeyboardBacklight.Material
 
         [System.ComponentModel.Category("C - 分区判定参数 - Uniformity")]
         [System.ComponentModel.DisplayName("一致性上限")]
-        public float? UniformityUpperLimit { get; set; }
+        public float? UniformityUpperLimit { get => RegionSetting.UniformityUpperLimit; set => RegionSetting.UniformityUpperLimit = value; }
 
         [System.ComponentModel.Category("C - 分区判定参数 - Uniformity")]
         [System.ComponentModel.DisplayName("一致性下限")]
-        public float? UniformityLowerLimit { get; set; }
+        public float? UniformityLowerLimit { get => RegionSetting.UniformityLowerLimit; set => RegionSetting.UniformityLowerLimit = value; }
 
         #endregion
 

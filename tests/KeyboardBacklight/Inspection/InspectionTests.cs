@@ -215,6 +215,11 @@ namespace Tests.KeyboardBacklight.Inspection
             Assert.True(material.DetectItems[0].SpectrumWaveData.Length >= 100);
             Assert.Equal("Key1", material.GlowItems.Single().Name);
             Assert.False(material.DetectItems[1].Enabled);
+            // A zone's limits edited through its settings context are kept in its setting of that layer.
+            var zone = material.RegionItems.Single();
+            new RegionSettingContext(material.DetectItems[1], zone).AvgUpperLimit = 500;
+            Assert.Equal(500, material.DetectItems[1].RegionSettings.Single(s => s.Id == zone.Id).AvgUpperLimit);
+            Assert.Equal(500, new RegionSettingContext(material.DetectItems[1], zone).GetMaxAvgLimit());
             // A copy under another name carries the planes.
             Assert.True(app.CopyCurrentMaterial("M1b").Success);
             Assert.True(app.LoadMaterial("M1b").Success);
