@@ -81,6 +81,18 @@ namespace Tests.Spectrometer004
             Assert.True(Sdk.refreshData(0));
             Assert.True(Sdk.getData(0, 0, ref data, out over));
             Assert.True(over);
+
+            // Under a hard trigger, skew and black level are calibrated on software-triggered frames;
+            // a frame that cannot be read fails the calibration and keeps the level.
+            Assert.True(Sdk.setHardTrigger(0));
+            Assert.True(Sdk.updateSkew(0), Sdk.LastError);
+            Assert.True(Sdk.updateBlackLevel(0, 1000), Sdk.LastError);
+            int level = Sdk.getSettings(0).BlackLevel;
+            Assert.True(level > 0);
+            HikVisionCameraCaller.CameraCaller.getInstanceByPos(0).setSetting("<PixFmt>RGB8Packed</PixFmt>");
+            Assert.False(Sdk.updateBlackLevel(0, 1000));
+            Assert.Equal(level, Sdk.getSettings(0).BlackLevel);
+            Assert.True(Sdk.setSoftTrigger(0));
         }
 
         [Fact]

@@ -1030,6 +1030,10 @@ namespace Spectrometer
                         // reports no over-exposure.
                         cp.m_nExposureUs = 1000000;
                         cp.m_strTriggerSource = "Software";
+                        // refreshData triggers only in software mode, which lasts until the trigger
+                        // source is put back.
+                        bool softTrigger = m_SoftTrigger;
+                        m_SoftTrigger = true;
                         // This loop exits only on a setParam, refreshData or GetSkew failure, or
                         // on a frame that is not over-exposed.
                         while (true)
@@ -1065,6 +1069,7 @@ namespace Spectrometer
                         // checked.
                         cp.m_nExposureUs = expRaw;
                         cp.m_strTriggerSource = trigger;
+                        m_SoftTrigger = softTrigger;
                         CameraMgr.Environment.getInstance("LORVILORSpectrometer").setParam(CameraIndex, cp);
                     }
                     else
@@ -1112,6 +1117,10 @@ namespace Spectrometer
                             // step fails.
                             m_SettingsLst[CameraIndex].BlackLevel = 0;
                             bool success = false;
+                            // refreshData triggers only in software mode, which lasts until the
+                            // trigger source is put back.
+                            bool softTrigger = m_SoftTrigger;
+                            m_SoftTrigger = true;
                             // 第一帧数据KKPSpec无法更新，先刷新一次数据再取
                             WaveData[] darkData = new WaveData[] { };
                             // Two refreshData calls run before reading, so the value read comes
@@ -1134,10 +1143,10 @@ namespace Spectrometer
                             if (false == success) m_SettingsLst[CameraIndex].BlackLevel = bak;
                             cp.m_nExposureUs = expRaw;
                             cp.m_strTriggerSource = trigger;
+                            m_SoftTrigger = softTrigger;
                             CameraMgr.Environment.getInstance("LORVILORSpectrometer").setParam(CameraIndex, cp);
-                            // Once setParam has succeeded, this returns true even when the capture
-                            // or getData failed and the old black level was put back.
-                            return true;
+                            // A failed capture or getData keeps its LastError and the old black level.
+                            return success;
                         }
                         LastError = CameraMgr.Environment.getInstance("LORVILORSpectrometer").LastError;
                         return false;
