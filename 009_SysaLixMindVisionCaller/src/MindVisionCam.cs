@@ -366,17 +366,16 @@ namespace SysaLix.MindVisionCaller
                     , ImageLockMode.ReadWrite, pcBmp.PixelFormat);
                 lock (m_pcLockerForBmp)
                 {
-                    // Swaps the ready frame into the reader-only slot under the lock, so the
-                    // memcpy below can run outside the lock while the callback keeps filling the
-                    // other two buffers.
+                    // Swaps the ready frame into the reader-only slot, and copies it under the
+                    // lock, as the callback frees and reallocates all three buffers under it.
                     IntPtr pc = m_pcCurBmp;
                     m_pcCurBmp = m_pcCurBmpTmp1;
                     m_pcCurBmpTmp1 = pc;
+                    // Copies Stride * Height bytes, which matches the 4-byte-aligned row width used
+                    // to size the buffers; for a 1001-pixel mono image the stride is 1004, so 1004
+                    // * height bytes are read.
+                    memcpy(pcData.Scan0, m_pcCurBmpTmp1, (uint)(pcData.Stride * pcData.Height));
                 }
-                // Copies Stride * Height bytes, which matches the 4-byte-aligned row width used to
-                // size the buffers; for a 1001-pixel mono image the stride is 1004, so 1004 *
-                // height bytes are read.
-                memcpy(pcData.Scan0, m_pcCurBmpTmp1, (uint)(pcData.Stride * pcData.Height));
                 pcBmp.UnlockBits(pcData);
 
                 if (Params.m_bFlipH || Params.m_bFlipV)

@@ -646,19 +646,19 @@ namespace HikVisionCameraCaller
                 }
                 var bmpData = pcBmp.LockBits(new Rectangle(0, 0, pcBmp.Width, pcBmp.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, pcBmp.PixelFormat);
                 // Swap under the same lock as the grab callback. m_pcCurBmpTmp1 then holds the
-                // newest frame and belongs to this reader alone, while the callback keeps writing
-                // only into m_pcCurBmpTmp. Copying straight from m_pcCurBmp would race with the
-                // next swap.
+                // newest frame, while the callback keeps writing only into m_pcCurBmpTmp. The copy
+                // stays under the lock too, as the callback frees and reallocates all three
+                // buffers under it.
                 lock (m_pcLockerForBmp)
                 {
                     var tempPtr = m_pcCurBmp;
                     m_pcCurBmp = m_pcCurBmpTmp1;
                     m_pcCurBmpTmp1 = tempPtr;
+                    // The copy length is the bitmap's own stride times height. It matches the
+                    // frame buffer because both use 4-byte rows: 8bpp at width 1001 gives 1004
+                    // bytes per row.
+                    memcpy(bmpData.Scan0, m_pcCurBmpTmp1, (uint)(bmpData.Stride * bmpData.Height));
                 }
-                // The copy length is the bitmap's own stride times height. It matches the frame
-                // buffer because both use 4-byte rows: 8bpp at width 1001 gives 1004 bytes per
-                // row.
-                memcpy(bmpData.Scan0, m_pcCurBmpTmp1, (uint)(bmpData.Stride * bmpData.Height));
                 pcBmp.UnlockBits(bmpData);
                 // Flipping works on the finished bitmap and may replace pcBmp.
                 if(Params.m_bFlipH || Params.m_bFlipV)
