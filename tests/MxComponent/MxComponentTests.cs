@@ -143,6 +143,14 @@ namespace Tests.MxComponent
                 Assert.Equal(0, client.Proxy.MxWriteDeviceBlock2("D1", 2, new short[] { 3, 4 }));
                 Assert.Equal(0, client.Proxy.MxReadDeviceBlock2("D1", 2, out var data));
                 Assert.Equal(new short[] { 3, 4 }, data);
+                // A second connect closes the channel that it replaces.
+                using (var mx = new MxClient())
+                {
+                    Assert.True(mx.Connect(uri).Success);
+                    var replaced = mx.ClientChannel;
+                    Assert.True(mx.Connect(uri).Success);
+                    Assert.Equal(System.ServiceModel.CommunicationState.Closed, replaced.State);
+                }
             }
         }
 

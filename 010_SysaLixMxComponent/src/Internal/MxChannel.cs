@@ -72,8 +72,8 @@ namespace SysaLix.MxComponent.Internal
 
     public void Dispose()
     { 
-      IsDisposed = true;
       Close();
+      IsDisposed = true;
     }
 
     public event EventHandler ChannelStateChanged;
