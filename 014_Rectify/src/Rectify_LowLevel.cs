@@ -196,46 +196,46 @@ namespace Rectify
                         m_bMtxCreatedOK = DotRectifyArithm.countRectifyMatrix(
                             CalibrationString, m_ipMtx, pcBmp.Width, pcBmp.Height, ref GridSize, CenOffX, CenOffY);
                     }
-                }
-                if (m_bMtxCreatedOK)
-                {
-                    //所有图像操作全部放在锁外面, 防止client订阅信息时迟缓.
-                    System.Drawing.Imaging.BitmapData bmpdata = pcBmp.LockBits(
-                        new System.Drawing.Rectangle(0, 0, pcBmp.Width, pcBmp.Height),
-                        System.Drawing.Imaging.ImageLockMode.ReadWrite, pcBmp.PixelFormat);
-                    // The correction reads from this copy and writes back into the locked bitmap
-                    // in place.
-                    IntPtr pcTmpMem = Marshal.AllocHGlobal(bmpdata.Stride * bmpdata.Height);
-                    memcpy(pcTmpMem, bmpdata.Scan0, (uint)(bmpdata.Stride * bmpdata.Height));
-                    if (pcBmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
+                    if (m_bMtxCreatedOK)
                     {
-                        // For 8-bit images the width must be a multiple of 4, so GDI+'s 4-byte row
-                        // padding adds nothing. Example: 640 passes, 642 is rejected.
-                        if (pcBmp.Width / 4 * 4 == pcBmp.Width)
+                        //纠正也在锁内, 防止另一线程或setRectifyString同时释放影射矩阵.
+                        System.Drawing.Imaging.BitmapData bmpdata = pcBmp.LockBits(
+                            new System.Drawing.Rectangle(0, 0, pcBmp.Width, pcBmp.Height),
+                            System.Drawing.Imaging.ImageLockMode.ReadWrite, pcBmp.PixelFormat);
+                        // The correction reads from this copy and writes back into the locked
+                        // bitmap in place.
+                        IntPtr pcTmpMem = Marshal.AllocHGlobal(bmpdata.Stride * bmpdata.Height);
+                        memcpy(pcTmpMem, bmpdata.Scan0, (uint)(bmpdata.Stride * bmpdata.Height));
+                        if (pcBmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
                         {
-                            DotRectifyArithm.correctFromMtxGray8(pcTmpMem, bmpdata.Scan0, m_ipMtx, pcBmp.Width, pcBmp.Height, bUseCuda);
+                            // For 8-bit images the width must be a multiple of 4, so GDI+'s 4-byte
+                            // row padding adds nothing. Example: 640 passes, 642 is rejected.
+                            if (pcBmp.Width / 4 * 4 == pcBmp.Width)
+                            {
+                                DotRectifyArithm.correctFromMtxGray8(pcTmpMem, bmpdata.Scan0, m_ipMtx, pcBmp.Width, pcBmp.Height, bUseCuda);
+                            }
+                            else
+                            {
+                                // Release the copy and unlock before returning, or the bitmap stays
+                                // locked.
+                                Marshal.FreeHGlobal(pcTmpMem);
+                                pcBmp.UnlockBits(bmpdata);
+                                LastError = "8位灰度图像必须4字节对齐";
+                                return false;
+                            }
                         }
                         else
                         {
-                            // Release the copy and unlock before returning, or the bitmap stays
-                            // locked.
-                            Marshal.FreeHGlobal(pcTmpMem);
-                            pcBmp.UnlockBits(bmpdata);
-                            LastError = "8位灰度图像必须4字节对齐";
-                            return false;
+                            DotRectifyArithm.correctFromMtxDIB(pcTmpMem, bmpdata.Scan0, m_ipMtx, pcBmp.Width, pcBmp.Height, bUseCuda);
                         }
+                        Marshal.FreeHGlobal(pcTmpMem);
+                        pcBmp.UnlockBits(bmpdata);
                     }
                     else
                     {
-                        DotRectifyArithm.correctFromMtxDIB(pcTmpMem, bmpdata.Scan0, m_ipMtx, pcBmp.Width, pcBmp.Height, bUseCuda);
+                        LastError = "创建畸变影射信息失败.";
+                        return false;
                     }
-                    Marshal.FreeHGlobal(pcTmpMem);
-                    pcBmp.UnlockBits(bmpdata);
-                }
-                else
-                {
-                    LastError = "创建畸变影射信息失败.";
-                    return false;
                 }
             }
            return true;
