@@ -312,18 +312,15 @@ namespace Spectrometer
             /// <returns></returns>
             static public SpectralResponseCorrect getInstance(string ID="")
             {
-                // The unlocked check is a fast path. The re-check under the lock keeps two threads
-                // from adding the same ID, which would make Add throw ArgumentException.
-                if (!s_mapInstance.ContainsKey(ID))
+                // Every look-up is under the lock, as a Dictionary may not be read while another
+                // thread adds to it.
+                lock (s_Locker)
                 {
-                    lock (s_Locker)
-                    {
-                        if (!s_mapInstance.ContainsKey(ID))
-                            s_mapInstance.Add(ID, new SpectralResponseCorrect());
-                    }
+                    if (!s_mapInstance.ContainsKey(ID))
+                        s_mapInstance.Add(ID, new SpectralResponseCorrect());
+                    // The default ID "" maps to one shared instance.
+                    return s_mapInstance[ID];
                 }
-                // The default ID "" maps to one shared instance.
-                return s_mapInstance[ID];
             }
             /// <summary>
             /// 标准光谱传感器波长强度关系
